@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Flow : Mechanics
+{
+    public bool verticalFlow = false;
+
+    public float maxVelocity = 7;
+}

@@ -1,0 +1,76 @@
+using UnityEngine;
+using System.Collections;
+using Pathfinding.Serialization.JsonFx;
+using System.Collections.Generic;
+
+public class PathFindingManager : MonoBehaviour {
+
+	private Dictionary<string, TextAsset> graphs = new Dictionary<string, TextAsset>();
+
+	public static PathFindingManager Get() {
+		GameObject go = GameObject.FindGameObjectWithTag("PathFindingManager");
+		if (go == null) {
+			go = (GameObject)Instantiate(Resources.Load("Prefabs/Utils/Managers/pathFindingManager"));
+		}
+		
+		PathFindingManager pathFindingMgr = go.GetComponent<PathFindingManager>();
+		return pathFindingMgr;
+	}
+
+	void Awake() {
+		
+		TextAsset graphsList = (TextAsset)Resources.Load("NavGraphs/graphList");
+		
+		List<string> graphnames = new List<string>(graphsList.text.Split(new char[]{'\n'}));
+		for(int i =0 ;i<graphnames.Count;i++) {
+			if (graphnames[i] == string.Empty) {
+				continue;
+			}
+			TextAsset bytes = (TextAsset)Resources.Load("NavGraphs/"+graphnames[i]);
+			if (bytes != null) {
+				graphs.Add(graphnames[i],bytes);
+			} else {
+				Debug.LogError("Impossible to load graph "+graphnames[i]);
+			}
+		}
+	}
+
+	public void LoadLevelGraph(string name) {	
+
+		Debug.Log("Loading NavGraph "+name+"Graph");
+		float a = Time.time;
+		
+		if (graphs.ContainsKey(name+"Graph")) {
+			AstarPath.active.astarData.DeserializeGraphs(graphs[name+"Graph"].bytes);
+		} else {
+			Debug.Log("No GRAPH!!!");
+		}
+
+		Debug.Log("Graphs loaded in "+(Time.time - a).ToString("f3")+" s ");
+	}
+
+
+	private void LoadLevelAdditive(string levelToLoad)
+	{
+		StartCoroutine(LoadLevelCoroutine(levelToLoad));
+	}
+
+	IEnumerator LoadLevelCoroutine(string levelToLoad){
+		Debug.Log("LoadLevelCoroutine "+levelToLoad);
+		AsyncOperation op = Application.LoadLevelAdditiveAsync(levelToLoad);
+		yield return op;
+	}
+
+	private void SetActiveAgentOnLevel(string level, bool active) {
+		GameObject levelObject = GameObject.Find(level);
+		foreach (Transform t in levelObject.transform) {
+			if (t.tag == "Guard") {
+				t.GetComponent<Ia>().enabled = active; 
+			}
+		}
+	}
+
+	void Update() {
+
+	}
+}
