@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Pathfinding.Serialization.JsonFx;
 using System.Collections.Generic;
 
 public class PathFindingManager : MonoBehaviour {

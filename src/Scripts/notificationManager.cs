@@ -76,7 +76,7 @@ public class NotificationManager : MonoBehaviour {
 		if (
 			MasterManager.input.GetButtonDown("Fire1") 
 			&& MasterManager.cutSceneManager.IsPlaying() 
-			&& GameManager.GetGameState() == GameManager.GameState.InGame 
+			&& GameManager.GetGameState() == GameManager.GameState.Game 
 			&& CutSceneManager.Get().IsCurrentSceneEscapable()
 		) {
 			this.timeBeforeCutSceneHelpDisappears = 2.0f;
@@ -265,7 +265,7 @@ public class NotificationManager : MonoBehaviour {
 			DrawIconHelpBox(0.01f*screenWidth,0.09f*screenWidth + 0.05f*screenHeight,0.05f*screenHeight,rmbHoldlmbIcon,2f,globalLocalization.GetLine("helpShoot"));
 		}
 		
-		else if (SaveData.hero.HasUnreadMission() && GameManager.GetGameState() == GameManager.GameState.InGame && GameManager.GetInGameState() == GameManager.InGameState.Normal) {
+		else if (SaveData.hero.HasUnreadMission() && GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() == GameManager.InGameState.Play) {
 			DrawIconHelpBox(0.01f*screenWidth,0.08f*screenWidth,0.05f*screenHeight,tabIcon,1f,globalLocalization.GetLine("newMission"));
 		}
 	}
@@ -382,7 +382,7 @@ public class NotificationManager : MonoBehaviour {
 			DisplayMenuHelp();
 		}
 
-		if (GameManager.GetGameState() != GameManager.GameState.InGame) {
+		if (GameManager.GetGameState() != GameManager.GameState.Game) {
 			return;
 		}
 

@@ -39,8 +39,8 @@ public class ArrowBlock : MonoBehaviour {
             return;
         }
 
-        if (GameManager.GetGameState() != GameManager.GameState.Gameplay
-             || GameManager.GetInGameState() != GameManager.InGameState.None || CutSceneManager.Get().IsPlaying()) {
+        if (GameManager.GetGameState() != GameManager.GameState.Game
+             || GameManager.GetInGameState() != GameManager.InGameState.Play || CutSceneManager.Get().IsPlaying()) {
             lastAttackTime = Time.time + 2;
             return;
         }

@@ -61,7 +61,7 @@ public class Breakable : MonoBehaviour
 
         while (buzzTime > 0)
         {
-            if (GameManager.GetGameState() == GameManager.GameState.Gameplay && GameManager.GetInGameState() != GameManager.InGameState.WeaponMenu)
+            if (GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() != GameManager.InGameState.WeaponMenu)
             {
                 float correctFactor = 1.0f;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MaterialPropertyEnums;
 
 public class MainCharacterControl : MonoBehaviour
 {
@@ -429,7 +428,7 @@ public class MainCharacterControl : MonoBehaviour
     //appellée quand le joueur est touché
     public void Damage(float damage, Vector3 impact, int hit, string origin)
     {
-        if (GameManager.GetGameState() != GameManager.GameState.Play || (GameManager.GetInGameState() != GameManager.InGameState.Play && GameManager.GetInGameState() != GameManager.InGameState.LinkMenu) || MasterManager.playerPause())
+        if (GameManager.GetGameState() != GameManager.GameState.Game || (GameManager.GetInGameState() != GameManager.InGameState.Play && GameManager.GetInGameState() != GameManager.InGameState.LinkMenu) || MasterManager.playerPause())
         {
             return;
         }
@@ -3048,7 +3047,7 @@ public class MainCharacterControl : MonoBehaviour
             moveDirection = Vector3.up * 0.5f;
         }
 
-        if (GameManager.GetGameState() == GameManager.GameState.Play && GameManager.GetInGameState() == GameManager.InGameState.Play)
+        if (GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() == GameManager.InGameState.Play)
         {
             SaveData.hero.swimForce = Mathf.Clamp(SaveData.hero.swimForce - Time.deltaTime, 0f, SaveData.hero.swimForceMax);
         }
@@ -3423,7 +3422,7 @@ public class MainCharacterControl : MonoBehaviour
                         if ((guardObject = Utils.GetGuard(col.gameObject)) != null)
                         {
                             Ia g = guardObject.GetComponent<Ia>();
-                            if (g.GetState() == Ia.State.Wander)
+                            if (g.GetState() == Ia.State.Wonder)
                             {
                                 g.SetSleepState(Vector3.zero);
                             }
@@ -3709,7 +3708,7 @@ public class MainCharacterControl : MonoBehaviour
         }
 
         //comportements disponibles en fonction de la GameState et du InGameState
-        if (GameManager.GetGameState() != GameManager.GameState.Play
+        if (GameManager.GetGameState() != GameManager.GameState.Game
         ||
         GameManager.GetInGameState() != GameManager.InGameState.Play
 		|| MasterManager.playerPause())
@@ -3721,7 +3720,7 @@ public class MainCharacterControl : MonoBehaviour
             crouchDownDuringPlay = false;
         }
 
-        if (GameManager.GetGameState() != GameManager.GameState.Play)
+        if (GameManager.GetGameState() != GameManager.GameState.Game)
         {
             return;
         }
@@ -3940,7 +3939,7 @@ public class MainCharacterControl : MonoBehaviour
 
         //si en menu ou en dialogue pas d'action particulière
 
-        if ((GameManager.GetGameState() != GameManager.GameState.Play) || MasterManager.dialogPlayer.IsPlaying() || MasterManager.cutSceneManager.IsPlaying())
+        if ((GameManager.GetGameState() != GameManager.GameState.Game) || MasterManager.dialogPlayer.IsPlaying() || MasterManager.cutSceneManager.IsPlaying())
         {
             Move(0, 0,0, 0, false, false, false, false);
         }
@@ -4065,7 +4064,7 @@ public class MainCharacterControl : MonoBehaviour
     void OnTriggerStay(Collider other)
     {
         //prise en compte des actions possibles
-        if (GameManager.GetGameState() != GameManager.GameState.Play || !enableAct)
+        if (GameManager.GetGameState() != GameManager.GameState.Game || !enableAct)
             action = Action.None;
         else if (state != MainCharacterControl.State.Run && state != MainCharacterControl.State.Climb)
             action = Action.None;
@@ -4495,7 +4494,7 @@ public class MainCharacterControl : MonoBehaviour
     {
         int screenWidth = Screen.width;
 		int screenHeight = Screen.height;
-		if(GameManager.GetGameState() != GameManager.GameState.Play || GameManager.GetInGameState() != GameManager.InGameState.Play)
+		if(GameManager.GetGameState() != GameManager.GameState.Game || GameManager.GetInGameState() != GameManager.InGameState.Play)
 		{
 			return;
 		}

@@ -138,7 +138,7 @@ public class HUDManager : MonoBehaviour {
 			GameObject item2 = item as GameObject;
 			CollectibleItem i = item2.GetComponent<CollectibleItem>();
 
-			if(i != null && i.type == Collectible.Flower)
+			if(i != null && i.type == CollectibleItem.CollectibleType.Flower)
 			{
 				flowerPrices[i.nameItem] = i.money;
 				Debug.Log(i.nameItem + " : " + i.money);
@@ -226,7 +226,7 @@ public class HUDManager : MonoBehaviour {
 			currentMoneyDisplay -= 0.5f;
 		}
 
-		if(GameManager.GetGameState() != GameManager.GameState.Play || (GameManager.GetInGameState() != GameManager.InGameState.LinkMenu && GameManager.GetInGameState() != GameManager.InGameState.WeaponMenu))
+		if(GameManager.GetGameState() != GameManager.GameState.Game || (GameManager.GetInGameState() != GameManager.InGameState.LinkMenu && GameManager.GetInGameState() != GameManager.InGameState.WeaponMenu))
 		{
 			return;
 		}
@@ -473,7 +473,7 @@ public class HUDManager : MonoBehaviour {
 					skin.label.fontSize = (int)(28*fontFactor);
 					if((int)playerAction != 0) Utils.OutlinedLabel(new Rect(0f, 0.002f*w, 0.875f*w, 0.05f*w), GetPlayerActionName(playerAction, playerActionObject));
 					if((int)playerAction != 0) DrawTextureCenter(0.9f, 0.039f, 0.025f, actionIcon);
-					else if((int)MasterManager.playerControl.GetState() == (int)MainCharacterControl.State.Free || MasterManager.playerControl.GetState() == MainCharacterControl.State.Slash)
+					else if((int)MasterManager.playerControl.GetState() == (int)MainCharacterControl.State.Run || MasterManager.playerControl.GetState() == MainCharacterControl.State.Slash)
 					{
 						DrawItem(SaveData.controls.primary, new Vector3(0.9f, 0.039f, 0.025f), new Rect(0.85f*w, 0.015f*w, 0.037f*w, 0.03f*w));
 					}
@@ -512,7 +512,7 @@ public class HUDManager : MonoBehaviour {
 			}
 			
 			//Action indication
-			if((int)playerAction != 0 && (int)GameManager.GetGameState() == (int)GameManager.GameState.Play && (int)GameManager.GetInGameState() == (int)GameManager.InGameState.Normal && !MasterManager.playerPause() && GameManager.timeSincePlay > 0.1f)
+			if((int)playerAction != 0 && (int)GameManager.GetGameState() == (int)GameManager.GameState.Game && (int)GameManager.GetInGameState() == (int)GameManager.InGameState.Play && !MasterManager.playerPause() && GameManager.timeSincePlay > 0.1f)
 			{
 				skin.label.fontSize = (int)(24*fontFactor);
 				

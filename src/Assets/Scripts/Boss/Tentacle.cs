@@ -416,7 +416,7 @@ public class Tentacle : BossDamageable {
 	IEnumerator DelayedDialog () {
 		yield return new WaitForSeconds( 1f ) ;
 		
-		if ( !SaveData.hero.items[(int)HeroManager.Item.kraken].enabled ) {
+		if ( !SaveData.hero.items[(int)ItemName.MagneticArrow].enabled ) {
 			if ( !SaveData.dialogs.ContainsKey( "talKraken1" ) ) {
 				MasterManager.dialogPlayer.Play( "talKraken1" ) ;
 			} else {

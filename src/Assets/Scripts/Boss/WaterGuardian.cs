@@ -148,7 +148,7 @@ public class WaterGuardian : BossDamageable {
 
 	public override void Damage ( Collider c, Vector3 position, Projectile.ProjectileType p ) {
 
-		Debug.Log( "Sand Guardian Damage on " + c.gameObject.GetFullName() ) ;
+		Debug.Log( "Sand Guardian Damage on " + Utils.GetFullName(c.gameObject) ) ;
 
 		if ( state == State.Happy ) {
 			return ;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Extensions;
 using Object = UnityEngine.Object;
 
 public class RobotKraken : BossDamageable {
@@ -162,7 +161,7 @@ public class RobotKraken : BossDamageable {
 		// regular tentacles
 
 		{
-			bool inGame = GameManager.GetGameState() == GameManager.State.Game
+			bool inGame = GameManager.GetGameState() == GameManager.GameState.Game
 					   && GameManager.GetInGameState() == GameManager.InGameState.Play;
 			if (life > 0 && inGame &&distancePlayer < radiusZoneMax && playerState != MainCharacterControl.State.Eject &&
 				playerState != MainCharacterControl.State.Stunned) {
@@ -183,7 +182,7 @@ public class RobotKraken : BossDamageable {
 		{
 			float check = UnityEngine.Random.Range(0.0f, 1.0f);
 			int i = GetFreeTentacleIndex(headTentacles);
-			bool inGame = GameManager.GetGameState() == GameManager.State.Game
+			bool inGame = GameManager.GetGameState() == GameManager.GameState.Game
 					   && GameManager.GetInGameState() == GameManager.InGameState.Play;
 			if (life > 0 && inGame && check < 0.5f*Time.deltaTime && i >= 0)  {
 				Debug.Log("tentacle");

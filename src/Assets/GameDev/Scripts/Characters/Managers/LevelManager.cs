@@ -19,7 +19,7 @@ public class LevelManager : MonoBehaviour
 
     void Update()
     {
-        if (GameManager.GetGameState() != GameManager.GameState.Running)
+        if (GameManager.GetGameState() != GameManager.GameState.Game)
         {
             return;
         }
@@ -35,7 +35,7 @@ public class LevelManager : MonoBehaviour
         {
             return;
         }
-        if (GameManager.GetGameState() != GameManager.GameState.Running)
+        if (GameManager.GetGameState() != GameManager.GameState.Game)
         {
             return;
         }

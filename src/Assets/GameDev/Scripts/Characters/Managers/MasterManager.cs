@@ -195,7 +195,7 @@ public class MasterManager : MonoBehaviour
 		AudioListener.volume = FadeScreenManager.Get().GetFactor() * masterSoundVolume * masterVolume;
 		currentMusicVolume = FadeScreenManager.Get().GetFactor() * masterMusicVolume * masterVolume;
 
-		if (GameManager.GetGameState() == GameManager.GameState.Running)
+		if (GameManager.GetGameState() == GameManager.GameState.Game)
 		{
 			SaveData.playedTime += Time.deltaTime;
 		}
@@ -415,7 +415,7 @@ public class MasterManager : MonoBehaviour
 
         if (input.GetButtonDown("Start"))
         {
-            if (GameManager.GetGameState() == GameManager.GameState.Running && GameManager.GetInGameState() != GameManager.InGameState.LinkMenu)
+            if (GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() != GameManager.InGameState.LinkMenu)
             {
                 MenuManager.Get().RunInGameMenu();
             }

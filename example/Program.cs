@@ -1,0 +1,80 @@
+// The host program: it does the part of Unity's player that the stand-in leaves to it. It loads the first level
+// ("titleMenu"), gives each level its content when it loads (Levels.cs), then runs frames from the lines typed on
+// standard input and prints what OnGUI drew after each line; the log is printed as it comes.
+//
+// An input line holds what to hold during its frames, then how many frames to run (1 when no number is given):
+//   Vertical=-1 Fire1 3     hold the axis Vertical at -1 and the button Fire1 for 3 frames
+//   F4                      press the key F4 (a name that is a Unity KeyCode is a key, any other name a virtual button)
+//   click=640,360           click the GUI at that point (GUI coordinates: from the top left) in the first frame
+// Buttons and keys are let go after each line, so a name on two lines in a row is pressed twice.
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityStandIn;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		Host.Reset();
+		Host.LevelContent = Levels.Build;
+		Host.LoadFirstLevel("titleMenu");
+		Host.RunFrame();
+		PrintGUI();
+
+		string line;
+		while ((line = Console.ReadLine()) != null && !Host.QuitRequested)
+		{
+			int frames = 1;
+			foreach (string token in line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+			{
+				int n;
+				string[] pair = token.Split('=');
+				if (int.TryParse(token, out n))
+				{
+					frames = n;
+				}
+				else if (pair[0] == "click" && pair.Length == 2)
+				{
+					string[] xy = pair[1].Split(',');
+					Host.Click(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+				}
+				else if (pair.Length == 2)
+				{
+					Host.SetAxis(pair[0], float.Parse(pair[1], CultureInfo.InvariantCulture));
+				}
+				else
+				{
+					KeyCode key;
+					if (Enum.TryParse(token, out key))
+					{
+						Host.SetKey(key, true);
+					}
+					else
+					{
+						Host.SetButton(token, true);
+					}
+				}
+			}
+			Host.RunFrames(frames);
+			Host.ReleaseAll();
+			Console.WriteLine("== level " + Application.loadedLevelName + ", frame " + Time.frameCount);
+			PrintGUI();
+		}
+	}
+
+	// Prints what OnGUI drew in the last frame (the log is printed by Debug as it comes).
+	static void PrintGUI()
+	{
+		foreach (GuiItem item in Host.DrawnGUI)
+		{
+			string text = item.text ?? item.image;
+			if (string.IsNullOrEmpty(text))
+			{
+				continue;
+			}
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0}] {1} @({2:F0},{3:F0} {4:F0}x{5:F0})",
+				item.kind, text.Replace("\n", " / "), item.rect.x, item.rect.y, item.rect.width, item.rect.height));
+		}
+	}
+}

@@ -1,0 +1,69 @@
+// Stand-in for Unity's WWW: "file://" urls read the local file at once; nothing goes to the network (plain C#, written for this project).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class WWW
+	{
+		byte[] m_Bytes = new byte[0];
+		string m_Error;
+		Texture2D m_Texture;
+
+		public WWW(string url)
+		{
+			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			{
+				string path = Uri.UnescapeDataString(url.Substring("file://".Length));
+				try
+				{
+					m_Bytes = File.ReadAllBytes(path);
+				}
+				catch (Exception e)
+				{
+					m_Error = "Couldn't open file " + path + ": " + e.Message;
+				}
+			}
+			else
+			{
+				m_Error = "Cannot connect to destination host";
+			}
+		}
+
+		public bool isDone
+		{
+			get { return true; }
+		}
+
+		public string error
+		{
+			get { return m_Error; }
+		}
+
+		public byte[] bytes
+		{
+			get { return m_Bytes; }
+		}
+
+		// The downloaded image, sized from its PNG header; data that is no image gives a small 8x8 texture as Unity's "?" image
+		public Texture2D texture
+		{
+			get
+			{
+				if (m_Texture == null)
+				{
+					int w, h;
+					if (Texture2D.ReadPngSize(m_Bytes, out w, out h))
+					{
+						m_Texture = new Texture2D(w, h);
+					}
+					else
+					{
+						m_Texture = new Texture2D(8, 8);
+					}
+				}
+				return m_Texture;
+			}
+		}
+	}
+}

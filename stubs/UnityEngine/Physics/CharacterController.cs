@@ -1,0 +1,261 @@
+// Stand-in for Unity's CharacterController: an upright capsule moved by Move, stopped and slid along by solid colliders,
+// climbing steps up to stepOffset (plain C#, not Unity's code).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class CharacterController : Collider
+	{
+		// Gap kept between the capsule and what it touches.
+		const float Skin = 0.01f;
+
+		public Vector3 center { get; set; }
+		public float height { get; set; } = 2f;
+		public float radius { get; set; } = 0.5f;
+		public float slopeLimit { get; set; } = 45f;
+		public float stepOffset { get; set; } = 0.3f;
+
+		public CollisionFlags collisionFlags { get; private set; }
+		public Vector3 velocity { get; private set; }
+
+		public bool isGrounded
+		{
+			get { return (collisionFlags & CollisionFlags.Below) != 0; }
+		}
+
+		enum Pass
+		{
+			Up,
+			Lift,
+			Side,
+			Down
+		}
+
+		internal override PhysicsShape GetShape()
+		{
+			return CapsuleAt(transform.position);
+		}
+
+		// The capsule when the transform stands at pos (always upright, as Unity's controller).
+		PhysicsShape CapsuleAt(Vector3 pos)
+		{
+			Vector3 scale = transform.lossyScale;
+			Vector3 s = Geo.Abs(scale);
+			float r = radius * Math.Max(s.x, s.z);
+			float h = Math.Max(height * s.y, 2f * r);
+			Vector3 c = pos + Geo.Mul(center, scale);
+			Vector3 half = new Vector3(0f, h * 0.5f - r, 0f);
+			return PhysicsShape.Rounded(c - half, c + half, r);
+		}
+
+		public CollisionFlags Move(Vector3 motion)
+		{
+			if (destroyed || !enabled || !gameObject.activeInHierarchy)
+			{
+				return CollisionFlags.None;
+			}
+			Transform t = transform;
+			Vector3 start = t.position;
+			List<Collider> others = Obstacles();
+			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
+			CollisionFlags flags = CollisionFlags.None;
+			Vector3 pos = Depenetrate(start, others);
+
+			Vector3 side = new Vector3(motion.x, 0f, motion.z);
+			bool hasSide = side.sqrMagnitude > 1e-12f;
+			float lift = 0f;
+			if (motion.y > 0f)
+			{
+				pos = Slide(pos, new Vector3(0f, motion.y, 0f), Pass.Up, motion, others, hits, ref flags);
+			}
+			else if (hasSide && stepOffset > 0f && (collisionFlags & CollisionFlags.Below) != 0)
+			{
+				// step up first, so the side move passes over steps no higher than stepOffset
+				float before = pos.y;
+				pos = Slide(pos, new Vector3(0f, stepOffset, 0f), Pass.Lift, motion, others, hits, ref flags);
+				lift = pos.y - before;
+			}
+			if (hasSide)
+			{
+				pos = Slide(pos, side, Pass.Side, motion, others, hits, ref flags);
+			}
+			float down = Math.Min(0f, motion.y) - lift;
+			if (down < 0f)
+			{
+				pos = Slide(pos, new Vector3(0f, down, 0f), Pass.Down, motion, others, hits, ref flags);
+			}
+
+			t.position = pos;
+			collisionFlags = flags;
+			velocity = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
+			foreach (ControllerColliderHit hit in hits)
+			{
+				if (destroyed || gameObject == null)
+				{
+					break;
+				}
+				gameObject.Message("OnControllerColliderHit", hit);
+			}
+			return flags;
+		}
+
+		// Solid colliders the controller can touch: not triggers, not itself nor its children, not ignored.
+		List<Collider> Obstacles()
+		{
+			List<Collider> list = new List<Collider>();
+			Transform self = transform;
+			foreach (Collider c in Component.Live<Collider>())
+			{
+				if (c.isTrigger || ReferenceEquals(c, this) || Physics.IsIgnored(this, c))
+				{
+					continue;
+				}
+				bool mine = false;
+				for (Transform p = c.transform; !ReferenceEquals(p, null); p = p.parent)
+				{
+					if (ReferenceEquals(p, self))
+					{
+						mine = true;
+						break;
+					}
+				}
+				if (!mine)
+				{
+					list.Add(c);
+				}
+			}
+			return list;
+		}
+
+		// Pushes the capsule out of anything it already overlaps.
+		Vector3 Depenetrate(Vector3 pos, List<Collider> others)
+		{
+			for (int iter = 0; iter < 4; iter++)
+			{
+				bool moved = false;
+				foreach (Collider c in others)
+				{
+					PhysicsShape cap = CapsuleAt(pos);
+					PhysicsShape s = c.GetShape();
+					if (!cap.BoundsOverlap(s.min, s.max, 0f))
+					{
+						continue;
+					}
+					Vector3 onSeg, surf, n;
+					float gap = s.SegmentDistance(cap.a, cap.b, out onSeg, out surf, out n) - cap.r;
+					if (gap < -1e-4f)
+					{
+						pos += n * (-gap + Skin * 0.5f);
+						moved = true;
+					}
+				}
+				if (!moved)
+				{
+					break;
+				}
+			}
+			return pos;
+		}
+
+		// Moves along motion, stopping at the first obstacle and sliding along it (a few times).
+		Vector3 Slide(Vector3 pos, Vector3 motion, Pass pass, Vector3 fullMotion, List<Collider> others, List<ControllerColliderHit> hits, ref CollisionFlags flags)
+		{
+			float cosLimit = (float)Math.Cos(slopeLimit * Math.PI / 180.0);
+			Vector3 remaining = motion;
+			Vector3 moveDir = fullMotion.sqrMagnitude > 1e-12f ? fullMotion.normalized : Vector3.zero;
+			float moveLength = fullMotion.magnitude;
+			for (int i = 0; i < 4; i++)
+			{
+				float len = remaining.magnitude;
+				if (len < 1e-6f)
+				{
+					break;
+				}
+				Vector3 dir = remaining / len;
+				PhysicsShape cap = CapsuleAt(pos);
+				bool any = false;
+				float best = 0f;
+				Collider bestCollider = null;
+				Vector3 bestPoint = Vector3.zero, bestNormal = Vector3.zero;
+				foreach (Collider c in others)
+				{
+					PhysicsShape s = c.GetShape();
+					float limit = Physics.SweepLimit(s, cap.a, cap.b, cap.r, dir, len + Skin);
+					if (limit < 0f)
+					{
+						continue;
+					}
+					float d;
+					Vector3 p, n;
+					bool inside;
+					if (s.Sweep(cap.a, cap.b, cap.r, dir, limit, out d, out p, out n, out inside) && (!any || d < best))
+					{
+						any = true;
+						best = d;
+						bestCollider = c;
+						bestPoint = p;
+						bestNormal = n;
+					}
+				}
+				if (!any)
+				{
+					pos += remaining;
+					break;
+				}
+				float advance = Math.Min(len, Math.Max(0f, best - Skin));
+				pos += dir * advance;
+				remaining -= dir * advance;
+				if (pass == Pass.Lift)
+				{
+					// a ceiling over the step lift: just lift less
+					break;
+				}
+				hits.Add(new ControllerColliderHit
+				{
+					m_Controller = this,
+					m_Collider = bestCollider,
+					m_Point = bestPoint,
+					m_Normal = bestNormal,
+					m_MoveDirection = moveDir,
+					m_MoveLength = moveLength
+				});
+				Vector3 normal = bestNormal;
+				if (pass == Pass.Up)
+				{
+					flags |= CollisionFlags.Above;
+					break;
+				}
+				if (pass == Pass.Down)
+				{
+					flags |= CollisionFlags.Below;
+					if (normal.y >= cosLimit)
+					{
+						// walkable ground: stand on it
+						break;
+					}
+				}
+				else
+				{
+					flags |= CollisionFlags.Sides;
+					if (normal.y < cosLimit)
+					{
+						// too steep (or a ceiling): a wall for a sideways move
+						normal = new Vector3(normal.x, 0f, normal.z);
+						if (normal.sqrMagnitude < 1e-8f)
+						{
+							break;
+						}
+						normal = normal.normalized;
+					}
+				}
+				float into = Vector3.Dot(remaining, normal);
+				if (into < 0f)
+				{
+					remaining -= normal * into;
+				}
+			}
+			return pos;
+		}
+	}
+}

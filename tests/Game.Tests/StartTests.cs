@@ -1,0 +1,22 @@
+using System.Linq;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void TheTitleMenuIsDrawnAtStart()
+	{
+		Play.Start();
+
+		string[] drawn = Play.Drawn();
+		Assert.Equal("titleMenu", Application.loadedLevelName);
+		foreach (string entry in new[] { "New game", "Load", "Options", "Credits", "Website", "Quit" })
+		{
+			Assert.Contains(entry, drawn);
+		}
+		Assert.Contains(drawn, t => t.Contains(" fps)"));
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+}
