@@ -63,16 +63,19 @@ public static class Program
 		}
 	}
 
-	// Prints what OnGUI drew in the last frame (the log is printed by Debug as it comes).
+	// Prints what OnGUI drew in the last frame, a text drawn again at once (an outline) only once; the log is printed
+	// by Debug as it comes.
 	static void PrintGUI()
 	{
+		string last = null;
 		foreach (GuiItem item in Host.DrawnGUI)
 		{
 			string text = item.text ?? item.image;
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(text) || text == last)
 			{
 				continue;
 			}
+			last = text;
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0}] {1} @({2:F0},{3:F0} {4:F0}x{5:F0})",
 				item.kind, text.Replace("\n", " / "), item.rect.x, item.rect.y, item.rect.width, item.rect.height));
 		}

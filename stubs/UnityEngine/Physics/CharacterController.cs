@@ -57,33 +57,38 @@ namespace UnityEngine
 			}
 			Transform t = transform;
 			Vector3 start = t.position;
-			List<Collider> others = Obstacles();
+			List<Obstacle> others = Obstacles(start, motion.magnitude + stepOffset + 0.1f);
 			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
 			CollisionFlags flags = CollisionFlags.None;
 			Vector3 pos = Depenetrate(start, others);
 
 			Vector3 side = new Vector3(motion.x, 0f, motion.z);
 			bool hasSide = side.sqrMagnitude > 1e-12f;
-			float lift = 0f;
 			if (motion.y > 0f)
 			{
 				pos = Slide(pos, new Vector3(0f, motion.y, 0f), Pass.Up, motion, others, hits, ref flags);
+				pos = SideAndDown(pos, side, motion, 0f, others, hits, ref flags);
 			}
 			else if (hasSide && stepOffset > 0f && (collisionFlags & CollisionFlags.Below) != 0)
 			{
-				// step up first, so the side move passes over steps no higher than stepOffset
-				float before = pos.y;
+				// step up first, so the side move passes over steps no higher than stepOffset; a step that does not
+				// land on walkable ground is undone
+				Vector3 before = pos;
+				int hitCount = hits.Count;
+				CollisionFlags flagsBefore = flags;
 				pos = Slide(pos, new Vector3(0f, stepOffset, 0f), Pass.Lift, motion, others, hits, ref flags);
-				lift = pos.y - before;
+				Vector3 lifted = SideAndDown(pos, side, motion, pos.y - before.y, others, hits, ref flags);
+				if (pos.y - before.y > 1e-4f && !landedWalkable)
+				{
+					hits.RemoveRange(hitCount, hits.Count - hitCount);
+					flags = flagsBefore;
+					lifted = SideAndDown(before, side, motion, 0f, others, hits, ref flags);
+				}
+				pos = lifted;
 			}
-			if (hasSide)
+			else
 			{
-				pos = Slide(pos, side, Pass.Side, motion, others, hits, ref flags);
-			}
-			float down = Math.Min(0f, motion.y) - lift;
-			if (down < 0f)
-			{
-				pos = Slide(pos, new Vector3(0f, down, 0f), Pass.Down, motion, others, hits, ref flags);
+				pos = SideAndDown(pos, side, motion, 0f, others, hits, ref flags);
 			}
 
 			t.position = pos;
@@ -100,14 +105,46 @@ namespace UnityEngine
 			return flags;
 		}
 
-		// Solid colliders the controller can touch: not triggers, not itself nor its children, not ignored.
-		List<Collider> Obstacles()
+		// Side pass then down pass (down by the motion's fall plus what was lifted).
+		Vector3 SideAndDown(Vector3 pos, Vector3 side, Vector3 motion, float lift, List<Obstacle> others, List<ControllerColliderHit> hits, ref CollisionFlags flags)
 		{
-			List<Collider> list = new List<Collider>();
+			landedWalkable = false;
+			if (side.sqrMagnitude > 1e-12f)
+			{
+				pos = Slide(pos, side, Pass.Side, motion, others, hits, ref flags);
+			}
+			float down = Math.Min(0f, motion.y) - lift;
+			if (down < 0f)
+			{
+				pos = Slide(pos, new Vector3(0f, down, 0f), Pass.Down, motion, others, hits, ref flags);
+			}
+			return pos;
+		}
+
+		// Whether the last down pass stopped on walkable ground.
+		bool landedWalkable;
+
+		// A solid collider near the move and its shape.
+		struct Obstacle
+		{
+			public Collider collider;
+			public PhysicsShape shape;
+		}
+
+		// Solid colliders the controller can reach: not triggers, not itself nor its children, not ignored.
+		List<Obstacle> Obstacles(Vector3 pos, float reach)
+		{
+			List<Obstacle> list = new List<Obstacle>();
+			PhysicsShape cap = CapsuleAt(pos);
 			Transform self = transform;
 			foreach (Collider c in Component.Live<Collider>())
 			{
 				if (c.isTrigger || ReferenceEquals(c, this) || Physics.IsIgnored(this, c))
+				{
+					continue;
+				}
+				PhysicsShape s = c.GetShape();
+				if (!cap.BoundsOverlap(s.min, s.max, reach))
 				{
 					continue;
 				}
@@ -122,22 +159,22 @@ namespace UnityEngine
 				}
 				if (!mine)
 				{
-					list.Add(c);
+					list.Add(new Obstacle { collider = c, shape = s });
 				}
 			}
 			return list;
 		}
 
 		// Pushes the capsule out of anything it already overlaps.
-		Vector3 Depenetrate(Vector3 pos, List<Collider> others)
+		Vector3 Depenetrate(Vector3 pos, List<Obstacle> others)
 		{
 			for (int iter = 0; iter < 4; iter++)
 			{
 				bool moved = false;
-				foreach (Collider c in others)
+				foreach (Obstacle o in others)
 				{
 					PhysicsShape cap = CapsuleAt(pos);
-					PhysicsShape s = c.GetShape();
+					PhysicsShape s = o.shape;
 					if (!cap.BoundsOverlap(s.min, s.max, 0f))
 					{
 						continue;
@@ -159,7 +196,7 @@ namespace UnityEngine
 		}
 
 		// Moves along motion, stopping at the first obstacle and sliding along it (a few times).
-		Vector3 Slide(Vector3 pos, Vector3 motion, Pass pass, Vector3 fullMotion, List<Collider> others, List<ControllerColliderHit> hits, ref CollisionFlags flags)
+		Vector3 Slide(Vector3 pos, Vector3 motion, Pass pass, Vector3 fullMotion, List<Obstacle> others, List<ControllerColliderHit> hits, ref CollisionFlags flags)
 		{
 			float cosLimit = (float)Math.Cos(slopeLimit * Math.PI / 180.0);
 			Vector3 remaining = motion;
@@ -178,9 +215,9 @@ namespace UnityEngine
 				float best = 0f;
 				Collider bestCollider = null;
 				Vector3 bestPoint = Vector3.zero, bestNormal = Vector3.zero;
-				foreach (Collider c in others)
+				foreach (Obstacle o in others)
 				{
-					PhysicsShape s = c.GetShape();
+					PhysicsShape s = o.shape;
 					float limit = Physics.SweepLimit(s, cap.a, cap.b, cap.r, dir, len + Skin);
 					if (limit < 0f)
 					{
@@ -193,7 +230,7 @@ namespace UnityEngine
 					{
 						any = true;
 						best = d;
-						bestCollider = c;
+						bestCollider = o.collider;
 						bestPoint = p;
 						bestNormal = n;
 					}
@@ -232,6 +269,7 @@ namespace UnityEngine
 					if (normal.y >= cosLimit)
 					{
 						// walkable ground: stand on it
+						landedWalkable = true;
 						break;
 					}
 				}

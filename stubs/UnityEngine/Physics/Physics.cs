@@ -302,8 +302,25 @@ namespace UnityEngine
 				rb.velocity = v;
 				return;
 			}
-			List<Collider> others = solids.Where(c => c.attachedRigidbody != rb && !own.Contains(c)).ToList();
 			Vector3 displacement = v * dt;
+			// the solids within reach of this step, with their shapes
+			float reach = displacement.magnitude + ContactOffset + 0.1f;
+			List<Collider> others = new List<Collider>();
+			List<PhysicsShape> otherShapes = new List<PhysicsShape>();
+			PhysicsShape[] ownShapes = own.Select(c => c.GetShape()).ToArray();
+			foreach (Collider c in solids)
+			{
+				if (own.Contains(c) || c.attachedRigidbody == rb)
+				{
+					continue;
+				}
+				PhysicsShape sc = c.GetShape();
+				if (ownShapes.Any(sh => sh.BoundsOverlap(sc.min, sc.max, reach)))
+				{
+					others.Add(c);
+					otherShapes.Add(sc);
+				}
+			}
 			int steps = Math.Max(1, Math.Min(16, (int)Math.Ceiling(displacement.magnitude / 0.1f)));
 			Vector3 step = displacement / steps;
 			bool grounded = false;
@@ -316,15 +333,16 @@ namespace UnityEngine
 					foreach (Collider ca in own)
 					{
 						PhysicsShape sa = ca.GetShape();
-						foreach (Collider cb in others)
+						for (int k = 0; k < others.Count; k++)
 						{
+							Collider cb = others[k];
 							if (IsIgnored(ca, cb))
 							{
 								continue;
 							}
 							Vector3 n, point;
 							float depth;
-							PhysicsShape sb = cb.GetShape();
+							PhysicsShape sb = otherShapes[k];
 							if (!sa.BoundsOverlap(sb.min, sb.max, ContactOffset))
 							{
 								continue;
