@@ -21,6 +21,33 @@ public static class Play
 		Host.RunFrames(10);
 	}
 
+	// Starts a new game from the title menu, as a player does (Fire1 on "New game"), and runs until level
+	// "thiefGuild" is loaded, faded in and playing; returns the hero.
+	public static MainCharacterControl NewGame()
+	{
+		Start();
+		Press("Fire1");
+		Host.RunFrames(200);
+		Assert.Equal("thiefGuild", Application.loadedLevelName);
+		return MasterManager.playerControl;
+	}
+
+	// Holds a virtual button (or key, for a KeyCode name) for one frame, then lets it go.
+	public static void Press(string button, int frames = 1)
+	{
+		KeyCode key;
+		if (Enum.TryParse(button, out key))
+		{
+			Host.SetKey(key, true);
+		}
+		else
+		{
+			Host.SetButton(button, true);
+		}
+		Host.RunFrames(frames);
+		Host.ReleaseAll();
+	}
+
 	// The texts OnGUI drew in the last frame.
 	public static string[] Drawn()
 	{

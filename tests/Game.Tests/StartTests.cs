@@ -19,4 +19,16 @@ public class StartTests
 		Assert.Contains(drawn, t => t.Contains(" fps)"));
 		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
 	}
+
+	[Fact]
+	public void NewGameLoadsTheThiefGuildWithAFreshHero()
+	{
+		MainCharacterControl hero = Play.NewGame();
+
+		Assert.NotNull(hero);
+		Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
+		Assert.Equal("thiefGuild", SaveData.level);
+		Assert.Equal(0, SaveData.hero.money);
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
 }
