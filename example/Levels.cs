@@ -1,6 +1,8 @@
 // The content the host gives a level when it loads, as its Unity scene would hold it: the title menu and the credits
-// hold the masterManager prefab; every other level a ground, the main camera and the hero (Resources/Prefabs/Characters/hero).
-// The tests build their levels with it too.
+// hold the main camera and the masterManager prefab; every other level a ground, the main camera and the hero
+// (Resources/Prefabs/Characters/hero).
+// The thieves' guild has a save point on the hero's left and an exit to Green Island on his right; Green Island has
+// the way back (same id) and its zone, which shows its name on arrival. The tests build their levels with it too.
 using UnityEngine;
 
 public static class Levels
@@ -9,6 +11,7 @@ public static class Levels
 	{
 		if (level == "titleMenu" || level == "credits")
 		{
+			Object.Instantiate(Resources.Load("Prefabs/Utils/mainCamera"));
 			Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
 			return;
 		}
@@ -22,5 +25,39 @@ public static class Levels
 		{
 			Object.Instantiate(hero, new Vector3(0f, 0.1f, 0f), Quaternion.identity);
 		}
+
+		if (level == "thiefGuild")
+		{
+			Trigger("savePoint", "SavePoint", new Vector3(-3f, 1f, 0f));
+			Exit("greenIsland", new Vector3(3f, 1f, 0f));
+		}
+		else if (level == "greenIsland")
+		{
+			Exit("thiefGuild", new Vector3(0f, 1f, -6f));
+			GameObject zone = new GameObject(level);
+			zone.tag = "Zone";
+			zone.AddComponent<Zone>();
+			zone.transform.localScale = Vector3.one * 400f;
+		}
+	}
+
+	static GameObject Trigger(string name, string tag, Vector3 position)
+	{
+		GameObject trigger = new GameObject(name);
+		trigger.tag = tag;
+		trigger.transform.position = position;
+		BoxCollider box = trigger.AddComponent<BoxCollider>();
+		box.size = new Vector3(2f, 2f, 2f);
+		box.isTrigger = true;
+		return trigger;
+	}
+
+	// a level exit to that level; arriving there, the hero stands in front of its exit of the same id
+	static void Exit(string toLevel, Vector3 position)
+	{
+		LevelLoader exit = Trigger("exitTo_" + toLevel, "LevelLoader", position).AddComponent<LevelLoader>();
+		exit.levelName = toLevel;
+		exit.id = "guildDoor";
+		exit.transform.rotation = Quaternion.LookRotation(new Vector3(-position.x, 0f, -position.z));
 	}
 }

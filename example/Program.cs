@@ -6,6 +6,7 @@
 //   Vertical=-1 Fire1 3     hold the axis Vertical at -1 and the button Fire1 for 3 frames
 //   F4                      press the key F4 (a name that is a Unity KeyCode is a key, any other name a virtual button)
 //   click=640,360           click the GUI at that point (GUI coordinates: from the top left) in the first frame
+//   Weapon_Menu Mouse_X=1   in a name, _ stands for a space
 // Buttons and keys are let go after each line, so a name on two lines in a row is pressed twice.
 using System;
 using System.Globalization;
@@ -41,7 +42,7 @@ public static class Program
 				}
 				else if (pair.Length == 2)
 				{
-					Host.SetAxis(pair[0], float.Parse(pair[1], CultureInfo.InvariantCulture));
+					Host.SetAxis(pair[0].Replace('_', ' '), float.Parse(pair[1], CultureInfo.InvariantCulture));
 				}
 				else
 				{
@@ -52,7 +53,7 @@ public static class Program
 					}
 					else
 					{
-						Host.SetButton(token, true);
+						Host.SetButton(token.Replace('_', ' '), true);
 					}
 				}
 			}
