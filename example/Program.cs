@@ -7,7 +7,8 @@
 //   F4                      press the key F4 (a name that is a Unity KeyCode is a key, any other name a virtual button)
 //   click=640,360           click the GUI at that point (GUI coordinates: from the top left) in the first frame
 //   Weapon_Menu Mouse_X=1   in a name, _ stands for a space
-// Buttons and keys are let go after each line, so a name on two lines in a row is pressed twice.
+// Buttons and keys are let go when the next line runs its first frame: to press the same one again, put an empty
+// line (a frame with nothing held) in between.
 using System;
 using System.Globalization;
 using UnityEngine;

@@ -11,12 +11,26 @@ namespace UnityEngine
 	public static class Cursor
 	{
 		public static bool visible { get; set; } = true;
-		public static CursorLockMode lockState { get; set; }
+		static CursorLockMode lockMode;
+
+		// As Unity: a locked cursor is held at the center of the view, and stays there once let go.
+		public static CursorLockMode lockState
+		{
+			get { return lockMode; }
+			set
+			{
+				lockMode = value;
+				if (value == CursorLockMode.Locked)
+				{
+					Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+				}
+			}
+		}
 
 		internal static void Reset()
 		{
 			visible = true;
-			lockState = CursorLockMode.None;
+			lockMode = CursorLockMode.None;
 		}
 	}
 }

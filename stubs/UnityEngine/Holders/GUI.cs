@@ -11,6 +11,7 @@ namespace UnityStandIn
 		public string text;
 		public string image;
 		public string style;
+		public UnityEngine.Color color;	// GUI.color when drawn (the tint)
 
 		public override string ToString()
 		{
@@ -157,6 +158,7 @@ namespace UnityEngine
 			item.text = text;
 			item.image = image != null ? image.name : null;
 			item.style = style != null ? style.name : null;
+			item.color = color;
 			Drawn.Add(item);
 		}
 

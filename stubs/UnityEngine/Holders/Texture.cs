@@ -74,8 +74,9 @@ namespace UnityEngine
 		// Reads a screen rect into the texture at (destX, destY); nothing is rendered here, so the screen reads as opaque black
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			int w = (int)source.width;
-			int h = (int)source.height;
+			// as Unity, only what lies on the screen (the render target) is read
+			int w = Math.Min((int)source.width, Screen.width);
+			int h = Math.Min((int)source.height, Screen.height);
 			Color black = new Color(0f, 0f, 0f, 1f);
 			for (int y = 0; y < h; y++)
 			{
@@ -114,7 +115,7 @@ namespace UnityEngine
 			byte[] idat;
 			using (MemoryStream z = new MemoryStream())
 			{
-				using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Optimal, true))
+				using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Fastest, true))
 				{
 					zs.Write(raw, 0, raw.Length);
 				}
