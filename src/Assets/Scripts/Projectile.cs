@@ -125,7 +125,7 @@ public class Projectile : MonoBehaviour {
         } else if (boss != null) {
             boss.Damage(c, point, type);
         } else if (guard != null) {
-            if (fromPlayer && guard.GetComponent<Ia>() != null) {
+            if (fromPlayer && type != ProjectileType.Fruit && guard.GetComponent<Ia>() != null) {
                 guard.GetComponent<Ia>().SetDamage(power, impact, GetInstanceID(), originName);
             }
         } else if (player != null) {

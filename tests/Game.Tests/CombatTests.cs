@@ -1,0 +1,270 @@
+// The hero's items and combat (jobs 20, 22 to 24): shooting, the Bo staff, blocking, the flute.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+public class CombatTests
+{
+	// A guard as a level holds it: tagged Guard on the guards' layer, with what Ia looks up, facing along yaw.
+	static Ia Guard(Vector3 position, float yaw)
+	{
+		GameObject g = new GameObject("guard");
+		g.tag = "Guard";
+		g.layer = 11;
+		g.transform.position = position;
+		g.transform.rotation = Quaternion.Euler(0f, yaw, 0f);
+		g.AddComponent<Rigidbody>();
+		CapsuleCollider c = g.AddComponent<CapsuleCollider>();
+		c.radius = 0.4f;
+		c.height = 2f;
+		c.center = Vector3.up;
+		g.AddComponent<Seeker>();
+		g.AddComponent<Speaker>().bubble = (GameObject)Resources.Load("Prefabs/Utils/speechBubble");
+		GameObject model = new GameObject("model");
+		model.transform.SetParent(g.transform, false);
+		model.AddComponent<Animator>();
+		model.AddComponent<SkinnedMeshRenderer>();
+		Child(g, "head", new Vector3(0f, 1.7f, 0f));
+		Child(g, "hand_r", new Vector3(0.35f, 1f, 0.1f));
+		Child(g, "cachedWeaponOrigin", new Vector3(0f, 1.5f, 0.5f));
+		Ia ia = g.AddComponent<Ia>();
+		ia.rangePref = Ia.WeaponType.None;
+		ia.meleePref = Ia.WeaponType.None;
+		ia.LevelEditorInit();
+		return ia;
+	}
+
+	static void Child(GameObject parent, string name, Vector3 localPosition)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		child.transform.localPosition = localPosition;
+	}
+
+	static GameObject Breakable(Vector3 position, float size, float minPower)
+	{
+		GameObject rock = new GameObject("rock");
+		rock.AddComponent<BoxCollider>().size = Vector3.one * size;
+		rock.AddComponent<MeshRenderer>();
+		rock.transform.position = position;
+		Breakable b = rock.AddComponent<Breakable>();
+		b.minPower = minPower;
+		b.generateItem = false;
+		return rock;
+	}
+
+	static Projectile[] Projectiles()
+	{
+		return Object.FindObjectsOfType(typeof(Projectile)).Cast<Projectile>().ToArray();
+	}
+
+	// Aims the secondary item with Fire2 held, fires with a Fire1 click, then lets Fire2 go.
+	static void Shoot(ItemName item)
+	{
+		SaveData.hero.items[(int)item].enabled = true;
+		SaveData.controls.secondary = item;
+		Host.SetButton("Fire2", true);
+		Host.RunFrames(30);
+		Host.SetButton("Fire1", true);
+		Host.RunFrames(2);
+		Host.SetButton("Fire1", false);
+		Host.RunFrame();
+		Host.ReleaseAll();
+		Host.RunFrame();
+	}
+
+	static Animator HeroAnimator(MainCharacterControl hero)
+	{
+		return hero.GetComponentInChildren<Animator>();
+	}
+
+	// The animation event Unity's animation system sends at the end of a slash.
+	static void EndSlash(MainCharacterControl hero)
+	{
+		hero.transform.Find("hero").gameObject.SendMessage("EndSlash");
+		Host.RunFrame();
+	}
+
+	[Fact]
+	public void AnArrowFliesAndCostsOneArrowAndNoneLeavesWithoutArrows()
+	{
+		Play.NewGame();
+		SaveData.hero.items[(int)ItemName.Arrow].ammo = 3;
+
+		Shoot(ItemName.Arrow);
+
+		Projectile arrow = Assert.Single(Projectiles());
+		Assert.Equal(2, SaveData.hero.items[(int)ItemName.Arrow].ammo);
+		Vector3 start = arrow.transform.position;
+		Host.RunFrames(10);
+		Assert.True(arrow.transform.position.z - start.z > 4f);
+
+		Object.Destroy(arrow.gameObject);
+		SaveData.hero.items[(int)ItemName.Arrow].ammo = 0;
+		Shoot(ItemName.Arrow);
+		Assert.Empty(Projectiles());
+		Assert.Equal(0, SaveData.hero.items[(int)ItemName.Arrow].ammo);
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void ShotsHandTheirHitOnAndABombBlastsWhatIsAround()
+	{
+		Play.NewGame();
+		Ia guard = Guard(new Vector3(0f, 0f, 6f), 0f);
+		GameObject rock = Breakable(new Vector3(1.5f, 0.5f, 6f), 1f, 10f);
+		SaveData.hero.items[(int)ItemName.RegenFruit].ammo = 1;
+		SaveData.hero.items[(int)ItemName.Arrow].ammo = 1;
+		SaveData.hero.items[(int)ItemName.Bomb].ammo = 1;
+		Host.RunFrames(5);
+
+		// a regen fruit heals bosses: a guard it hits is left as it was
+		Shoot(ItemName.RegenFruit);
+		Host.RunFrames(20);
+		Assert.Empty(Projectiles());
+		Assert.Equal(Ia.State.Normal, guard.GetState());
+
+		// an arrow knocks out a guard that did not see it coming
+		Shoot(ItemName.Arrow);
+		Host.RunFrames(20);
+		Assert.Equal(Ia.State.Sleep, guard.GetState());
+		Assert.True(rock);
+
+		// a bomb explodes where it lands, breaking a rock an arrow could not
+		Shoot(ItemName.Bomb);
+		Host.RunFrames(60);
+		Assert.False(rock);
+		Assert.Equal(0, SaveData.hero.items[(int)ItemName.Bomb].ammo);
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void ABoSlashHurtsAGuardInReachAndBreaksAWeakBreakable()
+	{
+		MainCharacterControl hero = Play.NewGame();
+		SaveData.hero.items[(int)ItemName.Bo].enabled = true;
+		Ia guard = Guard(new Vector3(0f, 0f, 1.5f), 0f);
+		GameObject rock = Breakable(new Vector3(0.5f, 1.2f, 0.6f), 0.4f, 1f);
+		Host.RunFrames(5);
+
+		Play.Press("Fire1", 3);
+		List<Ia.State> states = new List<Ia.State>();
+		for (int i = 0; i < 20; i++)
+		{
+			Host.RunFrame();
+			states.Add(guard.GetState());
+		}
+		Assert.Contains(Ia.State.Stunned, states);
+		Assert.False(rock);
+		Assert.Equal(1, HeroAnimator(hero).GetInteger("AttackNumber"));
+		EndSlash(hero);
+		Assert.Equal(0, HeroAnimator(hero).GetInteger("AttackNumber"));
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void ASlashChainsIntoAComboAndAChargedSlashIsAMegaAttackThatBreaksWhatASlashCannot()
+	{
+		MainCharacterControl hero = Play.NewGame();
+		SaveData.hero.items[(int)ItemName.Bo].enabled = true;
+		GameObject rock = Breakable(new Vector3(0f, 0.75f, 1.2f), 1.5f, 5f);
+		Host.RunFrames(5);
+
+		Play.Press("Fire1", 3);
+		Host.RunFrames(20);
+		Assert.True(rock);
+		// Fire1 again while the slash's animation allows the next blow (its AttackNext curve): the combo goes on at its end
+		HeroAnimator(hero).SetFloat("AttackNext", 1f);
+		Play.Press("Fire1");
+		Host.RunFrame();
+		HeroAnimator(hero).SetFloat("AttackNext", 0f);
+		EndSlash(hero);
+		Assert.Equal(2, HeroAnimator(hero).GetInteger("AttackNumber"));
+		Host.RunFrames(20);
+		Assert.True(rock);
+		EndSlash(hero);
+
+		Play.Press("Fire1", 70);
+		Host.RunFrame();
+		Assert.Equal(100, HeroAnimator(hero).GetInteger("AttackNumber"));
+		Host.RunFrames(20);
+		Assert.False(rock);
+		EndSlash(hero);
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void BlockingWithTheGauntletTurnsAShotIntoNoLifeLost()
+	{
+		MainCharacterControl hero = Play.NewGame();
+		SaveData.hero.items[(int)ItemName.MagneticGauntlet].enabled = true;
+		GameObject shooter = new GameObject("shooter");
+		shooter.tag = "Guard";
+		shooter.transform.position = new Vector3(0f, 1.5f, 8f);
+		GameObject crossbow = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Items/crossbow"));
+		crossbow.transform.SetParent(shooter.transform, false);
+		Weapon weapon = crossbow.GetComponent<Weapon>();
+		Vector3 origin = crossbow.transform.Find("origin").position;
+
+		Host.SetButton("Block", true);
+		Host.RunFrames(5);
+		Assert.True(weapon.Shoot(origin, hero.transform.position + Vector3.up * 0.5f));
+		Host.RunFrames(30);
+		Assert.Equal(5f, SaveData.hero.life);
+		Assert.True(HeroAnimator(hero).GetBool("IsBlocking"));
+
+		Host.ReleaseAll();
+		Host.RunFrames(100);
+		Assert.True(weapon.Shoot(origin, hero.transform.position + Vector3.up * 0.5f));
+		Host.RunFrames(30);
+		Assert.Equal(4f, SaveData.hero.life);
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void TheFluteMelodiesAdvanceTheDayGrowAPlantAndPutAWanderingGuardToSleep()
+	{
+		MainCharacterControl hero = Play.NewGame();
+		GameObject plant = new GameObject("growingTree");
+		plant.AddComponent<BoxCollider>().size = new Vector3(1f, 3f, 1f);
+		plant.transform.position = new Vector3(3f, 1.5f, -2f);
+		GrowingPlant growing = plant.AddComponent<GrowingPlant>();
+		Ia guard = Guard(new Vector3(0f, 0f, 6f), 0f);
+		DayManager day = DayManager.Get();
+		float t0 = day.normalizedTime;
+		Host.RunFrames(60);
+		float alone = day.normalizedTime - t0;
+
+		// the flute as secondary item: Fire2 takes it out and plays the chosen melody
+		SaveData.hero.items[(int)ItemName.Flute].enabled = true;
+		SaveData.controls.secondary = ItemName.Flute;
+		SaveData.controls.music = MusicName.DayNight;
+		Play.Press("Fire2");
+		Assert.True(hero.IsAiming());
+		float t1 = day.normalizedTime;
+		Host.RunFrames(60);
+		Assert.True(day.normalizedTime - t1 > alone + 0.05f);
+		Assert.Equal(0, growing.state);
+
+		SaveData.controls.music = MusicName.Grow;
+		Host.RunFrames(120);
+		Assert.Equal(1, growing.state);
+		Assert.Equal("Climbable", plant.tag);
+		Assert.Equal(Ia.State.Normal, guard.GetState());
+
+		// a noise near the guard makes it wander
+		Object.Instantiate(Resources.Load("Prefabs/Utils/SoundEcho"), guard.transform.position + Vector3.forward, Quaternion.identity);
+		Host.RunFrames(2);
+		Assert.Equal(Ia.State.Wonder, guard.GetState());
+		SaveData.controls.music = MusicName.Sleep;
+		Host.RunFrames(120);
+		Assert.Equal(Ia.State.Sleep, guard.GetState());
+
+		Play.Press("Fire2");
+		Host.RunFrame();
+		Assert.False(hero.IsAiming());
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+}
