@@ -18,14 +18,6 @@ public class BossTests
 		p.range = 100f;
 	}
 
-	static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject g = new GameObject(name);
-		g.transform.parent = parent.transform;
-		g.transform.localPosition = localPosition;
-		return g;
-	}
-
 	static void AddClip(Animation anim, string name, WrapMode mode)
 	{
 		AnimationClip clip = new AnimationClip();
@@ -47,28 +39,28 @@ public class BossTests
 		GameObject boss = new GameObject(name);
 		boss.transform.position = position;
 		boss.AddComponent<SpinalBoss>().initFrameName = frame;
-		GameObject mesh = Child(boss, name, Vector3.zero);
+		GameObject mesh = Play.Child(boss, name, Vector3.zero);
 		SkinnedMeshRenderer sr = mesh.AddComponent<SkinnedMeshRenderer>();
 		sr.material = new Material();
 		sr.material.SetFloat("_TattooPower", 1f);
-		GameObject bone = Child(Child(mesh, "Armature", Vector3.zero), "root", Vector3.zero);
+		GameObject bone = Play.Child(Play.Child(mesh, "Armature", Vector3.zero), "root", Vector3.zero);
 		for (int i = 0; i < 18; i++)
 		{
-			bone = Child(bone, spineName + i.ToString("D3"), Vector3.forward);
+			bone = Play.Child(bone, spineName + i.ToString("D3"), Vector3.forward);
 		}
-		GameObject skeleton = Child(boss, name + "Skeleton", Vector3.zero);
+		GameObject skeleton = Play.Child(boss, name + "Skeleton", Vector3.zero);
 		Animation anim = skeleton.AddComponent<Animation>();
 		foreach (AnimationClip clip in clips)
 		{
 			anim.AddClip(clip, clip.name);
 		}
-		Child(Child(skeleton, "Armature", Vector3.zero), "root", Vector3.zero);
+		Play.Child(Play.Child(skeleton, "Armature", Vector3.zero), "root", Vector3.zero);
 		return boss;
 	}
 
 	static SphereCollider Target(GameObject boss, string bone, string name)
 	{
-		GameObject g = Child(Utils.FindTransform(boss.transform, bone).gameObject, name, Vector3.zero);
+		GameObject g = Play.Child(Utils.FindTransform(boss.transform, bone).gameObject, name, Vector3.zero);
 		g.layer = Utils.bossLayerNumber;
 		SphereCollider c = g.AddComponent<SphereCollider>();
 		c.isTrigger = true;
@@ -94,11 +86,6 @@ public class BossTests
 		return n;
 	}
 
-	static void NoException()
-	{
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
-	}
-
 	// The robot kraken as its level holds it: a child of its island, with its clips, its "damage" collider and its tentacle prefab
 	static RobotKraken Kraken(Vector3 islandPosition, Vector3 position)
 	{
@@ -107,11 +94,11 @@ public class BossTests
 		GameObject kraken = new GameObject("robotKraken");
 		kraken.transform.parent = island.transform;
 		kraken.transform.position = position;
-		Animation anim = Child(kraken, "robotKrakenMesh", Vector3.zero).AddComponent<Animation>();
+		Animation anim = Play.Child(kraken, "robotKrakenMesh", Vector3.zero).AddComponent<Animation>();
 		AddClip(anim, "kraken_001_idle_1_20", WrapMode.Loop);
 		AddClip(anim, "kraken_002_down_1_20", WrapMode.ClampForever);
 		AddClip(anim, "kraken_003_downSmooth_1_30", WrapMode.ClampForever);
-		GameObject damage = Child(kraken, "damage", new Vector3(0f, 10f, 0f));
+		GameObject damage = Play.Child(kraken, "damage", new Vector3(0f, 10f, 0f));
 		damage.layer = Utils.bossLayerNumber;
 		damage.AddComponent<SphereCollider>().radius = 2f;
 		RobotKraken robotKraken = kraken.AddComponent<RobotKraken>();
@@ -159,7 +146,7 @@ public class BossTests
 		}
 		Assert.True(cuts > 0);
 		Assert.Equal("KO", SaveData.story["robotKrakenKO"]);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -189,7 +176,7 @@ public class BossTests
 			Assert.Equal(trails, NewTrails(seen));
 		}
 		Assert.Equal(0f, TattooPower(boss));
-		NoException();
+		Play.NoException();
 	}
 
 	// A point 2.5 m from the target on the side away from the other collider
@@ -224,7 +211,7 @@ public class BossTests
 		WaterGuardian[] guardians = Live<WaterGuardian>();
 		Assert.Equal(9, guardians.Length);
 		Assert.All(guardians, w => Assert.Equal(0f, TattooPower(w.gameObject)));
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -242,7 +229,7 @@ public class BossTests
 		Host.RunFrames(60);
 		Assert.True(MasterManager.dialogPlayer.IsPlaying());
 		Assert.Contains(Play.Drawn(), t => t.Contains("kraken"));
-		NoException();
+		Play.NoException();
 	}
 
 	static CapsuleCollider DamageCapsule(WaterGuardian w)
@@ -300,6 +287,6 @@ public class BossTests
 		Host.RunFrames(3);
 		Assert.Equal(50, NewTrails(seen));
 		Assert.Equal(0f, TattooPower(boss));
-		NoException();
+		Play.NoException();
 	}
 }

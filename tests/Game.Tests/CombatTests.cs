@@ -26,21 +26,14 @@ public class CombatTests
 		model.transform.SetParent(g.transform, false);
 		model.AddComponent<Animator>();
 		model.AddComponent<SkinnedMeshRenderer>();
-		Child(g, "head", new Vector3(0f, 1.7f, 0f));
-		Child(g, "hand_r", new Vector3(0.35f, 1f, 0.1f));
-		Child(g, "cachedWeaponOrigin", new Vector3(0f, 1.5f, 0.5f));
+		Play.Child(g, "head", new Vector3(0f, 1.7f, 0f));
+		Play.Child(g, "hand_r", new Vector3(0.35f, 1f, 0.1f));
+		Play.Child(g, "cachedWeaponOrigin", new Vector3(0f, 1.5f, 0.5f));
 		Ia ia = g.AddComponent<Ia>();
 		ia.rangePref = Ia.WeaponType.None;
 		ia.meleePref = Ia.WeaponType.None;
 		ia.LevelEditorInit();
 		return ia;
-	}
-
-	static void Child(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		child.transform.localPosition = localPosition;
 	}
 
 	static GameObject Breakable(Vector3 position, float size, float minPower)
@@ -106,7 +99,7 @@ public class CombatTests
 		Shoot(ItemName.Arrow);
 		Assert.Empty(Projectiles());
 		Assert.Equal(0, SaveData.hero.items[(int)ItemName.Arrow].ammo);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -137,7 +130,7 @@ public class CombatTests
 		Host.RunFrames(60);
 		Assert.False(rock);
 		Assert.Equal(0, SaveData.hero.items[(int)ItemName.Bomb].ammo);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -161,7 +154,7 @@ public class CombatTests
 		Assert.Equal(1, HeroAnimator(hero).GetInteger("AttackNumber"));
 		EndSlash(hero);
 		Assert.Equal(0, HeroAnimator(hero).GetInteger("AttackNumber"));
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -192,7 +185,7 @@ public class CombatTests
 		Host.RunFrames(20);
 		Assert.False(rock);
 		EndSlash(hero);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -220,7 +213,7 @@ public class CombatTests
 		Assert.True(weapon.Shoot(origin, hero.transform.position + Vector3.up * 0.5f));
 		Host.RunFrames(30);
 		Assert.Equal(4f, SaveData.hero.life);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -265,6 +258,6 @@ public class CombatTests
 		Play.Press("Fire2");
 		Host.RunFrame();
 		Assert.False(hero.IsAiming());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 }

@@ -57,11 +57,6 @@ public class GuardTests
 		stone.range = sling.range;
 	}
 
-	static void NoException()
-	{
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
-	}
-
 	[Fact]
 	public void AGuardPatrolsItsPathAndDoesNotSeeTheHeroBehindIt()
 	{
@@ -73,7 +68,7 @@ public class GuardTests
 		Assert.Equal(Ia.State.Normal, guard.GetState());
 		Assert.True(guard.transform.position.z > startZ + 3f, "the guard walked along its path: z " + guard.transform.position.z);
 		Assert.Equal(0, guard.NbTimesSeen());
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -91,7 +86,7 @@ public class GuardTests
 		Host.RunFrames(300);
 		Assert.Contains(guard.GetState(), new[] { Ia.State.Fight, Ia.State.Block, Ia.State.Attack });
 		Assert.True(SaveData.hero.life < life, "the guard's fist hit the hero");
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -114,7 +109,7 @@ public class GuardTests
 		Assert.NotSame(guard, reloaded);
 		Assert.Equal(Ia.State.Sleep, reloaded.GetState());
 		Assert.True(Vector3.Distance(lying, reloaded.transform.position) < 0.3f, "asleep where it fell: " + lying + " " + reloaded.transform.position);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -128,7 +123,7 @@ public class GuardTests
 		Assert.Equal(Ia.State.Shoot, guard.GetState());
 		Assert.True(guard.ammo < 3, "a bolt left the crossbow");
 		Assert.True(SaveData.hero.life < life, "the bolt hit the hero");
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -149,7 +144,7 @@ public class GuardTests
 		Assert.False(MasterManager.playerPause());
 		Assert.False(guard.GetComponent<Rigidbody>().isKinematic);
 		Assert.True(guard.transform.position.z > paused.z + 0.5f, "the guard walks on");
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -173,6 +168,6 @@ public class GuardTests
 		// back on its feet, after the hero again
 		Assert.NotEqual(Ia.State.Stunned, guard.GetState());
 		Assert.True(guard.IsAlerted());
-		NoException();
+		Play.NoException();
 	}
 }

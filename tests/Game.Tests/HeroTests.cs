@@ -32,11 +32,6 @@ public class HeroTests
 		return hero.GetState() == state;
 	}
 
-	static void NoException()
-	{
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
-	}
-
 	[Fact]
 	public void VerticalMovesTheHeroForwardFromTheCameraAndBlockCrouches()
 	{
@@ -62,7 +57,7 @@ public class HeroTests
 		Host.RunFrames(5);
 		Assert.Equal(0.8f, hero.GetComponent<CharacterController>().height);
 		Assert.Equal(MainCharacterControl.State.Run, hero.GetState());
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -82,7 +77,7 @@ public class HeroTests
 
 		Assert.True(RunUntil(hero, MainCharacterControl.State.Run, 120));
 		Assert.True(hero.transform.position.y < 0.05f);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -95,7 +90,7 @@ public class HeroTests
 		Assert.True(RunUntil(hero, MainCharacterControl.State.Slide, 60));
 		Assert.True(RunUntil(hero, MainCharacterControl.State.Run, 60));
 		Assert.True(hero.transform.position.y < 0.05f);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -125,7 +120,7 @@ public class HeroTests
 		// at the top it pulls itself up onto the ledge
 		Assert.True(RunUntil(hero, MainCharacterControl.State.Run, 60));
 		Assert.Equal(4f, hero.transform.position.y, 1);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -151,7 +146,7 @@ public class HeroTests
 		Assert.True(RunUntil(hero, MainCharacterControl.State.Climb, 60));
 		Assert.True(hero.transform.position.z > 19f);
 		Assert.True(hero.transform.position.y > 0.5f);
-		NoException();
+		Play.NoException();
 	}
 
 	// A bank 5 high beside water 4 deep (its surface at y 4, its trigger reaching down to the ground); the hero
@@ -189,7 +184,7 @@ public class HeroTests
 		Assert.True(RunUntil(hero, MainCharacterControl.State.Run, 200));
 		Assert.Equal(4f, SaveData.hero.life);
 		Assert.True(Vector3.Distance(lastGround, hero.transform.position) < 0.01f);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -223,7 +218,7 @@ public class HeroTests
 		Play.Press("Jump");
 		Assert.Equal(MainCharacterControl.State.Jump, hero.GetState());
 		Assert.Null(hero.transform.parent);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -242,7 +237,7 @@ public class HeroTests
 
 		Assert.True(RunUntil(hero, MainCharacterControl.State.Run, 120));
 		Assert.True(hero.transform.position.z < -0.5f);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -259,7 +254,7 @@ public class HeroTests
 
 		Assert.Equal("titleMenu", Application.loadedLevelName);
 		Assert.Contains("New game", Play.Drawn());
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -280,7 +275,7 @@ public class HeroTests
 
 		Assert.Equal(MainCharacterControl.State.Jump, hero.GetState());
 		Assert.True(hero.transform.position.y > 3f);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -305,7 +300,7 @@ public class HeroTests
 		Assert.Equal(MainCharacterControl.State.Run, hero.GetState());
 		Assert.True(hero.transform.position.x > platform.transform.position.x - 1f);
 		Assert.InRange(hero.transform.position.y, 1.2f, 1.3f);
-		NoException();
+		Play.NoException();
 	}
 
 	[Fact]
@@ -321,6 +316,6 @@ public class HeroTests
 		Assert.True(block.transform.position.y < 0.5f);
 		Assert.Equal(MainCharacterControl.State.Run, hero.GetState());
 		Assert.Equal(block.transform.position.y + 1f, hero.transform.position.y, 1);
-		NoException();
+		Play.NoException();
 	}
 }

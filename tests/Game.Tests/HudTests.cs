@@ -81,7 +81,7 @@ public class HudTests
 		Host.RunFrames(2);
 		Assert.Equal(GameManager.GameState.Menu, GameManager.GetGameState());
 		Assert.Empty(Drawn("lifeTex"));
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -131,7 +131,7 @@ public class HudTests
 		Assert.Equal(4f, SaveData.hero.life);
 		Assert.Equal(1, SaveData.hero.items[(int)ItemName.Apple].ammo);
 		Assert.Equal(ItemName.Stones, SaveData.controls.secondary);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -189,7 +189,7 @@ public class HudTests
 		Assert.Equal(MenuSaveData.Menu.Main, SaveData.menu.linkCurrentMenu);
 		Play.Press("Fire2");
 		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -230,7 +230,7 @@ public class HudTests
 		Host.RunFrame();
 		Assert.True(Shows("World map"));
 		Assert.True(Shows("Pirate Island"));
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -315,6 +315,6 @@ public class HudTests
 		string[] shots = Directory.GetFiles(Environment.CurrentDirectory, "*.png").Select(System.IO.Path.GetFileName).ToArray();
 		Assert.Contains(shots, f => f.StartsWith("..\\"));
 		Assert.Contains(shots, f => f.StartsWith("E:\\tmp\\screenshots\\"));
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 }

@@ -48,7 +48,7 @@ public class MenuTests
 		Play.Press("Fire1");
 		Host.RunFrames(150);
 		Assert.Equal("credits", Application.loadedLevelName);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -123,7 +123,7 @@ public class MenuTests
 		Host.RunFrame();
 		string[] slots = Host.DrawnGUI.Where(i => i.kind == "Button").Select(i => i.text).Take(5).ToArray();
 		Assert.Equal(new[] { "Empty slot", "Empty slot", saved, "Empty slot", "Empty slot" }, slots);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -153,7 +153,7 @@ public class MenuTests
 		Assert.Equal(120, SaveData.hero.money);
 		Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
 		Assert.True((MasterManager.player.transform.position - place).magnitude < 0.1f);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -176,7 +176,7 @@ public class MenuTests
 		Assert.True(Vector3.Angle(entry.forward, toHero) < 5f && toHero.magnitude > 1.8f && toHero.magnitude < 2.5f);
 		Assert.Equal("Visited", SaveData.story["greenIslandVisited"]);
 		Assert.Contains("Green Island", Play.Drawn());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]

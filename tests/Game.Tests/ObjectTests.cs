@@ -108,7 +108,7 @@ public class ObjectTests
 		Assert.Equal(1, Find<Switch>("switch").state);
 		Assert.True(Find<Door>("door").IsOpened());
 		Assert.False(Find<Door>("notDoor").IsOpened());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -163,7 +163,7 @@ public class ObjectTests
 		Assert.Equal(0, source.state);
 		Assert.Equal(1, SaveData.inventory["magnetiteCapsule"]);
 		Assert.False(door.IsOpened());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	// A platform on its path (points 3 m apart, as the level holds them), and the points it reaches.
@@ -232,7 +232,7 @@ public class ObjectTests
 		Host.RunFrames(90);
 		Assert.Equal(1, platforms[3].state);
 		Assert.True(Vector3.Distance(platforms[3].transforms[1].position, platforms[3].transform.position) < 0.1f);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -276,7 +276,7 @@ public class ObjectTests
 		Host.ReleaseAll();
 		Assert.True(hero.transform.position.z > 3f);
 		Assert.Equal(life - 1f, SaveData.hero.life);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	// Breaking ground under the hero: a trigger that breaks while the hero stands in it.
@@ -308,7 +308,7 @@ public class ObjectTests
 		Assert.True(hero.GetComponentInChildren<SafeGround>().IsSafe());
 		Assert.True(covered);
 		Assert.True(safe);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	static GameObject Place(string prefab, Vector3 position)
@@ -341,7 +341,7 @@ public class ObjectTests
 		Host.ReleaseAll();
 		Assert.True(SaveData.hero.items[(int)ItemName.Fins].enabled);
 		Assert.Contains("Fins! You can dive.", Play.Drawn());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -363,7 +363,7 @@ public class ObjectTests
 		Play.Press("Fire1");
 		Host.RunFrame();
 		Assert.False(MasterManager.dialogPlayer.IsPlaying());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	// A chest as the level holds it: its opening animation, the trigger tagged Chest the hero reaches, its loot.
@@ -400,7 +400,7 @@ public class ObjectTests
 		Object.DestroyImmediate(chest.gameObject);
 		chest = MakeChest();
 		Assert.True(chest.IsOpened());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -445,7 +445,7 @@ public class ObjectTests
 		Assert.Equal("destroy", SaveData.items["jar1"]);
 		Assert.NotNull(GameObject.Find("coconut(Clone)"));
 		Assert.Equal(life - 1f, SaveData.hero.life);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -475,7 +475,7 @@ public class ObjectTests
 		Assert.True(nearShot);
 		Assert.False(farShot);
 		Assert.Equal(life - 1f, SaveData.hero.life);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -519,7 +519,7 @@ public class ObjectTests
 		Host.RunFrames(5);
 		Assert.True(free.IsOpened());
 		Assert.False(MasterManager.dialogPlayer.IsPlaying());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -541,7 +541,7 @@ public class ObjectTests
 		Assert.Equal(1, plant.state);
 		Assert.Equal("Climbable", go.tag);
 		Assert.Equal(Vector3.one, go.transform.localScale);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -582,6 +582,6 @@ public class ObjectTests
 		Host.RunFrames(10);
 		Play.Press("Fire1");
 		Assert.Contains("Terry: No new mail for you today.", Play.Drawn());
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 }

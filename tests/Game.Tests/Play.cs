@@ -48,6 +48,21 @@ public static class Play
 		Host.ReleaseAll();
 	}
 
+	// A child object at that local position, as a level's hierarchy holds it.
+	public static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		child.transform.localPosition = localPosition;
+		return child;
+	}
+
+	// No script threw since the start.
+	public static void NoException()
+	{
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+
 	// The texts OnGUI drew in the last frame.
 	public static string[] Drawn()
 	{

@@ -17,7 +17,7 @@ public class StartTests
 			Assert.Contains(entry, drawn);
 		}
 		Assert.Contains(drawn, t => t.Contains(" fps)"));
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -29,6 +29,6 @@ public class StartTests
 		Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
 		Assert.Equal("thiefGuild", SaveData.level);
 		Assert.Equal(0, SaveData.hero.money);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 }

@@ -52,7 +52,7 @@ public class WorldTests
 		Assert.Equal(0f, day.GetNightFactor());
 		Assert.Equal(1f, sun.intensity, 3);
 		Assert.Equal(0f, lamp.intensity);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -87,7 +87,7 @@ public class WorldTests
 		Play.Press("Start");
 		Host.RunFrames(5);
 		Assert.True(source.isPlaying);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -121,7 +121,7 @@ public class WorldTests
 		Assert.True(droplets.emissionRate > 0f);
 		Host.RunFrames(120);
 		Assert.True(splash == null);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 
 	[Fact]
@@ -189,6 +189,6 @@ public class WorldTests
 
 		Host.RunFrames(60);
 		Assert.True(impact == null);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Play.NoException();
 	}
 }
