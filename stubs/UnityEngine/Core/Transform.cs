@@ -215,7 +215,7 @@ namespace UnityEngine
 		{
 			if (HasParent)
 			{
-				m_parent.children.Remove(this);
+				m_parent.children.RemoveAll(c => ReferenceEquals(c, this)); // by reference: destroyed objects all equal null
 			}
 			m_parent = parent;
 			if (HasParent)
