@@ -24,7 +24,6 @@ namespace UnityEngine
 		}
 
 		static string s_loadedLevelName = "";
-		static int s_loadedLevel;
 		// Level numbers, given in the order the levels are first loaded (there are no build settings here).
 		static readonly List<string> levelNames = new List<string>();
 		static readonly List<PendingLoad> pending = new List<PendingLoad>();
@@ -32,16 +31,6 @@ namespace UnityEngine
 		public static string loadedLevelName
 		{
 			get { return s_loadedLevelName; }
-		}
-
-		public static int loadedLevel
-		{
-			get { return s_loadedLevel; }
-		}
-
-		public static bool isLoadingLevel
-		{
-			get { return pending.Count > 0; }
 		}
 
 		public static bool isEditor
@@ -53,39 +42,9 @@ namespace UnityEngine
 
 		public static ThreadPriority backgroundLoadingPriority { get; set; }
 
-		public static string persistentDataPath
-		{
-			get { return Environment.CurrentDirectory; }
-		}
-
-		public static string dataPath
-		{
-			get { return Environment.CurrentDirectory; }
-		}
-
 		public static void LoadLevel(string name)
 		{
 			Queue(name, false);
-		}
-
-		public static void LoadLevel(int index)
-		{
-			if (index < 0 || index >= levelNames.Count)
-			{
-				Debug.LogError("Level " + index + " is not known");
-				return;
-			}
-			Queue(levelNames[index], false);
-		}
-
-		public static AsyncOperation LoadLevelAsync(string levelName)
-		{
-			return Queue(levelName, false);
-		}
-
-		public static void LoadLevelAdditive(string levelName)
-		{
-			Queue(levelName, true);
 		}
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
@@ -142,12 +101,11 @@ namespace UnityEngine
 			{
 				if (!load.operation.allowSceneActivation)
 				{
-					load.operation.SetProgress(0.9f, false);
 					continue;
 				}
 				pending.Remove(load);
 				Load(load.name, load.additive);
-				load.operation.SetProgress(1f, true);
+				load.operation.SetDone();
 			}
 		}
 
@@ -160,7 +118,6 @@ namespace UnityEngine
 			{
 				Scene.DestroyLevelObjects();
 				s_loadedLevelName = name;
-				s_loadedLevel = index;
 			}
 			BuildContent(name);
 			if (!additive)
@@ -173,7 +130,7 @@ namespace UnityEngine
 		internal static void LoadFirst(string name)
 		{
 			s_loadedLevelName = name;
-			s_loadedLevel = LevelIndex(name);
+			LevelIndex(name);
 			BuildContent(name);
 		}
 
@@ -200,7 +157,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_loadedLevelName = "";
-			s_loadedLevel = 0;
 			levelNames.Clear();
 			pending.Clear();
 			targetFrameRate = -1;

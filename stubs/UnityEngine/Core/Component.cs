@@ -85,11 +85,6 @@ namespace UnityEngine
 			return m_gameObject.GetComponent(type);
 		}
 
-		public Component GetComponent(string type)
-		{
-			return m_gameObject.GetComponent(type);
-		}
-
 		public T GetComponent<T>()
 		{
 			return m_gameObject.GetComponent<T>();
@@ -110,29 +105,9 @@ namespace UnityEngine
 			return m_gameObject.GetComponentsInChildren<T>(false);
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return m_gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return m_gameObject.GetComponentInParent<T>();
-		}
-
-		public void SendMessage(string methodName)
-		{
-			m_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			m_gameObject.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessage(methodName, value, options);
 		}
 
 		// Components of T on active-in-hierarchy scene objects; Behaviours and Colliders only when enabled.

@@ -48,7 +48,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		bool m_isDone;
-		float m_progress;
 
 		internal AsyncOperation()
 		{
@@ -60,19 +59,11 @@ namespace UnityEngine
 			get { return m_isDone; }
 		}
 
-		public float progress
-		{
-			get { return m_progress; }
-		}
-
-		public int priority { get; set; }
-
 		public bool allowSceneActivation { get; set; }
 
-		internal void SetProgress(float progress, bool done)
+		internal void SetDone()
 		{
-			m_progress = progress;
-			m_isDone = done;
+			m_isDone = true;
 		}
 	}
 
@@ -244,26 +235,6 @@ namespace UnityEngine
 		{
 			long mark = serial;
 			ResumeWhere(c => c.wait == Wait.EndOfFrame && c.waitSerial < mark);
-		}
-
-		internal static void Stop(MonoBehaviour owner, Coroutine coroutine, IEnumerator routine)
-		{
-			foreach (Coroutine c in all)
-			{
-				if (!c.done && ReferenceEquals(c.owner, owner) && (ReferenceEquals(c, coroutine) || (routine != null && ReferenceEquals(c.routine, routine))))
-				{
-					StopWithNested(c);
-				}
-			}
-		}
-
-		static void StopWithNested(Coroutine c)
-		{
-			c.done = true;
-			if (c.child != null && ReferenceEquals(c.child.owner, c.owner) && !c.child.done)
-			{
-				StopWithNested(c.child);
-			}
 		}
 
 		internal static void StopAll(MonoBehaviour owner)

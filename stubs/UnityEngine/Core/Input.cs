@@ -16,19 +16,9 @@ namespace UnityEngine
 		static HashSet<string> buttons = new HashSet<string>();
 		static HashSet<string> previousButtons = new HashSet<string>();
 
-		public static bool GetKey(KeyCode key)
-		{
-			return keys.Contains(key);
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return keys.Contains(key) && !previousKeys.Contains(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return !keys.Contains(key) && previousKeys.Contains(key);
 		}
 
 		public static bool GetButton(string buttonName)

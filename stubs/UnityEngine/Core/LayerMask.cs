@@ -14,12 +14,6 @@ namespace UnityEngine
 
 		int m_Mask;
 
-		public int value
-		{
-			get { return m_Mask; }
-			set { m_Mask = value; }
-		}
-
 		public static implicit operator int(LayerMask mask)
 		{
 			return mask.m_Mask;
@@ -30,11 +24,6 @@ namespace UnityEngine
 			LayerMask mask;
 			mask.m_Mask = intVal;
 			return mask;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? names[layer] : "";
 		}
 
 		public static int NameToLayer(string layerName)

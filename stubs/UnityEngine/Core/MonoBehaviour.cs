@@ -24,21 +24,6 @@ namespace UnityEngine
 			return Coroutines.Start(this, routine);
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutines.Stop(this, routine, null);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, null, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutines.StopAll(this);
-		}
-
 		public static void print(object message)
 		{
 			Debug.Log(message);

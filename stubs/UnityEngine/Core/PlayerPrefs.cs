@@ -51,35 +51,9 @@ namespace UnityEngine
 			return values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
 		}
 
-		public static void SetString(string key, string value)
-		{
-			values[key] = value ?? "";
-		}
-
-		public static string GetString(string key)
-		{
-			return GetString(key, "");
-		}
-
-		public static string GetString(string key, string defaultValue)
-		{
-			object value;
-			return values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
-		}
-
 		public static bool HasKey(string key)
 		{
 			return values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			values.Clear();
 		}
 
 		// One line a key: kind (i, f, s), key and value, tab-separated, with \t \n \\ escaped.

@@ -10,7 +10,6 @@ namespace UnityEngine
 		internal static double s_fixedTime;
 		internal static double s_accumulator;
 		static float s_deltaTime;
-		static float s_unscaledDeltaTime;
 		static int s_frameCount;
 		static float s_timeScale = 1f;
 		static float s_fixedDeltaTime = 0.02f;
@@ -27,11 +26,6 @@ namespace UnityEngine
 			get { return inFixedStep ? s_fixedDeltaTime : s_deltaTime; }
 		}
 
-		public static float fixedTime
-		{
-			get { return (float)s_fixedTime; }
-		}
-
 		public static float fixedDeltaTime
 		{
 			get { return s_fixedDeltaTime; }
@@ -42,16 +36,6 @@ namespace UnityEngine
 		{
 			get { return s_timeScale; }
 			set { s_timeScale = value > 0f ? value : 0f; }
-		}
-
-		public static float unscaledTime
-		{
-			get { return (float)s_unscaledTime; }
-		}
-
-		public static float unscaledDeltaTime
-		{
-			get { return s_unscaledDeltaTime; }
 		}
 
 		public static float realtimeSinceStartup
@@ -73,7 +57,6 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			s_frameCount++;
-			s_unscaledDeltaTime = (float)FrameSeconds;
 			s_deltaTime = (float)(FrameSeconds * s_timeScale);
 			s_unscaledTime += FrameSeconds;
 			s_time += FrameSeconds * s_timeScale;
@@ -99,7 +82,6 @@ namespace UnityEngine
 			s_fixedTime = 0;
 			s_accumulator = 0;
 			s_deltaTime = 0f;
-			s_unscaledDeltaTime = 0f;
 			s_frameCount = 0;
 			s_timeScale = 1f;
 			s_fixedDeltaTime = 0.02f;

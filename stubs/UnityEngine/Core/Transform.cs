@@ -56,12 +56,6 @@ namespace UnityEngine
 			set { m_localRotation = HasParent ? Quaternion.Inverse(m_parent.rotation) * value : value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return HasParent ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale; }
@@ -107,17 +101,6 @@ namespace UnityEngine
 			return rotation * direction;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = m_localRotation * Vector3.Scale(m_localScale, vector);
-			return HasParent ? m_parent.TransformVector(v) : v;
-		}
-
 		public Vector3 InverseTransformVector(Vector3 vector)
 		{
 			Vector3 v = HasParent ? m_parent.InverseTransformVector(vector) : vector;
@@ -132,11 +115,6 @@ namespace UnityEngine
 		public void LookAt(Transform target)
 		{
 			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -157,12 +135,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulerAngles)
 		{
 			m_localRotation = m_localRotation * Quaternion.Euler(eulerAngles);
-		}
-
-		// Moves in local space, as Unity's default Space.Self.
-		public void Translate(Vector3 translation)
-		{
-			position = position + TransformDirection(translation);
 		}
 
 		// Hierarchy.

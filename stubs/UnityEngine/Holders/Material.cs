@@ -137,21 +137,6 @@ namespace UnityEngine
 			m_Vectors[name] = vector;
 		}
 
-		public Vector4 GetVector(string name)
-		{
-			Vector4 v;
-			if (m_Vectors.TryGetValue(name, out v))
-			{
-				return v;
-			}
-			Color c;
-			if (m_Colors.TryGetValue(name, out c))
-			{
-				return new Vector4(c.r, c.g, c.b, c.a);
-			}
-			return new Vector4(0f, 0f, 0f, 0f);
-		}
-
 		public void SetTexture(string name, Texture value)
 		{
 			m_Textures[name] = value;

@@ -55,13 +55,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Math.Clamp(x, 0, m_Width - 1);
-			y = Math.Clamp(y, 0, m_Height - 1);
-			return Pixels[y * m_Width + x];
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)

@@ -7,7 +7,6 @@ namespace UnityEngine
 	public class WWW
 	{
 		byte[] m_Bytes = new byte[0];
-		string m_Error;
 		Texture2D m_Texture;
 
 		public WWW(string url)
@@ -19,30 +18,11 @@ namespace UnityEngine
 				{
 					m_Bytes = File.ReadAllBytes(path);
 				}
-				catch (Exception e)
+				catch (Exception)
 				{
-					m_Error = "Couldn't open file " + path + ": " + e.Message;
+					// An unreadable file gives no bytes.
 				}
 			}
-			else
-			{
-				m_Error = "Cannot connect to destination host";
-			}
-		}
-
-		public bool isDone
-		{
-			get { return true; }
-		}
-
-		public string error
-		{
-			get { return m_Error; }
-		}
-
-		public byte[] bytes
-		{
-			get { return m_Bytes; }
 		}
 
 		// The downloaded image, sized from its PNG header; data that is no image gives a small 8x8 texture as Unity's "?" image

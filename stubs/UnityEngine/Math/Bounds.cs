@@ -1,5 +1,4 @@
 // Stand-in for Unity's Bounds (plain C#, written for this project).
-using System;
 
 namespace UnityEngine
 {
@@ -60,103 +59,6 @@ namespace UnityEngine
 		{
 			Encapsulate(bounds.center - bounds.extents);
 			Encapsulate(bounds.center + bounds.extents);
-		}
-
-		public void Expand(float amount)
-		{
-			amount *= 0.5f;
-			m_Extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
-		// Faces count as inside
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 olo = bounds.min;
-			Vector3 ohi = bounds.max;
-			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-		}
-
-		// The point itself when inside
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// Slab test; distance along the ray to the entry point (0 when the ray starts inside)
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 o = ray.origin;
-			Vector3 d = ray.direction;
-			Vector3 lo = min;
-			Vector3 hi = max;
-			double tMin = double.NegativeInfinity;
-			double tMax = double.PositiveInfinity;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1E-12f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i])
-					{
-						distance = 0f;
-						return false;
-					}
-					continue;
-				}
-				double t1 = (lo[i] - o[i]) / (double)d[i];
-				double t2 = (hi[i] - o[i]) / (double)d[i];
-				if (t1 > t2)
-				{
-					double t = t1;
-					t1 = t2;
-					t2 = t;
-				}
-				tMin = Math.Max(tMin, t1);
-				tMax = Math.Min(tMax, t2);
-			}
-			if (tMax < tMin || tMax < 0.0)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = (float)Math.Max(0.0, tMin);
-			return true;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs)
-		{
-			return lhs.center == rhs.center && lhs.extents == rhs.extents;
-		}
-
-		public static bool operator !=(Bounds lhs, Bounds rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public override bool Equals(object other)

@@ -7,8 +7,6 @@ namespace UnityEngine
 	// Unit quaternion (x, y, z, w); Unity's left-handed frame: Y up, Z forward; Euler angles in degrees applied Z, then X, then Y.
 	public struct Quaternion
 	{
-		public const float kEpsilon = 1E-06f;
-
 		public float x;
 		public float y;
 		public float z;
@@ -20,40 +18,6 @@ namespace UnityEngine
 			this.y = y;
 			this.z = z;
 			this.w = w;
-		}
-
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
 		}
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
@@ -87,17 +51,6 @@ namespace UnityEngine
 			result.y = (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z;
 			result.z = (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z;
 			return result;
-		}
-
-		// Equal when they describe (nearly) the same rotation
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return Dot(lhs, rhs) > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public static float Dot(Quaternion a, Quaternion b)
@@ -298,11 +251,6 @@ namespace UnityEngine
 			this = LookRotation(view, Vector3.up);
 		}
 
-		public void SetLookRotation(Vector3 view, Vector3 up)
-		{
-			this = LookRotation(view, up);
-		}
-
 		// Quaternion of the rotation matrix whose columns are the given axes
 		internal static Quaternion FromBasis(Vector3 right, Vector3 up, Vector3 forward)
 		{
@@ -430,11 +378,6 @@ namespace UnityEngine
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-		}
-
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ", " + w.ToString(format, CultureInfo.InvariantCulture) + ")";
 		}
 	}
 }

@@ -5,20 +5,12 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static int s_Seed;
 		static System.Random s_Rng = new System.Random(0);
 
 		// Restarts the sequence (the host seeds 0 on reset)
 		internal static void Seed(int seed)
 		{
-			s_Seed = seed;
 			s_Rng = new System.Random(seed);
-		}
-
-		public static int seed
-		{
-			get { return s_Seed; }
-			set { Seed(value); }
 		}
 
 		// 0..1, both inclusive
@@ -72,22 +64,6 @@ namespace UnityEngine
 					if (p.sqrMagnitude <= 1f)
 					{
 						return p;
-					}
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 p = insideUnitSphere;
-					float sqr = p.sqrMagnitude;
-					if (sqr > 1E-04f)
-					{
-						return p / (float)Math.Sqrt(sqr);
 					}
 				}
 			}

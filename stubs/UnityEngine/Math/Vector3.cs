@@ -51,26 +51,15 @@ namespace UnityEngine
 			}
 		}
 
-		public void Set(float newX, float newY, float newZ)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-		}
-
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 
-		public static float Magnitude(Vector3 vector) { return vector.magnitude; }
 		public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
 
 		// Zero when the length is 1e-5 or less
@@ -144,30 +133,9 @@ namespace UnityEngine
 			return vector - Project(vector, planeNormal);
 		}
 
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-		}
-
 		public static Vector3 Scale(Vector3 a, Vector3 b)
 		{
 			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		}
-
-		public void Scale(Vector3 scale)
-		{
-			x *= scale.x;
-			y *= scale.y;
-			z *= scale.z;
-		}
-
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			if (vector.sqrMagnitude > maxLength * maxLength)
-			{
-				return vector.normalized * maxLength;
-			}
-			return vector;
 		}
 
 		public static Vector3 Min(Vector3 lhs, Vector3 rhs)
@@ -178,60 +146,6 @@ namespace UnityEngine
 		public static Vector3 Max(Vector3 lhs, Vector3 rhs)
 		{
 			return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z));
-		}
-
-		// Interpolates direction along the arc and magnitude linearly
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float magA = a.magnitude;
-			float magB = b.magnitude;
-			if (magA < kEpsilon || magB < kEpsilon)
-			{
-				return Lerp(a, b, t);
-			}
-			Vector3 dirA = a / magA;
-			Vector3 dirB = b / magB;
-			double angle = Math.Acos(Mathf.Clamp(Dot(dirA, dirB), -1f, 1f));
-			Vector3 dir = RotateDirection(dirA, dirB, angle * t);
-			return dir * (magA + (magB - magA) * t);
-		}
-
-		// Turns current towards target by at most maxRadiansDelta, its length by at most maxMagnitudeDelta
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float magA = current.magnitude;
-			float magB = target.magnitude;
-			if (magA < kEpsilon || magB < kEpsilon)
-			{
-				return MoveTowards(current, target, maxMagnitudeDelta);
-			}
-			Vector3 dirA = current / magA;
-			Vector3 dirB = target / magB;
-			double angle = Math.Acos(Mathf.Clamp(Dot(dirA, dirB), -1f, 1f));
-			double step = Math.Max(angle - Math.PI, Math.Min(angle, (double)maxRadiansDelta));
-			Vector3 dir = RotateDirection(dirA, dirB, step);
-			return dir * Mathf.MoveTowards(magA, magB, maxMagnitudeDelta);
-		}
-
-		// Rotates unit vector from towards unit vector to by angle radians (any perpendicular axis when they are opposite)
-		static Vector3 RotateDirection(Vector3 from, Vector3 to, double angle)
-		{
-			Vector3 axis = Cross(from, to);
-			if (axis.sqrMagnitude < 1E-12f)
-			{
-				if (Dot(from, to) > 0f || angle == 0.0)
-				{
-					return from;
-				}
-				axis = Cross(from, Math.Abs(from.x) < 0.9f ? right : up);
-			}
-			axis = axis.normalized;
-			// Rodrigues' formula; axis is perpendicular to from
-			Vector3 ortho = Cross(axis, from);
-			float c = (float)Math.Cos(angle);
-			float s = (float)Math.Sin(angle);
-			return (from * c + ortho * s).normalized;
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }

@@ -11,11 +11,8 @@ namespace UnityEngine
 
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public RenderTexture targetTexture { get; set; }
 
 		// The enabled camera on an active object tagged "MainCamera".
@@ -55,29 +52,6 @@ namespace UnityEngine
 			get { return targetTexture != null ? targetTexture.height : Screen.height; }
 		}
 
-		// World to camera space (right-handed, looking down -z, as Unity's).
-		public Matrix4x4 worldToCameraMatrix
-		{
-			get
-			{
-				Matrix4x4 flip = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
-				return flip * Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1f, 1f, 1f)).inverse;
-			}
-		}
-
-		public Matrix4x4 projectionMatrix
-		{
-			get
-			{
-				if (orthographic)
-				{
-					float w = orthographicSize * aspect;
-					return Matrix4x4.Ortho(-w, w, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
-				}
-				return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-			}
-		}
-
 		// Half the view's height at distance 1 (perspective) or its half height (orthographic).
 		float HalfHeight(float distance)
 		{
@@ -108,11 +82,6 @@ namespace UnityEngine
 			float hw = hh * aspect;
 			Vector3 local = new Vector3((position.x * 2f - 1f) * hw, (position.y * 2f - 1f) * hh, position.z);
 			return transform.position + transform.rotation * local;
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewport(position));
 		}
 
 		// A ray from the near plane through the viewport point.

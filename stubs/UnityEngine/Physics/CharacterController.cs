@@ -19,11 +19,6 @@ namespace UnityEngine
 		public CollisionFlags collisionFlags { get; private set; }
 		public Vector3 velocity { get; private set; }
 
-		public bool isGrounded
-		{
-			get { return (collisionFlags & CollisionFlags.Below) != 0; }
-		}
-
 		enum Pass
 		{
 			Up,
@@ -66,7 +61,7 @@ namespace UnityEngine
 			bool hasSide = side.sqrMagnitude > 1e-12f;
 			if (motion.y > 0f)
 			{
-				pos = Slide(pos, new Vector3(0f, motion.y, 0f), Pass.Up, motion, others, hits, ref flags);
+				pos = Slide(pos, new Vector3(0f, motion.y, 0f), Pass.Up, others, hits, ref flags);
 				pos = SideAndDown(pos, side, motion, 0f, others, hits, ref flags);
 			}
 			else if (hasSide && stepOffset > 0f && (collisionFlags & CollisionFlags.Below) != 0)
@@ -76,7 +71,7 @@ namespace UnityEngine
 				Vector3 before = pos;
 				int hitCount = hits.Count;
 				CollisionFlags flagsBefore = flags;
-				pos = Slide(pos, new Vector3(0f, stepOffset, 0f), Pass.Lift, motion, others, hits, ref flags);
+				pos = Slide(pos, new Vector3(0f, stepOffset, 0f), Pass.Lift, others, hits, ref flags);
 				Vector3 lifted = SideAndDown(pos, side, motion, pos.y - before.y, others, hits, ref flags);
 				if (pos.y - before.y > 1e-4f && !landedWalkable)
 				{
@@ -111,12 +106,12 @@ namespace UnityEngine
 			landedWalkable = false;
 			if (side.sqrMagnitude > 1e-12f)
 			{
-				pos = Slide(pos, side, Pass.Side, motion, others, hits, ref flags);
+				pos = Slide(pos, side, Pass.Side, others, hits, ref flags);
 			}
 			float down = Math.Min(0f, motion.y) - lift;
 			if (down < 0f)
 			{
-				pos = Slide(pos, new Vector3(0f, down, 0f), Pass.Down, motion, others, hits, ref flags);
+				pos = Slide(pos, new Vector3(0f, down, 0f), Pass.Down, others, hits, ref flags);
 			}
 			return pos;
 		}
@@ -196,12 +191,10 @@ namespace UnityEngine
 		}
 
 		// Moves along motion, stopping at the first obstacle and sliding along it (a few times).
-		Vector3 Slide(Vector3 pos, Vector3 motion, Pass pass, Vector3 fullMotion, List<Obstacle> others, List<ControllerColliderHit> hits, ref CollisionFlags flags)
+		Vector3 Slide(Vector3 pos, Vector3 motion, Pass pass, List<Obstacle> others, List<ControllerColliderHit> hits, ref CollisionFlags flags)
 		{
 			float cosLimit = (float)Math.Cos(slopeLimit * Math.PI / 180.0);
 			Vector3 remaining = motion;
-			Vector3 moveDir = fullMotion.sqrMagnitude > 1e-12f ? fullMotion.normalized : Vector3.zero;
-			float moveLength = fullMotion.magnitude;
 			for (int i = 0; i < 4; i++)
 			{
 				float len = remaining.magnitude;
@@ -250,12 +243,9 @@ namespace UnityEngine
 				}
 				hits.Add(new ControllerColliderHit
 				{
-					m_Controller = this,
 					m_Collider = bestCollider,
 					m_Point = bestPoint,
-					m_Normal = bestNormal,
-					m_MoveDirection = moveDir,
-					m_MoveLength = moveLength
+					m_Normal = bestNormal
 				});
 				Vector3 normal = bestNormal;
 				if (pass == Pass.Up)

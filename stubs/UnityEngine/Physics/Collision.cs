@@ -5,13 +5,11 @@ namespace UnityEngine
 	{
 		Collider m_Collider;
 		ContactPoint[] m_Contacts;
-		Vector3 m_RelativeVelocity;
 
-		internal Collision(Collider other, ContactPoint[] contacts, Vector3 relativeVelocity)
+		internal Collision(Collider other, ContactPoint[] contacts)
 		{
 			m_Collider = other;
 			m_Contacts = contacts;
-			m_RelativeVelocity = relativeVelocity;
 		}
 
 		// The other collider.
@@ -44,26 +42,17 @@ namespace UnityEngine
 		{
 			get { return m_Contacts; }
 		}
-
-		public Vector3 relativeVelocity
-		{
-			get { return m_RelativeVelocity; }
-		}
 	}
 
 	public struct ContactPoint
 	{
 		Vector3 m_Point;
 		Vector3 m_Normal;
-		Collider m_This;
-		Collider m_Other;
 
-		internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider)
+		internal ContactPoint(Vector3 point, Vector3 normal)
 		{
 			m_Point = point;
 			m_Normal = normal;
-			m_This = thisCollider;
-			m_Other = otherCollider;
 		}
 
 		public Vector3 point
@@ -75,16 +64,6 @@ namespace UnityEngine
 		public Vector3 normal
 		{
 			get { return m_Normal; }
-		}
-
-		public Collider thisCollider
-		{
-			get { return m_This; }
-		}
-
-		public Collider otherCollider
-		{
-			get { return m_Other; }
 		}
 	}
 }

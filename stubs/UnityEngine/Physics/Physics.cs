@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 
@@ -52,41 +51,9 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
-		}
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			List<RaycastHit> hits = new List<RaycastHit>();
-			float len = direction.magnitude;
-			if (len < 1e-9f)
-			{
-				return hits.ToArray();
-			}
-			Vector3 dir = direction / len;
-			foreach (Collider c in Colliders(layerMask))
-			{
-				float dist;
-				Vector3 n;
-				if (c.GetShape().Raycast(origin, dir, maxDistance, out dist, out n))
-				{
-					hits.Add(new RaycastHit(c, origin + dir * dist, n, dist));
-				}
-			}
-			return hits.OrderBy(h => h.distance).ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
 		}
 
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -361,14 +328,14 @@ namespace UnityEngine
 									grounded = true;
 								}
 								moved = true;
-								AddContact(contacts, seen, ca, cb, point, n, rb, v);
+								AddContact(contacts, seen, ca, cb, point, n);
 							}
 							else if (!sa.isBox || !sb.isBox)
 							{
 								// resting contact within the contact offset
 								if (Touching(sa, sb, out n, out point))
 								{
-									AddContact(contacts, seen, ca, cb, point, n, rb, v);
+									AddContact(contacts, seen, ca, cb, point, n);
 								}
 							}
 						}
@@ -413,16 +380,14 @@ namespace UnityEngine
 			return gap <= ContactOffset;
 		}
 
-		static void AddContact(List<Contact> contacts, HashSet<Pair> seen, Collider ca, Collider cb, Vector3 point, Vector3 n, Rigidbody rb, Vector3 v)
+		static void AddContact(List<Contact> contacts, HashSet<Pair> seen, Collider ca, Collider cb, Vector3 point, Vector3 n)
 		{
 			Pair key = new Pair(ca, cb);
 			if (!seen.Add(key))
 			{
 				return;
 			}
-			Rigidbody other = cb.attachedRigidbody;
-			Vector3 vb = other != null ? other.velocity : Vector3.zero;
-			contacts.Add(new Contact { a = ca, b = cb, point = point, normal = n, relative = v - vb });
+			contacts.Add(new Contact { a = ca, b = cb, point = point, normal = n });
 		}
 
 		static void SendCollisions(List<Contact> contacts)
@@ -433,8 +398,8 @@ namespace UnityEngine
 				Pair key = new Pair(c.a, c.b);
 				now.Add(key);
 				string message = s_Contacts.Contains(key) ? "OnCollisionStay" : "OnCollisionEnter";
-				Collision toA = new Collision(c.b, new[] { new ContactPoint(c.point, c.normal, c.a, c.b) }, c.relative);
-				Collision toB = new Collision(c.a, new[] { new ContactPoint(c.point, -c.normal, c.b, c.a) }, -c.relative);
+				Collision toA = new Collision(c.b, new[] { new ContactPoint(c.point, c.normal) });
+				Collision toB = new Collision(c.a, new[] { new ContactPoint(c.point, -c.normal) });
 				SendBoth(c.a, message, toA);
 				SendBoth(c.b, message, toB);
 			}
@@ -548,7 +513,7 @@ namespace UnityEngine
 		struct Contact
 		{
 			public Collider a, b;
-			public Vector3 point, normal, relative;
+			public Vector3 point, normal;
 		}
 
 		// An unordered pair of colliders (first/second keep the order they were given in).

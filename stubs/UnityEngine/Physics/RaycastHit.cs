@@ -14,25 +14,6 @@ namespace UnityEngine
 			get { return m_Collider; }
 		}
 
-		// The hit rigidbody's transform, else the collider's.
-		public Transform transform
-		{
-			get
-			{
-				if (m_Collider == null)
-				{
-					return null;
-				}
-				Rigidbody rb = m_Collider.attachedRigidbody;
-				return rb != null ? rb.transform : m_Collider.transform;
-			}
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
-		}
-
 		internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
 		{
 			m_Collider = collider;

@@ -19,11 +19,6 @@ namespace UnityEngine
 			m_Force += force;
 		}
 
-		public void MovePosition(Vector3 position)
-		{
-			transform.position = position;
-		}
-
 		public void MoveRotation(Quaternion rot)
 		{
 			transform.rotation = rot;
