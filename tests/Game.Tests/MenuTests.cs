@@ -180,6 +180,24 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void WalkingIntoALoadingZoneLoadsItsLevel()
+	{
+		MainCharacterControl hero = Play.NewGame();
+		GameObject zone = new GameObject("zoneToGreenIsland");
+		zone.tag = "LoadingZone";
+		zone.AddComponent<BoxCollider>().isTrigger = true;
+		zone.AddComponent<LoadingZone>().levelName = "greenIsland";
+		zone.transform.position = new Vector3(0f, 1f, 3f);
+
+		hero.SetPosition(zone.transform.position - Vector3.up);
+		Host.RunFrames(250);
+
+		Assert.Equal("greenIsland", Application.loadedLevelName);
+		Assert.Equal("greenIsland", SaveData.level);
+		Play.NoException();
+	}
+
+	[Fact]
 	public void AFileThatIsNotASaveIsRefusedAndTheGameKeepsItsData()
 	{
 		Play.NewGame();
