@@ -47,10 +47,5 @@ namespace UnityEngine
 			}
 			return GetComponentInParent<CharacterController>();
 		}
-
-		internal static float MaxAbs(float a, float b)
-		{
-			return System.Math.Max(System.Math.Abs(a), System.Math.Abs(b));
-		}
 	}
 }
