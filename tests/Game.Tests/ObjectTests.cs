@@ -584,4 +584,116 @@ public class ObjectTests
 		Assert.Contains("Terry: No new mail for you today.", Play.Drawn());
 		Play.NoException();
 	}
+
+	[Fact]
+	public void ALavaFallALavaBlobAndALavaWaveEachHurtTheHero()
+	{
+		MainCharacterControl hero = Play.NewGame();
+		float life = SaveData.hero.life;
+		GameObject fall = Make("lavaFall", hero.transform.position);
+		fall.AddComponent<BoxCollider>().isTrigger = true;
+		fall.AddComponent<LavaFall>();
+		fall.SetActive(true);
+		Host.RunFrames(2);
+		Assert.Equal(life - 1f, SaveData.hero.life);
+		Object.Destroy(fall);
+		Host.RunFrames(100);
+
+		GameObject blob = Make("lavaBlob", hero.transform.position + Vector3.up * 3f);
+		blob.AddComponent<SphereCollider>().radius = 0.3f;
+		blob.AddComponent<Rigidbody>();
+		blob.AddComponent<LavaTrigger>();
+		blob.SetActive(true);
+		Host.RunFrames(60);
+		Assert.Equal(life - 2f, SaveData.hero.life);
+		Object.Destroy(blob);
+		Host.RunFrames(100);
+
+		GameObject wave = Make("lavaWave", hero.transform.position + Vector3.forward * 3f);
+		wave.AddComponent<Rigidbody>().isKinematic = true;
+		Child(wave, "lavaWaveMesh").AddComponent<MeshRenderer>().material = new Material();
+		wave.AddComponent<LavaWave>().speedDown = 2f;
+		wave.SetActive(true);
+		Host.RunFrames(90);
+		Assert.Equal(life - 3f, SaveData.hero.life);
+		Host.RunFrames(600);
+		Assert.False(wave);
+		Play.NoException();
+	}
+
+	[Fact]
+	public void WalkingIntoAPaintingShowsItsNameAndPutsItInTheLinkPaintings()
+	{
+		Play.NewGame();
+		SaveData.story["paintings"] = string.Empty;
+		SaveData.story["linkFound"] = string.Empty;
+		GameObject painting = Make("harbourPainting", new Vector3(0f, 0.5f, 2f));
+		Trigger(painting, 0.5f);
+		Child(painting, "frame").AddComponent<MeshRenderer>();
+		CollectibleItem item = painting.AddComponent<CollectibleItem>();
+		item.type = CollectibleItem.CollectibleType.Painting;
+		item.nameItem = "harbourPainting";
+		item.money = 10;
+		painting.SetActive(true);
+		Host.RunFrames(10);
+		int money = SaveData.hero.money;
+
+		Host.SetAxis("Vertical", 1f);
+		Host.RunFrames(25);
+		Host.ReleaseAll();
+		Assert.Equal("collected", SaveData.paintings["harbourPainting"]);
+		Assert.Equal(money + 10, SaveData.hero.money);
+		Assert.Contains("Harbour painting", Play.Drawn());
+		Play.Press("Fire1");
+		Host.RunFrame();
+
+		Play.Press("Inventory");
+		for (int i = 0; i < 3; i++)
+		{
+			Host.SetAxis("Vertical", -1f);
+			Host.RunFrame();
+			Host.ReleaseAll();
+			Host.RunFrame();
+		}
+		Play.Press("Fire1");
+		Host.RunFrame();
+		Assert.Equal(MenuSaveData.Menu.Paintings, SaveData.menu.linkCurrentMenu);
+		Assert.Contains("Harbour painting", Play.Drawn());
+		Play.NoException();
+	}
+
+	[Fact]
+	public void TheClawsGlowInAJumpAndAGuardWearsItsAccessoryAndShoutsInItsBubble()
+	{
+		Play.NewGame();
+		SaveData.hero.EnableItem(ItemName.MagneticGauntlet);
+		Claw claw = (Claw)Object.FindObjectsOfType(typeof(Claw))[0];
+		ParticleSystem sparks = claw.GetComponentInChildren<ParticleSystem>();
+		Host.RunFrames(5);
+		Assert.Equal(0f, claw.GetComponentInChildren<MeshRenderer>().material.color.a);
+		Play.Press("Jump", 12);
+		Assert.Equal(1f, claw.GetComponentInChildren<MeshRenderer>().material.color.a);
+		Assert.Equal(20f, sparks.emissionRate);
+		Host.RunFrames(200);
+		Assert.Equal(0f, claw.GetComponentInChildren<MeshRenderer>().material.color.a);
+		Assert.Equal(0f, sparks.emissionRate);
+
+		GameObject hat = new GameObject("hat");
+		hat.SetActive(false);
+		GameObject guard = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/pirate"), new Vector3(0f, 0f, 8f), Quaternion.Euler(0f, 180f, 0f));
+		Ia ia = guard.GetComponent<Ia>();
+		ia.transforms = new[] { new GameObject("guardPost").transform };
+		ia.transforms[0].position = guard.transform.position;
+		ia.transforms[0].rotation = guard.transform.rotation;
+		ia.size = 1;
+		guard.AddComponent<Accessory>().accessories = new[] { new Accessory.AccessoryItem { boneName = "head", gameObject = hat, proba = 1f } };
+		Host.RunFrames(90);
+		Transform head = guard.transform.Find("pirateModel/root/head");
+		Assert.Equal(1, head.childCount);
+		Assert.True(head.GetChild(0).gameObject.activeSelf);
+		Assert.Equal(Ia.State.Track, ia.GetState());
+		Assert.Matches("^<color=\"#ff0000ff\">(Halt!|A thief!|Get him!)</color>$", guard.GetComponentInChildren<TextMesh>().text);
+		Assert.True(guard.transform.Find("globalText").localScale.x > 0.5f);
+		Play.NoException();
+	}
 }
