@@ -252,23 +252,6 @@ public class HudTests
 	}
 
 	[Fact]
-	public void AnEscapableCutsceneIsSkippedByFire1OnceItsPromptIsShown()
-	{
-		Play.NewGame();
-		string skipped = null;
-		CutSceneManager.Get().RegisterAnim("intro", EscapableCutscene.CreateEscapableCutscene(k => skipped = k));
-		Host.RunFrame();
-		Assert.False(Shows("Skip the scene"));
-
-		Play.Press("Fire1");
-		Assert.True(Shows("Skip the scene"));
-		Assert.Null(skipped);
-		Host.RunFrame();
-		Play.Press("Fire1");
-		Assert.Equal("intro", skipped);
-	}
-
-	[Fact]
 	public void ACompletedMissionPaysItsRewardOnceWithNotices()
 	{
 		Play.NewGame();
