@@ -217,13 +217,10 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void TheFluteMelodiesAdvanceTheDayGrowAPlantAndPutAWanderingGuardToSleep()
+	// (the Grow melody is tested with the growing plant it grows, in ObjectTests)
+	public void TheFluteMelodiesAdvanceTheDayAndPutAWanderingGuardToSleep()
 	{
 		MainCharacterControl hero = Play.NewGame();
-		GameObject plant = new GameObject("growingTree");
-		plant.AddComponent<BoxCollider>().size = new Vector3(1f, 3f, 1f);
-		plant.transform.position = new Vector3(3f, 1.5f, -2f);
-		GrowingPlant growing = plant.AddComponent<GrowingPlant>();
 		Ia guard = Guard(new Vector3(0f, 0f, 6f), 0f);
 		DayManager day = DayManager.Get();
 		float t0 = day.normalizedTime;
@@ -239,12 +236,6 @@ public class CombatTests
 		float t1 = day.normalizedTime;
 		Host.RunFrames(60);
 		Assert.True(day.normalizedTime - t1 > alone + 0.05f);
-		Assert.Equal(0, growing.state);
-
-		SaveData.controls.music = MusicName.Grow;
-		Host.RunFrames(120);
-		Assert.Equal(1, growing.state);
-		Assert.Equal("Climbable", plant.tag);
 		Assert.Equal(Ia.State.Normal, guard.GetState());
 
 		// a noise near the guard makes it wander
