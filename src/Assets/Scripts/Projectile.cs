@@ -28,11 +28,13 @@ public class Projectile : MonoBehaviour {
     public static float boomRadius = 4;
 
     private Vector3 velocity;
+    private Vector3 lastPosition;
     private float travelled;
     private bool hasHit;
 
     void Start() {
         velocity = v0;
+        lastPosition = transform.position;
         if (velocity != Vector3.zero) {
             transform.rotation = Quaternion.LookRotation(velocity);
         }
@@ -74,9 +76,10 @@ public class Projectile : MonoBehaviour {
         Vector3 dir = step / length;
         int mask = IsFromPlayer() ? Utils.projectileTargetMask : Utils.projectileTargetFromGuardMask;
 
-        // the shooter's own colliders are passed through
-        Vector3 start = transform.position;
-        float left = length;
+        // the shooter's own colliders are passed through; the ray starts a step back, so that a target that moved
+        // onto the projectile since the last step is hit too
+        Vector3 start = lastPosition;
+        float left = length + Vector3.Distance(lastPosition, transform.position);
         RaycastHit hit;
         while (Physics.Raycast(start, dir, out hit, left, mask)) {
             if (!IsPartOfOrigin(hit.collider.gameObject)) {
@@ -92,6 +95,7 @@ public class Projectile : MonoBehaviour {
             }
         }
 
+        lastPosition = transform.position;
         transform.position += step;
         travelled += length;
         transform.rotation = Quaternion.LookRotation(velocity);
