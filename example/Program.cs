@@ -22,7 +22,8 @@ public static class Program
 		Host.Reset();
 		Host.LevelContent = Levels.Build;
 		Host.LoadFirstLevel("titleMenu");
-		Host.RunFrame();
+		// the title menu comes up after a short delay (MasterManager.DelayedMainMenu)
+		Host.RunFrames(10);
 		PrintGUI();
 
 		string line;
