@@ -20,11 +20,7 @@ public static class Levels
 		ground.transform.position = new Vector3(0f, -0.5f, 0f);
 
 		Object.Instantiate(Resources.Load("Prefabs/Utils/mainCamera"));
-		Object hero = Resources.Load("Prefabs/Characters/hero");
-		if (hero != null)
-		{
-			Object.Instantiate(hero, new Vector3(0f, 0.1f, 0f), Quaternion.identity);
-		}
+		Object.Instantiate(Resources.Load("Prefabs/Characters/hero"), new Vector3(0f, 0.1f, 0f), Quaternion.identity);
 
 		if (level == "thiefGuild")
 		{
