@@ -26,13 +26,8 @@ namespace UnityEngine
 
 		public static int GetInt(string key)
 		{
-			return GetInt(key, 0);
-		}
-
-		public static int GetInt(string key, int defaultValue)
-		{
 			object value;
-			return values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
+			return values.TryGetValue(key, out value) && value is int ? (int)value : 0;
 		}
 
 		public static void SetFloat(string key, float value)
@@ -42,13 +37,8 @@ namespace UnityEngine
 
 		public static float GetFloat(string key)
 		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
 			object value;
-			return values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
+			return values.TryGetValue(key, out value) && value is float ? (float)value : 0f;
 		}
 
 		public static bool HasKey(string key)
