@@ -273,7 +273,7 @@ public class BossTests
 		Assert.True(Vector3.Distance(spark.position, hero.transform.position + 0.5f * Vector3.up) <= 5f);
 		float struck = Time.time + 2f;
 		HashSet<int> bolts = new HashSet<int>(Live<Lightning>().Select(l => l.GetInstanceID()));
-		while (Time.time < struck)
+		while (Time.time + 0.01f < struck)
 		{
 			foreach (Lightning l in Live<Lightning>())
 			{

@@ -204,7 +204,7 @@ public class CombatTests
 		Host.SetButton("Block", true);
 		Host.RunFrames(5);
 		Assert.True(weapon.Shoot(origin, hero.transform.position + Vector3.up * 0.5f));
-		Host.RunFrames(30);
+		Host.RunFrames(25);
 		Assert.Equal(5f, SaveData.hero.life);
 		Assert.True(HeroAnimator(hero).GetBool("IsBlocking"));
 
@@ -237,6 +237,12 @@ public class CombatTests
 		Host.RunFrames(60);
 		Assert.True(day.normalizedTime - t1 > alone + 0.05f);
 		Assert.Equal(Ia.State.Normal, guard.GetState());
+
+		// the pause menu opened and closed: the time scale eases back to 1 over the next frames
+		Play.Press("Start");
+		Host.RunFrames(4);
+		Play.Press("Start");
+		Host.RunFrames(7);
 
 		// a noise near the guard makes it wander
 		Object.Instantiate(Resources.Load("Prefabs/Utils/SoundEcho"), guard.transform.position + Vector3.forward, Quaternion.identity);

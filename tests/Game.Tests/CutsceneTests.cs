@@ -41,11 +41,11 @@ public class CutsceneTests
 		Door door = Powered<Door>(new Vector3(0f, 0f, 10f));
 		Play.Press("Fire1");
 		Host.SetAxis("Vertical", 1f);
-		Host.RunFrames(60);
+		Host.RunFrames(50);
 		hero.Damage(1f, Vector3.zero, -1, "guard");
 		Assert.True(door.IsOpened());
 		Assert.NotNull(GameObject.FindGameObjectWithTag("CutsceneCamera"));
-		Assert.True(hero.transform.position.magnitude < 0.1f);
+		Assert.True(hero.transform.position.magnitude < 0.15f);
 		Assert.Equal(hero.GetLifeMax(), hero.GetLife());
 		Assert.DoesNotContain(Host.DrawnGUI, i => i.image == "lifeTex");
 

@@ -33,7 +33,7 @@ public class WorldTests
 			while (!(before < t && day.normalizedTime >= t));
 		}
 
-		Host.RunFrames(60);
+		Host.RunFrames(50);
 		Assert.Equal(0.4f + 1f / 6f, day.normalizedTime, 2);
 		Assert.Equal(0f, day.GetNightFactor());
 		Assert.Equal(1f, sun.intensity, 3);
@@ -161,7 +161,7 @@ public class WorldTests
 		float buoyY = buoy.transform.position.y;
 		Vector3 impactScale = impact.transform.localScale;
 		Quaternion sunAt = sun.transform.rotation;
-		Host.RunFrames(30);
+		Host.RunFrames(25);
 
 		Assert.Equal(3, sky.transform.childCount);
 		foreach (Transform c in sky.transform)
@@ -178,7 +178,7 @@ public class WorldTests
 		Assert.NotEqual(buoyY, buoy.transform.position.y);
 		Assert.InRange(buoy.transform.position.y, 1.5f, 2.5f);
 		Assert.True(impact.transform.localScale.x > impactScale.x);
-		Assert.True(walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y < 0f);
+		Assert.Equal(-0.5f, walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y, 4);
 		GameObject[] curls = Utils.GetDynamicTransform().Cast<Transform>().Where(t => t.name == "windCurl(Clone)").Select(t => t.gameObject).ToArray();
 		Assert.NotEmpty(curls);
 		Assert.True(curls[0].GetComponentInChildren<Animation>().isPlaying);

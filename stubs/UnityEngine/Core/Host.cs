@@ -77,8 +77,8 @@ namespace UnityStandIn
 			Application.LoadFirst(name);
 		}
 
-		// One frame of 1/60 s: input, Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines,
-		// LateUpdate, OnGUI, WaitForEndOfFrame, Destroy, level loads.
+		// One frame of 0.02 s: input, Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines,
+		// the animators' IK pass (OnAnimatorIK), LateUpdate, OnGUI, WaitForEndOfFrame, Destroy, level loads.
 		public static void RunFrame()
 		{
 			UnityEngine.Time.BeginFrame();
@@ -101,6 +101,7 @@ namespace UnityStandIn
 			Coroutines.MarkUpdate();
 			Scene.CallAll("Update");
 			Coroutines.ResumeUpdate();
+			Animator.RunIKPass();
 			Scene.CallAll("LateUpdate");
 			GUI.BeginFrame();
 			Scene.CallAll("OnGUI");

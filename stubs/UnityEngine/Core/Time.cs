@@ -1,9 +1,10 @@
-// Stand-in for Unity's Time: each frame advances a fixed 1/60 s, so runs repeat (plain C#, not Unity's code).
+// Stand-in for Unity's Time: each frame advances a fixed 0.02 s, the physics step, so that each frame runs one
+// FixedUpdate as Unity does when the frame rate is the physics rate; runs repeat (plain C#, not Unity's code).
 namespace UnityEngine
 {
 	public static class Time
 	{
-		internal const double FrameSeconds = 1.0 / 60.0;
+		internal const double FrameSeconds = 0.02;
 
 		internal static double s_time;
 		internal static double s_unscaledTime;
@@ -53,7 +54,7 @@ namespace UnityEngine
 			get { return s_frameCount; }
 		}
 
-		// Starts a frame: 1/60 s more, scaled by timeScale for the game's time.
+		// Starts a frame: 0.02 s more, scaled by timeScale for the game's time.
 		internal static void BeginFrame()
 		{
 			s_frameCount++;
@@ -71,6 +72,11 @@ namespace UnityEngine
 				return false;
 			}
 			s_accumulator -= s_fixedDeltaTime;
+			// What is left of the step's float rounding is dropped, so that no frame gets a second step or none
+			if (s_accumulator < 1e-6)
+			{
+				s_accumulator = 0;
+			}
 			s_fixedTime += s_fixedDeltaTime;
 			return true;
 		}

@@ -1,4 +1,6 @@
 // Stand-in for Unity's Animator, Avatar and AvatarIKGoal: parameters, state names and IK goals kept and read back; no animation is evaluated (plain C#, written for this project).
+// Each frame's IK pass starts the goals again from the pose (here the Animator's position) and sends OnAnimatorIK(0);
+// as in Unity, goals are set only inside that pass.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,6 +28,7 @@ namespace UnityEngine
 		readonly Dictionary<AvatarIKGoal, float> m_IKWeights = new Dictionary<AvatarIKGoal, float>();
 		// The state last asked for by Play or CrossFade, per layer
 		readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
+		static bool inIKPass;
 
 		public Avatar avatar
 		{
@@ -108,7 +111,32 @@ namespace UnityEngine
 
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)
 		{
-			m_IKPositions[goal] = goalPosition;
+			if (inIKPass)
+			{
+				m_IKPositions[goal] = goalPosition;
+			}
+		}
+
+		// Called by the host once a frame, after Update.
+		internal static void RunIKPass()
+		{
+			inIKPass = true;
+			try
+			{
+				foreach (GameObject go in Scene.LiveObjects())
+				{
+					Animator animator = go.GetComponent<Animator>();
+					if (animator != null && animator.isActiveAndEnabled)
+					{
+						animator.m_IKPositions.Clear();
+						go.Message("OnAnimatorIK", 0);
+					}
+				}
+			}
+			finally
+			{
+				inIKPass = false;
+			}
 		}
 
 		public void SetIKPositionWeight(AvatarIKGoal goal, float value)
