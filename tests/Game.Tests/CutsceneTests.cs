@@ -56,6 +56,24 @@ public class CutsceneTests
 	}
 
 	[Fact]
+	public void AMagneticBarriersCutsceneLowersItThenTheHeroWalksThrough()
+	{
+		MainCharacterControl hero = Play.NewGame();
+		MagneticCollider barrier = Powered<MagneticCollider>(new Vector3(0f, 0f, 4f), b => b.GetComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.5f));
+		Play.Press("Fire1");
+		Host.SetAxis("Vertical", 1f);
+		Host.RunFrames(50);
+		Assert.True(MasterManager.cutSceneManager.IsPlaying());
+		Assert.False(barrier.GetComponent<BoxCollider>().enabled);
+		Assert.True(hero.transform.position.magnitude < 0.15f);
+
+		Host.RunFrames(200);
+		Assert.False(MasterManager.cutSceneManager.IsPlaying());
+		Assert.True(hero.transform.position.z > 5f);
+		Play.NoException();
+	}
+
+	[Fact]
 	public void Fire1AfterTheSkipPromptEndsAPlatformsCutsceneWhereItWouldHave()
 	{
 		Play.NewGame();

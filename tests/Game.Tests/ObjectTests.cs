@@ -317,7 +317,7 @@ public class ObjectTests
 	}
 
 	[Fact]
-	public void WalkingIntoAMagnetiteAddsMoneyAndIntoAnItemUnlocksIt()
+	public void WalkingIntoAMagnetiteAddsMoneyIntoAnItemUnlocksItAndIntoTheLinkBringsRenoAndTheAeronef()
 	{
 		Play.NewGame();
 		GameObject magnetite = Place("Prefabs/Items/magnetiteItem", new Vector3(0f, 0f, 2f));
@@ -341,6 +341,27 @@ public class ObjectTests
 		Host.ReleaseAll();
 		Assert.True(SaveData.hero.items[(int)ItemName.Fins].enabled);
 		Assert.Contains("Fins! You can dive.", Play.Drawn());
+		Play.Press("Fire1");
+		Host.RunFrame();
+
+		// the link device, on Zephyr Island: Reno and the aeronef come to their frames
+		GameObject island = new GameObject("zephyrIsland");
+		Child(island, "frame_reno").transform.position = new Vector3(3f, 0f, 8f);
+		Child(island, "frame_aeronef").transform.position = new Vector3(-10f, 0f, 8f);
+		new GameObject("zephyrIslandGenerated");
+		GameObject link = Make("link", new Vector3(0f, 0f, 6f));
+		Trigger(link, 0.5f);
+		Child(link, "linkMesh").AddComponent<MeshRenderer>();
+		link.AddComponent<PickableItem>().nameItem = "link";
+		link.SetActive(true);
+		Host.SetAxis("Vertical", 1f);
+		Host.RunFrames(30);
+		Host.ReleaseAll();
+		Assert.Equal(1, SaveData.inventory["link"]);
+		Assert.Contains("The Link", Play.Drawn());
+		Assert.Equal(new Vector3(3f, 0f, 8f), GameObject.Find("zephyrIslandGenerated/reno(Clone)").transform.position);
+		Assert.True(Find<NPC>("zephyrIslandGenerated/reno(Clone)").IsSpeakable());
+		Assert.Equal(new Vector3(-10f, 0f, 8f), GameObject.Find("zephyrIslandGenerated/aeronef(Clone)").transform.position);
 		Play.NoException();
 	}
 
@@ -523,7 +544,7 @@ public class ObjectTests
 	}
 
 	[Fact]
-	public void AGrowingPlantTheFluteGrowsBecomesClimbable()
+	public void AGrowingPlantTheFluteGrowsBecomesClimbableAfterItsCutscene()
 	{
 		Play.NewGame();
 		SaveData.hero.EnableItem(ItemName.Flute);
@@ -532,15 +553,25 @@ public class ObjectTests
 		GameObject go = Make("growingTree", new Vector3(3f, 0f, 3f));
 		go.AddComponent<BoxCollider>().size = new Vector3(1f, 4f, 1f);
 		GrowingPlant plant = go.AddComponent<GrowingPlant>();
+		plant.cameras.Add(new GameObject("plantCameraFrame"));
 		go.SetActive(true);
 		Host.RunFrames(10);
 		Assert.NotEqual("Climbable", go.tag);
 
+		// its cutscene: the hero stands still under its camera while it grows, then walks again
 		Play.Press("Fire2");
-		Host.RunFrames(130);
+		Host.RunFrames(80);
 		Assert.Equal(1, plant.state);
+		Assert.True(MasterManager.cutSceneManager.IsPlaying());
+		Assert.NotNull(GameObject.FindGameObjectWithTag("CutsceneCamera"));
+		Host.RunFrames(200);
+		Assert.False(MasterManager.cutSceneManager.IsPlaying());
 		Assert.Equal("Climbable", go.tag);
-		Assert.Equal(Vector3.one, go.transform.localScale);
+		Play.Press("Fire2");
+		Vector3 at = MasterManager.player.transform.position;
+		Host.SetAxis("Vertical", 1f);
+		Host.RunFrames(20);
+		Assert.True(MasterManager.player.transform.position.z > at.z + 0.5f);
 		Play.NoException();
 	}
 
