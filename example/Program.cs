@@ -6,7 +6,6 @@
 // An input line holds what to hold during its frames, then how many frames to run (1 when no number is given):
 //   Vertical=-1 Fire1 3     hold the axis Vertical at -1 and the button Fire1 for 3 frames
 //   F4                      press the key F4 (a name that is a Unity KeyCode is a key, any other name a virtual button)
-//   click=640,360           click the GUI at that point (GUI coordinates: from the top left) in the first frame
 //   Weapon_Menu Mouse_X=1   in a name, _ stands for a space
 // Buttons and keys are let go when the next line runs its first frame: to press the same one again, put an empty
 // line (a frame with nothing held) in between.
@@ -38,11 +37,6 @@ public static class Program
 				{
 					frames = n;
 				}
-				else if (pair[0] == "click" && pair.Length == 2)
-				{
-					string[] xy = pair[1].Split(',');
-					Host.Click(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
-				}
 				else if (pair.Length == 2)
 				{
 					Host.SetAxis(pair[0].Replace('_', ' '), float.Parse(pair[1], CultureInfo.InvariantCulture));
@@ -71,21 +65,24 @@ public static class Program
 		}
 	}
 
-	// Prints what OnGUI drew in the last frame, a text drawn again at once (an outline) only once; the log is printed
-	// by Debug as it comes.
+	// Prints what OnGUI drew in the last frame: * marks the highlighted entry of a menu, and the alpha of the GUI colour
+	// is printed when below 1; an outlined label (the same text a pixel apart) is printed once. The log is printed by
+	// Debug as it comes.
 	static void PrintGUI()
 	{
-		string last = null;
+		GuiItem last = null;
 		foreach (GuiItem item in Host.DrawnGUI)
 		{
 			string text = item.text ?? item.image;
-			if (string.IsNullOrEmpty(text) || text == last)
+			if (string.IsNullOrEmpty(text) || (last != null && text == (last.text ?? last.image)
+				&& Mathf.Abs(item.rect.x - last.rect.x) <= 2f && Mathf.Abs(item.rect.y - last.rect.y) <= 2f))
 			{
 				continue;
 			}
-			last = text;
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0}] {1} @({2:F0},{3:F0} {4:F0}x{5:F0})",
-				item.kind, text.Replace("\n", " / "), item.rect.x, item.rect.y, item.rect.width, item.rect.height));
+			last = item;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0}{1}] {2} @({3:F0},{4:F0} {5:F0}x{6:F0}){7}",
+				item.kind, item.style == "PadHoverButton" ? " *" : "", text.Replace("\n", " / "), item.rect.x, item.rect.y,
+				item.rect.width, item.rect.height, item.color.a < 1f ? " alpha " + item.color.a.ToString("0.##", CultureInfo.InvariantCulture) : ""));
 		}
 	}
 }

@@ -196,7 +196,7 @@ public class HudTests
 	public void TheLinkMapShowsTheFloorsFoundPointsAndTheWorld()
 	{
 		Play.NewGame();
-		Transform level = Tagged("thiefGuild", "Level", null, Vector3.zero).transform;
+		Transform level = GameObject.FindGameObjectWithTag("Level").transform;
 		Tagged("groundFloor", "MapFloor", level, new Vector3(0f, -10f, 0f));
 		Tagged("upstairs", "MapFloor", level, new Vector3(0f, 10f, 0f));
 		MapPoint point = Tagged("point", "MapPoint", level, new Vector3(10f, 0f, -10f)).AddComponent<MapPoint>();

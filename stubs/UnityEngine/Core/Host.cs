@@ -1,4 +1,4 @@
-// The host's side of the stand-in: what Unity's player would own (run a frame, set input, click, give a level's content,
+// The host's side of the stand-in: what Unity's player would own (run a frame, set input, give a level's content,
 // read what OnGUI drew and the log). Not part of Unity's API (plain C#, written for this project).
 using System;
 using System.Collections.Generic;
@@ -146,12 +146,6 @@ namespace UnityStandIn
 		public static void ReleaseAll()
 		{
 			Input.ReleaseAll();
-		}
-
-		// A click at that point (GUI coordinates, from the top left) for the next frame's OnGUI.
-		public static void Click(float x, float y)
-		{
-			GUI.pendingClick = new Vector2(x, y);
 		}
 	}
 }

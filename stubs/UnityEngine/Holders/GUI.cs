@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI: records what OnGUI draws so the host can show it, and answers clicks the host gives (plain C#, written for this project).
+// Stand-in for Unity's immediate-mode GUI: records what OnGUI draws so the host can show it; there is no mouse, so no button is ever clicked (plain C#, written for this project).
 using System.Collections.Generic;
 
 namespace UnityStandIn
@@ -38,10 +38,6 @@ namespace UnityEngine
 
 		// What OnGUI drew this frame (read by the host through UnityStandIn.Host.DrawnGUI)
 		internal static List<UnityStandIn.GuiItem> Drawn = new List<UnityStandIn.GuiItem>();
-		// A click in screen pixels (origin top-left) set by the host for the next OnGUI pass
-		internal static Vector2? pendingClick;
-		// True once an OnGUI pass has seen pendingClick: a click nothing took is dropped at the next BeginFrame
-		static bool s_ClickSeen;
 
 		public static Color color = Color.white;
 		public static int depth;
@@ -73,11 +69,6 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			Drawn.Clear();
-			if (s_ClickSeen)
-			{
-				pendingClick = null;
-			}
-			s_ClickSeen = pendingClick.HasValue;
 			s_Skin = null;
 			s_Matrix = Matrix4x4.identity;
 			color = Color.white;
@@ -88,8 +79,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			Drawn.Clear();
-			pendingClick = null;
-			s_ClickSeen = false;
 			s_Skin = null;
 			s_DefaultSkin = null;
 			s_Matrix = Matrix4x4.identity;
@@ -135,19 +124,19 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
 			Record("Button", position, text, null, style);
-			return TakeClick(position);
+			return false;
 		}
 
 		public static bool Button(Rect position, Texture image, GUIStyle style)
 		{
 			Record("Button", position, null, image, style);
-			return TakeClick(position);
+			return false;
 		}
 
 		public static bool Toggle(Rect position, bool value, string text, GUIStyle style)
 		{
 			Record("Toggle", position, text, null, style);
-			return TakeClick(position) ? !value : value;
+			return value;
 		}
 
 		static void Record(string kind, Rect position, string text, Texture image, GUIStyle style)
@@ -160,26 +149,6 @@ namespace UnityEngine
 			item.style = style != null ? style.name : null;
 			item.color = color;
 			Drawn.Add(item);
-		}
-
-		// True once if this frame's click falls inside the rect as GUI.matrix places it on screen
-		static bool TakeClick(Rect position)
-		{
-			if (!pendingClick.HasValue)
-			{
-				return false;
-			}
-			Vector2 p;
-			if (!Unproject(pendingClick.Value, out p))
-			{
-				return false;
-			}
-			if (p.x >= position.x && p.x < position.x + position.width && p.y >= position.y && p.y < position.y + position.height)
-			{
-				pendingClick = null;
-				return true;
-			}
-			return false;
 		}
 
 		// Screen bounds of a GUI rect under GUI.matrix
@@ -206,22 +175,6 @@ namespace UnityEngine
 				w = 1f;
 			}
 			return new Vector2((m.m00 * p.x + m.m01 * p.y + m.m03) / w, (m.m10 * p.x + m.m11 * p.y + m.m13) / w);
-		}
-
-		// Screen point → GUI point through the inverse of the matrix's 2D affine part
-		static bool Unproject(Vector2 s, out Vector2 p)
-		{
-			Matrix4x4 m = s_Matrix;
-			float det = m.m00 * m.m11 - m.m01 * m.m10;
-			if (det == 0f)
-			{
-				p = Vector2.zero;
-				return false;
-			}
-			float x = s.x - m.m03;
-			float y = s.y - m.m13;
-			p = new Vector2((m.m11 * x - m.m01 * y) / det, (m.m00 * y - m.m10 * x) / det);
-			return true;
 		}
 
 		// a * b (row-major products of the 4x4 elements)
