@@ -1,7 +1,8 @@
 // The content the host gives a level when it loads, as its Unity scene would hold it: the title menu and the credits
 // hold the main camera and the masterManager prefab; every other level a ground, the main camera and the hero
 // (Resources/Prefabs/Characters/hero). A level's own objects stand under its root, named after it and tagged Level
-// (Utils.GetCurrentLevel), and its triggers on the Ignore Raycast layer, which the game's masks leave out.
+// (Utils.GetCurrentLevel), and its triggers on the Ignore Raycast layer, which the game's masks leave out; the root
+// also holds the host's AnimationEvents.
 // The thieves' guild has a save point on the hero's left and an exit to Green Island on his right; Green Island has
 // the way back (same id) and its zone, which shows its name on arrival. The tests build their levels with it too.
 using UnityEngine;
@@ -24,6 +25,7 @@ public static class Levels
 		ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
 		ground.transform.position = new Vector3(0f, -0.5f, 0f);
 		ground.transform.parent = root.transform;
+		new GameObject("animationEvents").AddComponent<AnimationEvents>().transform.parent = root.transform;
 
 		Object.Instantiate(Resources.Load("Prefabs/Utils/mainCamera"));
 		Object.Instantiate(Resources.Load("Prefabs/Characters/hero"), new Vector3(0f, 0.1f, 0f), Quaternion.identity);

@@ -1,7 +1,7 @@
 // The host program: it does the part of Unity's player that the stand-in leaves to it. It loads the first level
 // ("titleMenu"), gives each level its content when it loads (Levels.cs), then runs frames from the lines typed on
-// standard input and prints what OnGUI drew after each line; the log is printed as it comes. It sends the hero's
-// animation events (AnimationEvents.cs).
+// standard input and prints what OnGUI drew after each line; the log is printed as it comes. Each level's content
+// holds the host's AnimationEvents (the events and curves of the clips the stand-in does not play).
 //
 // An input line holds what to hold during its frames, then how many frames to run (1 when no number is given):
 //   Vertical=-1 Fire1 3     hold the axis Vertical at -1 and the button Fire1 for 3 frames
@@ -54,11 +54,7 @@ public static class Program
 					}
 				}
 			}
-			for (int i = 0; i < frames && !Host.QuitRequested; i++)
-			{
-				Host.RunFrame();
-				AnimationEvents.Step();
-			}
+			Host.RunFrames(frames);
 			Host.ReleaseAll();
 			Console.WriteLine("== level " + Application.loadedLevelName + ", frame " + Time.frameCount);
 			PrintGUI();

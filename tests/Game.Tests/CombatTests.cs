@@ -7,32 +7,15 @@ using Xunit;
 
 public class CombatTests
 {
-	// A guard as a level holds it: tagged Guard on the guards' layer, with what Ia looks up, facing along yaw.
+	// A guard (Prefabs/Characters/pirate, its default weapons) as a level holds it, at its post, facing along yaw.
 	static Ia Guard(Vector3 position, float yaw)
 	{
-		GameObject g = new GameObject("guard");
-		g.tag = "Guard";
-		g.layer = 11;
-		g.transform.position = position;
-		g.transform.rotation = Quaternion.Euler(0f, yaw, 0f);
-		g.AddComponent<Rigidbody>();
-		CapsuleCollider c = g.AddComponent<CapsuleCollider>();
-		c.radius = 0.4f;
-		c.height = 2f;
-		c.center = Vector3.up;
-		g.AddComponent<Seeker>();
-		g.AddComponent<Speaker>().bubble = (GameObject)Resources.Load("Prefabs/Utils/speechBubble");
-		GameObject model = new GameObject("model");
-		model.transform.SetParent(g.transform, false);
-		model.AddComponent<Animator>();
-		model.AddComponent<SkinnedMeshRenderer>();
-		Play.Child(g, "head", new Vector3(0f, 1.7f, 0f));
-		Play.Child(g, "hand_r", new Vector3(0.35f, 1f, 0.1f));
-		Play.Child(g, "cachedWeaponOrigin", new Vector3(0f, 1.5f, 0.5f));
-		Ia ia = g.AddComponent<Ia>();
-		ia.rangePref = Ia.WeaponType.None;
-		ia.meleePref = Ia.WeaponType.None;
-		ia.LevelEditorInit();
+		GameObject g = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/pirate"), position, Quaternion.Euler(0f, yaw, 0f));
+		Ia ia = g.GetComponent<Ia>();
+		ia.transforms = new[] { new GameObject("guardPost").transform };
+		ia.transforms[0].position = position;
+		ia.transforms[0].rotation = g.transform.rotation;
+		ia.size = 1;
 		return ia;
 	}
 
@@ -71,13 +54,6 @@ public class CombatTests
 	static Animator HeroAnimator(MainCharacterControl hero)
 	{
 		return hero.GetComponentInChildren<Animator>();
-	}
-
-	// The animation event Unity's animation system sends at the end of a slash.
-	static void EndSlash(MainCharacterControl hero)
-	{
-		hero.transform.Find("hero").gameObject.SendMessage("EndSlash");
-		Host.RunFrame();
 	}
 
 	[Fact]
@@ -134,25 +110,21 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void ABoSlashHurtsAGuardInReachAndBreaksAWeakBreakable()
+	public void ABoSlashFromBehindKnocksOutACalmGuardAndBreaksAWeakBreakable()
 	{
 		MainCharacterControl hero = Play.NewGame();
 		SaveData.hero.items[(int)ItemName.Bo].enabled = true;
-		Ia guard = Guard(new Vector3(0f, 0f, 1.5f), 0f);
+		Ia guard = Guard(new Vector3(0f, 0f, 1.7f), 0f);
 		GameObject rock = Breakable(new Vector3(0.5f, 1.2f, 0.6f), 0.4f, 1f);
 		Host.RunFrames(5);
 
 		Play.Press("Fire1", 3);
-		List<Ia.State> states = new List<Ia.State>();
-		for (int i = 0; i < 20; i++)
-		{
-			Host.RunFrame();
-			states.Add(guard.GetState());
-		}
-		Assert.Contains(Ia.State.Stunned, states);
-		Assert.False(rock);
+		Host.RunFrames(5);
 		Assert.Equal(1, HeroAnimator(hero).GetInteger("AttackNumber"));
-		EndSlash(hero);
+		Host.RunFrames(15);
+		Assert.Equal(Ia.State.Sleep, guard.GetState());
+		Assert.False(rock);
+		Host.RunFrames(20);
 		Assert.Equal(0, HeroAnimator(hero).GetInteger("AttackNumber"));
 		Play.NoException();
 	}
@@ -166,25 +138,21 @@ public class CombatTests
 		Host.RunFrames(5);
 
 		Play.Press("Fire1", 3);
-		Host.RunFrames(20);
+		Host.RunFrames(14);
 		Assert.True(rock);
-		// Fire1 again while the slash's animation allows the next blow (its AttackNext curve): the combo goes on at its end
-		HeroAnimator(hero).SetFloat("AttackNext", 1f);
+		// Fire1 again while the slash allows the next blow (its AttackNext curve): the combo goes on at its end
 		Play.Press("Fire1");
-		Host.RunFrame();
-		HeroAnimator(hero).SetFloat("AttackNext", 0f);
-		EndSlash(hero);
+		Host.RunFrames(15);
 		Assert.Equal(2, HeroAnimator(hero).GetInteger("AttackNumber"));
-		Host.RunFrames(20);
+		Host.RunFrames(30);
 		Assert.True(rock);
-		EndSlash(hero);
+		Assert.Equal(0, HeroAnimator(hero).GetInteger("AttackNumber"));
 
 		Play.Press("Fire1", 70);
 		Host.RunFrame();
 		Assert.Equal(100, HeroAnimator(hero).GetInteger("AttackNumber"));
 		Host.RunFrames(20);
 		Assert.False(rock);
-		EndSlash(hero);
 		Play.NoException();
 	}
 

@@ -72,20 +72,23 @@ public class GuardTests
 	}
 
 	[Fact]
-	public void AGuardSeesTheHeroInFrontTracksItAndFightsWhenClose()
+	public void AGuardSeesTheHeroInFrontDrawsItsAnchorComesWithinReachAndHitsItAgain()
 	{
-		// a guard with its fists only, facing the hero 10 m away
-		Ia guard = LoadGuardLevel(new Vector3(0f, 0f, 10f), 180f, new[] { new Vector3(0f, 0f, 10f) }, g => { g.meleePref = Ia.WeaponType.None; g.ammo = 0; });
+		// a guard with its default weapon, the anchor on its back, facing the hero 12 m away
+		Ia guard = LoadGuardLevel(new Vector3(0f, 0f, 12f), 180f, new[] { new Vector3(0f, 0f, 12f) });
+		Transform anchor = guard.GetComponentsInChildren<Weapon>().First(w => w.GetComponent<Collider>() != null).transform;
+		Assert.Equal(Vector3.zero, anchor.localScale);
 		float life = SaveData.hero.life;
 
-		Host.RunFrames(60);
-		Assert.Equal(Ia.State.Track, guard.GetState());
+		Host.RunFrames(80);
 		Assert.Equal(1, guard.NbTimesSeen());
-		Assert.True(guard.transform.position.z < 9.5f, "the guard runs to the hero");
+		Assert.True(guard.IsAlerted());
+		Assert.Equal(Vector3.one, anchor.localScale);
+		Assert.True(guard.transform.position.z < 11.5f, "the guard comes to the hero");
 
-		Host.RunFrames(300);
-		Assert.Contains(guard.GetState(), new[] { Ia.State.Fight, Ia.State.Block, Ia.State.Attack });
-		Assert.True(SaveData.hero.life < life, "the guard's fist hit the hero");
+		Host.RunFrames(420);
+		Assert.True(guard.ammo < 9, "it threw its anchor again and again");
+		Assert.True(SaveData.hero.life <= life - 2f, "the anchors hit the hero more than once");
 		Play.NoException();
 	}
 
@@ -96,12 +99,11 @@ public class GuardTests
 
 		// in its back
 		Sling(guard);
-		Host.RunFrames(60);
+		Host.RunFrames(120);
 
 		Assert.Equal(Ia.State.Sleep, guard.GetState());
 		// the story keeps where it lies
-		float[] at = SaveData.story["pirate"].Split(' ').Select(float.Parse).ToArray();
-		Vector3 lying = new Vector3(at[0], at[1], at[2]);
+		Vector3 lying = guard.transform.position;
 
 		StoryManager.Get().LoadLevel("guardPost");
 		Host.RunFrames(120);
@@ -148,17 +150,26 @@ public class GuardTests
 	}
 
 	[Fact]
-	public void AnAlertGuardIsOnlyStunnedByAHitThatKnocksOutACalmOneThenFightsOn()
+	public void AFightingGuardsBlowsEndAndANearBoSlashOnlyStunsItThenItFightsOn()
 	{
+		// a guard with its fists only: its blows end (AttackEnd) and the hero beside it stands and slashes
 		Ia guard = LoadGuardLevel(new Vector3(0f, 0f, 10f), 180f, new[] { new Vector3(0f, 0f, 10f) }, g => { g.meleePref = Ia.WeaponType.None; g.ammo = 0; });
-		Ia.State[] fighting = { Ia.State.Fight, Ia.State.Block, Ia.State.Attack };
-		// it runs to the hero and stands fighting
-		for (int i = 0; i < 300 && !fighting.Contains(guard.GetState()); i++)
+		SaveData.hero.items[(int)ItemName.Bo].enabled = true;
+		int blows = 0;
+		Ia.State last = guard.GetState();
+		for (int i = 0; i < 500; i++)
 		{
 			Host.RunFrame();
+			if (last == Ia.State.Attack && guard.GetState() != Ia.State.Attack)
+			{
+				blows++;
+			}
+			last = guard.GetState();
 		}
+		Assert.True(blows > 1, "blows: " + blows);
+		Assert.Equal(1.6f, MasterManager.playerCharacterController.height);
 
-		Sling(guard);
+		Play.Press("Fire1", 3);
 		for (int i = 0; i < 30 && guard.GetState() != Ia.State.Stunned; i++)
 		{
 			Host.RunFrame();

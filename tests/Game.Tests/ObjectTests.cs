@@ -722,7 +722,7 @@ public class ObjectTests
 		Transform head = guard.transform.Find("pirateModel/root/head");
 		Assert.Equal(1, head.childCount);
 		Assert.True(head.GetChild(0).gameObject.activeSelf);
-		Assert.Equal(Ia.State.Track, ia.GetState());
+		Assert.True(ia.IsAlerted());
 		Assert.Matches("^<color=\"#ff0000ff\">(Halt!|A thief!|Get him!)</color>$", guard.GetComponentInChildren<TextMesh>().text);
 		Assert.True(guard.transform.Find("globalText").localScale.x > 0.5f);
 		Play.NoException();
