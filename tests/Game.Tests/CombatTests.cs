@@ -7,18 +7,6 @@ using Xunit;
 
 public class CombatTests
 {
-	// A guard (Prefabs/Characters/pirate, its default weapons) as a level holds it, at its post, facing along yaw.
-	static Ia Guard(Vector3 position, float yaw)
-	{
-		GameObject g = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/pirate"), position, Quaternion.Euler(0f, yaw, 0f));
-		Ia ia = g.GetComponent<Ia>();
-		ia.transforms = new[] { new GameObject("guardPost").transform };
-		ia.transforms[0].position = position;
-		ia.transforms[0].rotation = g.transform.rotation;
-		ia.size = 1;
-		return ia;
-	}
-
 	static GameObject Breakable(Vector3 position, float size, float minPower)
 	{
 		GameObject rock = new GameObject("rock");
@@ -82,7 +70,7 @@ public class CombatTests
 	public void ShotsHandTheirHitOnAndABombBlastsWhatIsAround()
 	{
 		Play.NewGame();
-		Ia guard = Guard(new Vector3(0f, 0f, 6f), 0f);
+		Ia guard = Play.Guard(new Vector3(0f, 0f, 6f), 0f);
 		GameObject rock = Breakable(new Vector3(1.5f, 0.5f, 6f), 1f, 10f);
 		SaveData.hero.items[(int)ItemName.RegenFruit].ammo = 1;
 		SaveData.hero.items[(int)ItemName.Arrow].ammo = 1;
@@ -114,7 +102,7 @@ public class CombatTests
 	{
 		MainCharacterControl hero = Play.NewGame();
 		SaveData.hero.items[(int)ItemName.Bo].enabled = true;
-		Ia guard = Guard(new Vector3(0f, 0f, 1.7f), 0f);
+		Ia guard = Play.Guard(new Vector3(0f, 0f, 1.7f), 0f);
 		GameObject rock = Breakable(new Vector3(0.5f, 1.2f, 0.6f), 0.4f, 1f);
 		Host.RunFrames(5);
 
@@ -189,7 +177,7 @@ public class CombatTests
 	public void TheFluteMelodiesAdvanceTheDayAndPutAWanderingGuardToSleep()
 	{
 		MainCharacterControl hero = Play.NewGame();
-		Ia guard = Guard(new Vector3(0f, 0f, 6f), 0f);
+		Ia guard = Play.Guard(new Vector3(0f, 0f, 6f), 0f);
 		DayManager day = DayManager.Get();
 		float t0 = day.normalizedTime;
 		Host.RunFrames(60);

@@ -711,12 +711,8 @@ public class ObjectTests
 
 		GameObject hat = new GameObject("hat");
 		hat.SetActive(false);
-		GameObject guard = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/pirate"), new Vector3(0f, 0f, 8f), Quaternion.Euler(0f, 180f, 0f));
-		Ia ia = guard.GetComponent<Ia>();
-		ia.transforms = new[] { new GameObject("guardPost").transform };
-		ia.transforms[0].position = guard.transform.position;
-		ia.transforms[0].rotation = guard.transform.rotation;
-		ia.size = 1;
+		Ia ia = Play.Guard(new Vector3(0f, 0f, 8f), 180f);
+		GameObject guard = ia.gameObject;
 		guard.AddComponent<Accessory>().accessories = new[] { new Accessory.AccessoryItem { boneName = "head", gameObject = hat, proba = 1f } };
 		Host.RunFrames(90);
 		Transform head = guard.transform.Find("pirateModel/root/head");

@@ -48,6 +48,18 @@ public static class Play
 		Host.ReleaseAll();
 	}
 
+	// A guard (Prefabs/Characters/pirate, its default weapons) as a level holds it, at its post, facing along yaw.
+	public static Ia Guard(Vector3 position, float yaw)
+	{
+		GameObject g = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Characters/pirate"), position, Quaternion.Euler(0f, yaw, 0f));
+		Ia ia = g.GetComponent<Ia>();
+		ia.transforms = new[] { new GameObject("guardPost").transform };
+		ia.transforms[0].position = position;
+		ia.transforms[0].rotation = g.transform.rotation;
+		ia.size = 1;
+		return ia;
+	}
+
 	// A child object at that local position, as a level's hierarchy holds it.
 	public static GameObject Child(GameObject parent, string name, Vector3 localPosition)
 	{
