@@ -150,14 +150,37 @@ public class GuardTests
 	}
 
 	[Fact]
-	public void AFightingGuardsBlowsEndAndANearBoSlashOnlyStunsItThenItFightsOn()
+	public void TheHeroWalksStandingUpToAnAlertGuardItsBoSlashStunsItThenItsBlowsEndAndHitHim()
 	{
-		// a guard with its fists only: its blows end (AttackEnd) and the hero beside it stands and slashes
-		Ia guard = LoadGuardLevel(new Vector3(0f, 0f, 10f), 180f, new[] { new Vector3(0f, 0f, 10f) }, g => { g.meleePref = Ia.WeaponType.None; g.ammo = 0; });
+		// a guard with its default weapon, the anchor, facing the hero 8 m away: it sees him and throws
+		Ia guard = LoadGuardLevel(new Vector3(0f, 0f, 8f), 180f, new[] { new Vector3(0f, 0f, 8f) });
 		SaveData.hero.items[(int)ItemName.Bo].enabled = true;
+		MainCharacterControl hero = MasterManager.playerControl;
+		Host.RunFrames(80);
+		Assert.True(guard.IsAlerted());
+		float life = SaveData.hero.life;
+
+		// up to its anchor with the stick, still standing, and a slash
+		Host.SetAxis("Vertical", 1f);
+		for (int i = 0; i < 100 && Vector3.Distance(hero.transform.position, guard.transform.position) > 1.4f; i++)
+		{
+			Host.RunFrame();
+		}
+		Host.ReleaseAll();
+		Assert.Equal(1.6f, MasterManager.playerCharacterController.height);
+		Play.Press("Fire1", 3);
+		Host.RunFrames(3);
+		Assert.Equal(1, hero.GetComponentInChildren<Animator>().GetInteger("AttackNumber"));
+		for (int i = 0; i < 30 && guard.GetState() != Ia.State.Stunned; i++)
+		{
+			Host.RunFrame();
+		}
+		Assert.Equal(Ia.State.Stunned, guard.GetState());
+
+		// back on its feet, it fights on: its blows end (AttackEnd) and its anchor hits the hero
 		int blows = 0;
 		Ia.State last = guard.GetState();
-		for (int i = 0; i < 500; i++)
+		for (int i = 0; i < 300; i++)
 		{
 			Host.RunFrame();
 			if (last == Ia.State.Attack && guard.GetState() != Ia.State.Attack)
@@ -167,17 +190,7 @@ public class GuardTests
 			last = guard.GetState();
 		}
 		Assert.True(blows > 1, "blows: " + blows);
-		Assert.Equal(1.6f, MasterManager.playerCharacterController.height);
-
-		Play.Press("Fire1", 3);
-		for (int i = 0; i < 30 && guard.GetState() != Ia.State.Stunned; i++)
-		{
-			Host.RunFrame();
-		}
-		Assert.Equal(Ia.State.Stunned, guard.GetState());
-		Host.RunFrames(60);
-		// back on its feet, after the hero again
-		Assert.NotEqual(Ia.State.Stunned, guard.GetState());
+		Assert.True(SaveData.hero.life < life);
 		Assert.True(guard.IsAlerted());
 		Play.NoException();
 	}

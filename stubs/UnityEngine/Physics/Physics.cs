@@ -213,7 +213,7 @@ namespace UnityEngine
 
 		// ---- the fixed step ----
 
-		// Called by the frame loop after each FixedUpdate.
+		// Called by the frame loop after each FixedUpdate; as in Unity, trigger messages go before collision ones.
 		internal static void Simulate(float dt)
 		{
 			List<Collider> all = Component.Live<Collider>().ToList();
@@ -227,8 +227,8 @@ namespace UnityEngine
 					StepBody(rb, dt, solids, contacts, seen);
 				}
 			}
-			SendCollisions(contacts);
 			UpdateTriggers(all);
+			SendCollisions(contacts);
 		}
 
 		const float FrictionCoefficient = 0.6f;
