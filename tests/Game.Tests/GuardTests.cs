@@ -194,4 +194,41 @@ public class GuardTests
 		Assert.True(guard.IsAlerted());
 		Play.NoException();
 	}
+
+	[Fact]
+	public void AFistGuardsPunchThrowsBackTheStandingHeroAndTheGauntletsBlockTakesNoLife()
+	{
+		// a guard with its fists and no ammo, facing the hero 1.4 m away
+		Ia guard = LoadGuardLevel(new Vector3(0f, 0f, 1.4f), 180f, new[] { new Vector3(0f, 0f, 1.4f) }, g => { g.meleePref = Ia.WeaponType.None; g.ammo = 0; });
+		MainCharacterControl hero = MasterManager.playerControl;
+		float life = SaveData.hero.life;
+
+		// standing still, a punch in its Attack state takes a life and throws the hero back
+		for (int i = 0; i < 400 && SaveData.hero.life == life; i++)
+		{
+			Host.RunFrame();
+		}
+		Assert.Equal(life - 1f, SaveData.hero.life);
+		Assert.Equal(Ia.State.Attack, guard.GetState());
+		Host.RunFrames(10);
+		Assert.True(hero.transform.position.z < -0.3f, "thrown back");
+
+		// back up to it, Block held with the gauntlet: its punches meet the shield
+		Host.RunFrames(60);
+		Host.SetAxis("Vertical", 1f);
+		for (int i = 0; i < 100 && Vector3.Distance(hero.transform.position, guard.transform.position) > 1.4f; i++)
+		{
+			Host.RunFrame();
+		}
+		Host.ReleaseAll();
+		SaveData.hero.items[(int)ItemName.ClimbingGauntlet].enabled = true;
+		Host.SetButton("Block", true);
+		for (int i = 0; i < 400 && GameObject.Find("magneticShield(Clone)") == null; i++)
+		{
+			Host.RunFrame();
+		}
+		Assert.NotNull(GameObject.Find("magneticShield(Clone)"));
+		Assert.Equal(life - 1f, SaveData.hero.life);
+		Play.NoException();
+	}
 }
