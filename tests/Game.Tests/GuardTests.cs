@@ -57,6 +57,18 @@ public class GuardTests
 		stone.range = sling.range;
 	}
 
+	// The hero walks forward (Vertical) until he is 1.4 m from the guard.
+	static void WalkUpTo(Ia guard)
+	{
+		Transform hero = MasterManager.playerControl.transform;
+		Host.SetAxis("Vertical", 1f);
+		for (int i = 0; i < 100 && Vector3.Distance(hero.position, guard.transform.position) > 1.4f; i++)
+		{
+			Host.RunFrame();
+		}
+		Host.ReleaseAll();
+	}
+
 	[Fact]
 	public void AGuardPatrolsItsPathAndDoesNotSeeTheHeroBehindIt()
 	{
@@ -161,12 +173,7 @@ public class GuardTests
 		float life = SaveData.hero.life;
 
 		// up to its anchor with the stick, still standing, and a slash
-		Host.SetAxis("Vertical", 1f);
-		for (int i = 0; i < 100 && Vector3.Distance(hero.transform.position, guard.transform.position) > 1.4f; i++)
-		{
-			Host.RunFrame();
-		}
-		Host.ReleaseAll();
+		WalkUpTo(guard);
 		Assert.Equal(1.6f, MasterManager.playerCharacterController.height);
 		Play.Press("Fire1", 3);
 		Host.RunFrames(3);
@@ -215,12 +222,7 @@ public class GuardTests
 
 		// back up to it, Block held with the gauntlet: its punches meet the shield
 		Host.RunFrames(60);
-		Host.SetAxis("Vertical", 1f);
-		for (int i = 0; i < 100 && Vector3.Distance(hero.transform.position, guard.transform.position) > 1.4f; i++)
-		{
-			Host.RunFrame();
-		}
-		Host.ReleaseAll();
+		WalkUpTo(guard);
 		SaveData.hero.items[(int)ItemName.ClimbingGauntlet].enabled = true;
 		Host.SetButton("Block", true);
 		for (int i = 0; i < 400 && GameObject.Find("magneticShield(Clone)") == null; i++)
