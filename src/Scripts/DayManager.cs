@@ -298,6 +298,8 @@ public class DayManager : MonoBehaviour
 		moon.transform.rotation = Quaternion.Euler(normalizedTime * 360.0F - 270, moonAngleY, 0);
 		
 		// Update Light Intensity
+		if (!localSky)
+			localSky = sky;
 		sunMaxIntensity = Mathf.Lerp(sky.sunMaxIntensity, localSky.sunMaxIntensity, localSkyBlend);
 		sunMaxBackIntensity = Mathf.Lerp(sky.sunMaxBackIntensity, localSky.sunMaxBackIntensity, localSkyBlend);
 		moonMaxIntensity = Mathf.Lerp(sky.moonMaxIntensity, localSky.moonMaxIntensity, localSkyBlend);

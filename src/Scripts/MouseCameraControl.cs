@@ -93,6 +93,7 @@ public class MouseCameraControl : MonoBehaviour
 
 	public void TakeScreenshot(int width, int height)
 	{
+		Destroy(screenShot);
 		screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
 		screenShot.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		screenShot.Apply();

@@ -37,7 +37,7 @@ public class PathFindingManager : MonoBehaviour {
 	public void LoadLevelGraph(string name) {	
 
 		Debug.Log("Loading NavGraph "+name+"Graph");
-		float a = Time.time;
+		float a = Time.realtimeSinceStartup;
 		
 		if (graphs.ContainsKey(name+"Graph")) {
 			AstarPath.active.astarData.DeserializeGraphs(graphs[name+"Graph"].bytes);
@@ -45,7 +45,7 @@ public class PathFindingManager : MonoBehaviour {
 			Debug.Log("No GRAPH!!!");
 		}
 
-		Debug.Log("Graphs loaded in "+(Time.time - a).ToString("f3")+" s ");
+		Debug.Log("Graphs loaded in "+(Time.realtimeSinceStartup - a).ToString("f3")+" s ");
 	}
 
 

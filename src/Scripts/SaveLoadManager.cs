@@ -63,13 +63,16 @@ public class SaveLoadManager : MonoBehaviour {
 	}
 
 	IEnumerator LoadFade(string filePath) {
-		LoadSaveDataOnly(filePath);
+		if (!LoadSaveDataOnly(filePath)) {
+			Debug.LogError("Impossible to load " + filePath);
+			yield break;
+		}
 		StoryManager.Get().LoadLevel(SaveData.level,new StoryManager.CallbackFinish(data.PostLoadUpdate));
 		yield return null;
 	}
 
 	public void LoadLevel(string level) {
-		StartCoroutine(LoadFade(level));
+		StoryManager.Get().LoadLevel(level,new StoryManager.CallbackFinish(data.PostLoadUpdate));
 	}
 
 	public bool LoadSaveDataOnly(string filePath) {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class WindCurlGenerator : MonoBehaviour
 {
@@ -8,6 +9,7 @@ public class WindCurlGenerator : MonoBehaviour
 	public float radiusY = 0.0F;
 	public float radiusZ = 0.0F;
 	public int maxCurls = 20;
+	private List<GameObject> curls = new List<GameObject>();
 	
 	// Use this for initialization
 	void Start ()
@@ -21,7 +23,8 @@ public class WindCurlGenerator : MonoBehaviour
 	void Update ()
 	{
 		float f = Random.Range(0.0F, 1.0f);
-		if (f < Time.deltaTime/period && transform.childCount < maxCurls)
+		curls.RemoveAll(c => c == null);
+		if (f < Time.deltaTime/period && curls.Count < maxCurls)
 		{
 			Vector3 p = new Vector3(Random.Range(-radiusX, radiusX), Random.Range(-radiusY, radiusY), Random.Range(-radiusZ, radiusZ));
 			Quaternion q = Quaternion.Euler(0.0F, Random.Range(-20.0F, 20.0F), 0.0F);
@@ -29,6 +32,7 @@ public class WindCurlGenerator : MonoBehaviour
 			GameObject go = (GameObject) Instantiate(windCurl, transform.position + p, transform.rotation * q);
 			go.GetComponentInChildren<Animation>().Play(animName);
 			go.transform.parent = Utils.GetDynamicTransform();
+			curls.Add(go);
 		}
 	}
 }

@@ -146,7 +146,7 @@ public class Utils
 			}
 		}
 		safePos = center;
-		return bwdContact;
+		return !bwdContact;
 	}
 
 	static public bool RaySphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit contact, out Vector3 contactCenter, float distanceMax, LayerMask mask)

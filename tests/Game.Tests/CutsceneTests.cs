@@ -152,6 +152,11 @@ public class CutsceneTests
 		marker.transform.SetParent(fbx.transform);
 		marker.transform.position = new Vector3(1f, 2f, 3f);
 		new GameObject("rockCollider").transform.SetParent(fbx.transform);
+		// a marker naming no prefab: its children's prefabs still come
+		GameObject unknown = new GameObject("ppNothing_002"), inside = new GameObject("ppZ_003");
+		unknown.transform.SetParent(fbx.transform);
+		inside.transform.SetParent(unknown.transform);
+		inside.transform.position = new Vector3(4f, 5f, 6f);
 		new GameObject("editor").AddComponent<LevelEditorManager>().levelFbx = fbx.transform;
 		Host.RunFrame();
 		Transform z = GameObject.Find("islandGenerated").transform.GetChild(0);
@@ -161,5 +166,7 @@ public class CutsceneTests
 		GameObject rock = GameObject.Find("islandColliders/rockCollider");
 		Assert.Equal("Climbable", rock.tag);
 		Assert.NotNull(rock.GetComponent<MeshCollider>());
+		Assert.Equal(new Vector3(4f, 5f, 6f), GameObject.Find("islandGenerated").transform.GetChild(1).position);
+		Play.NoException();
 	}
 }

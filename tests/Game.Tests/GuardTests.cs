@@ -80,6 +80,10 @@ public class GuardTests
 		Assert.Equal(Ia.State.Normal, guard.GetState());
 		Assert.True(guard.transform.position.z > startZ + 3f, "the guard walked along its path: z " + guard.transform.position.z);
 		Assert.Equal(0, guard.NbTimesSeen());
+		// the level editor puts a guard 3 m from a path on its nearest point
+		Ia other = Play.Guard(new Vector3(3f, 0f, 12f), 0f);
+		other.LevelEditorInit();
+		Assert.Equal(new Vector3(0f, 0f, 12f), other.transform.position);
 		Play.NoException();
 	}
 

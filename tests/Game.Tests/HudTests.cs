@@ -110,6 +110,7 @@ public class HudTests
 		SaveData.hero.EnableItem(ItemName.Stones);
 		Play.Press("Weapon Menu");
 		Assert.Equal(GameManager.InGameState.WeaponMenu, GameManager.GetInGameState());
+		Assert.True(Cursor.visible);
 		Assert.Single(Drawn("stoneIcon"));
 		Assert.Empty(Drawn("grapleIcon"));
 		Assert.True(Shows("Choose the item"));

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
@@ -123,6 +124,9 @@ public class MenuTests
 		Host.RunFrame();
 		string[] slots = Host.DrawnGUI.Where(i => i.kind == "Button").Select(i => i.text).Take(5).ToArray();
 		Assert.Equal(new[] { "Empty slot", "Empty slot", saved, "Empty slot", "Empty slot" }, slots);
+		// the slot's screenshot is read back from its file (the screen's size), not the 8x8 image of a failed read
+		object slot = ((System.Collections.IList)typeof(MenuManager).GetField("saves", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MenuManager.Get()))[2];
+		Assert.Equal(Screen.width, ((Texture2D)slot.GetType().GetField("screenshot").GetValue(slot)).width);
 		Play.NoException();
 	}
 
@@ -153,6 +157,12 @@ public class MenuTests
 		Assert.Equal(120, SaveData.hero.money);
 		Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
 		Assert.True((MasterManager.player.transform.position - place).magnitude < 0.1f);
+
+		// a level loaded by name keeps the loaded data
+		SaveLoadManager.Get().LoadLevel("greenIsland");
+		Host.RunFrames(200);
+		Assert.Equal("greenIsland", Application.loadedLevelName);
+		Assert.Equal(120, SaveData.hero.money);
 		Play.NoException();
 	}
 

@@ -21,6 +21,11 @@ public class WorldTests
 		SkyPreset sky = day.skyPresetGameObject.GetComponent<SkyPreset>();
 		day.period = 6f;
 		day.normalizedTime = 0.4f;
+		// a scene holding no local sky: the sky alone lights it
+		DayManager plain = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/dayManager"))).GetComponent<DayManager>();
+		plain.localSkyPresetGameObject = null;
+		plain.period = 6f;
+		plain.normalizedTime = 0.4f;
 		// runs frames until the time of day goes past t, round the clock if needed
 		void RunUntil(float t)
 		{
@@ -37,6 +42,7 @@ public class WorldTests
 		Assert.Equal(0.4f + 1f / 6f, day.normalizedTime, 2);
 		Assert.Equal(0f, day.GetNightFactor());
 		Assert.Equal(1f, sun.intensity, 3);
+		Assert.Equal(1f, plain.transform.Find("sun/subSun").GetComponent<Light>().intensity, 3);
 		Assert.True(sun.transform.position.y > 600f);
 		Assert.True(RenderSettings.fogColor == sky.fogDay);
 		Assert.Equal(0f, lamp.intensity);
@@ -142,6 +148,8 @@ public class WorldTests
 		FloatingObject buoy = new GameObject("buoy").AddComponent<FloatingObject>();
 		buoy.zeroAltitude = false;
 		buoy.transform.localPosition = new Vector3(3f, 2f, 3f);
+		FloatingObject raft = new GameObject("raft").AddComponent<FloatingObject>();
+		raft.transform.localPosition = new Vector3(3f, 2f, 3f);
 		WindCurlGenerator wind = new GameObject("wind").AddComponent<WindCurlGenerator>();
 		wind.windCurl = (GameObject)Resources.Load("Prefabs/Effects/windCurl");
 		wind.period = 0.1f;
@@ -177,6 +185,8 @@ public class WorldTests
 		Assert.InRange(crowd.transform.localScale.x, 0.95f, 1.05f);
 		Assert.NotEqual(buoyY, buoy.transform.position.y);
 		Assert.InRange(buoy.transform.position.y, 1.5f, 2.5f);
+		Assert.Equal(new Vector2(3f, 3f), new Vector2(raft.transform.position.x, raft.transform.position.z));
+		Assert.InRange(raft.transform.position.y, -0.5f, 0.5f);
 		Assert.True(impact.transform.localScale.x > impactScale.x);
 		Assert.Equal(-0.5f, walker.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.LeftFoot).y, 4);
 		GameObject[] curls = Utils.GetDynamicTransform().Cast<Transform>().Where(t => t.name == "windCurl(Clone)").Select(t => t.gameObject).ToArray();

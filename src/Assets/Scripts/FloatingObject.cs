@@ -19,8 +19,9 @@ public class FloatingObject : MonoBehaviour
 	{
 		offset = Random.Range(-Mathf.PI,Mathf.PI); 
 		
-		if(!zeroAltitude)
-			origin = transform.localPosition;
+		origin = transform.localPosition;
+		if(zeroAltitude)
+			origin.y = 0;
 		
 
 		direction = transform.InverseTransformVector(Vector3.up);

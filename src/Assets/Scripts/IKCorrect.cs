@@ -31,6 +31,8 @@ public class IKCorrect : MonoBehaviour {
         Vector3 groundNormal = Vector3.up;
         anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftFootPos + groundNormal * -0.5f);
         anim.SetIKPosition(AvatarIKGoal.RightFoot, rightFootPos + groundNormal * -0.5f);
+        anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1);
+        anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);
     }
 
     void LateUpdate()

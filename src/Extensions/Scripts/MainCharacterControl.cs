@@ -4471,7 +4471,7 @@ public class MainCharacterControl : MonoBehaviour
 
         float armingProgress = timeSinceDown[(int)button] / SaveData.hero.items[(int)button].charge;
         armingProgress = Mathf.Clamp(armingProgress, 0f, 1f);
-        float factor = (int)mainCamera.GetComponent<MouseCameraControl>().proximityFactor;
+        float factor = mainCamera.GetComponent<MouseCameraControl>().proximityFactor;
         if(MasterManager.playerPause())
         {
             factor = 1f;

@@ -102,7 +102,7 @@ public class SpinalBoss : MonoBehaviour {
 		sp.vAmplitudeGoal = vAmplitudeGoal;
 		sp.hAmplitudeGoal = hAmplitudeGoal;
 		
-		ApplyBoneMovement();
+		sp.ApplyBoneMovement();
 		Debug.DrawRay(smoothedPositions[index], 5.0f * (smoothedOrientations[index] * Vector3.up), Color.cyan, 10);
 	}
 

@@ -39,6 +39,7 @@ public class GameManager : MonoBehaviour
   {
     ShowNoCursor();
     timeScale = 1.0f;
+    Utils.TimeScale(timeScale);
 
     Debug.Log("init lock " + lockCursor + " show " + showCursor + " time " + timeScale);
   }
@@ -191,7 +192,7 @@ public class GameManager : MonoBehaviour
 
   public static void ShowCursor ()
   {
-    Cursor.visible = false;
+    Cursor.visible = true;
     Cursor.lockState = CursorLockMode.None;
   }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW: "file://" urls read the local file at once; nothing goes to the network (plain C#, written for this project).
+// Stand-in for Unity's WWW: "file:///" urls read the local file at once; nothing goes to the network (plain C#, written for this project).
 using System;
 using System.IO;
 
@@ -11,12 +11,13 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			// As in Unity, a name right after "file://" is a host: only "file:///path" (no host) is a local file
+			Uri uri;
+			if (url != null && Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile && uri.Host.Length == 0)
 			{
-				string path = Uri.UnescapeDataString(url.Substring("file://".Length));
 				try
 				{
-					m_Bytes = File.ReadAllBytes(path);
+					m_Bytes = File.ReadAllBytes(uri.LocalPath);
 				}
 				catch (Exception)
 				{
@@ -44,6 +45,12 @@ namespace UnityEngine
 				}
 				return m_Texture;
 			}
+		}
+
+		// Lets the download go; a texture already taken stays
+		public void Dispose()
+		{
+			m_Bytes = new byte[0];
 		}
 	}
 }

@@ -81,7 +81,7 @@ public class LevelEditorManager : MonoBehaviour
 				print ("Processing " + name);
 				GameObject gameObject4 = this.loadSimplePrefab (transform, gameObject2.transform);
 				foreach (Transform t in transform.gameObject.transform) {
-					this.loadSimplePrefab (t, gameObject4.transform);
+					this.loadSimplePrefab (t, gameObject4 != null ? gameObject4.transform : gameObject2.transform);
 				}
 				list.Add (transform.gameObject);
 			} else {

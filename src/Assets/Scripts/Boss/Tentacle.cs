@@ -381,7 +381,7 @@ public class Tentacle : BossDamageable {
 			rotations[index] = bones[0].transform.rotation ;
 		}
 
-		overlap = overlap0 + amplitudeOverlap * Time.fixedDeltaTime * Mathf.Sin( Time.fixedDeltaTime * (.017453292f*360f)/periodOverlap + offsetOverlap ) ;
+		overlap = overlap0 + amplitudeOverlap * Time.fixedDeltaTime * Mathf.Sin( Time.time * (.017453292f*360f)/periodOverlap + offsetOverlap ) ;
 		overlap = Mathf.Clamp( overlap, 0, maxIndex/maxTentacles ) ;
 
 		for ( int i=0; i<maxTentacles; i++ ) {

@@ -50,6 +50,10 @@ public class LavaWave : MonoBehaviour
 		offset += offsetMove * Time.deltaTime;
 		material.SetVector("_Offset", offset);
 	}
+
+	void OnDestroy() {
+		Destroy(material);
+	}
 	
 	void OnTriggerEnter(Collider c) {
 		if (c.name != "heroCollider" || !damage) return;

@@ -112,6 +112,8 @@ public class MenuManager : MonoBehaviour
     IEnumerator ReadSavesCoroutine()
     {
         isSaving = true;
+        foreach (SaveDisplayData s in saves)
+            Destroy(s.screenshot);
         saves.Clear();
         Debug.Log("Read saves start");
 
@@ -128,9 +130,10 @@ public class MenuManager : MonoBehaviour
                 
                 SaveDisplayData d = GetSaveDisplayData();
                 
-                WWW www = new WWW("file://slot" + i + saveExtension + ".png");
+                WWW www = new WWW("file://" + System.IO.Path.GetFullPath("slot" + i + saveExtension + ".png"));
                 yield return www;
                 d.screenshot = www.texture;
+                www.Dispose();
 
                 saves.Add(d);
             }

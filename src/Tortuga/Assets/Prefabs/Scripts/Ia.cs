@@ -645,7 +645,7 @@ public class Ia : PausableMonoBehaviour {
 		if(!path) {
 			GameObject[] paths = GameObject.FindGameObjectsWithTag("Path");
 			GameObject closestPath = null;
-			float minD = normalPathMaxDistance;
+			float minD = normalPathMaxDistance * normalPathMaxDistance;
 			Vector3 position = transform.position;
 			foreach(GameObject p in paths) {
 				Vector3 diff = p.transform.position - position; 
@@ -1126,7 +1126,7 @@ public class Ia : PausableMonoBehaviour {
 				GetComponent<Speaker>().ReplaceSentence(MasterManager.Get().globalLocalization.GetLine("pirateSleep"),Color.white);
 			}
 		}
-		if(Time.frameCount % 60 == GetInstanceID() % 60) {
+		if(Time.frameCount % 60 == Mathf.Abs(GetInstanceID() % 60)) {
 			SaveData.story[Utils.GetFullName(gameObject)] = string.Empty+transform.position.x.ToString("f5")+
 															" "+transform.position.y.ToString("f5")+
 															" "+transform.position.z.ToString("f5");
@@ -1205,7 +1205,8 @@ public class Ia : PausableMonoBehaviour {
 		}
 		
 		if(keepCalm) {
-			SetNormalState();
+			if(state != State.Normal)
+				SetNormalState();
 			seen = false;
 			lastSeen = false;
 			timeSeen = 0;

@@ -238,13 +238,12 @@ public class MasterManager : MonoBehaviour
 			int factor = 6;
 
 			mainCameraControl.TakeScreenshot(Screen.width * factor, Screen.height * factor);
+			Utils.TimeScale(1.0f);
 			
 			byte[] image = mainCameraControl.screenShot.EncodeToPNG();
 			System.IO.File.WriteAllBytes(filename, image);
 			
 			print(string.Format("Took screenshot to: {0}", filename));
-
-			Utils.TimeScale(1.0f);
 		}
 
 		if (Input.GetKeyDown(KeyCode.F4))
@@ -402,7 +401,7 @@ public class MasterManager : MonoBehaviour
 
 		if (Input.GetKeyDown(KeyCode.I))
 		{
-			if (Debug.isDebugBuild || allowCheats || Application.isEditor)
+			if ((Debug.isDebugBuild || allowCheats || Application.isEditor) && playerControl != null)
 			{
 				playerControl.invisible = !playerControl.invisible;
 			}
