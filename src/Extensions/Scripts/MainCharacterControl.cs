@@ -452,7 +452,7 @@ public class MainCharacterControl : MonoBehaviour
 
         mc.SetBuzz(0.1f, 0.5f);
 
-        GameObject soundEcho = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Utils/SoundEcho"), transform.position + Vector3.up, Quaternion.identity);
+        GameObject soundEcho = Utils.Instantiate(Resources.Load("Prefabs/Utils/SoundEcho"), transform.position + Vector3.up, Quaternion.identity);
 
         soundEcho.GetComponent<SoundEcho>().radius = 5f;
 
@@ -567,30 +567,30 @@ public class MainCharacterControl : MonoBehaviour
         leftFootTransform = transform.Find("hero/heroArmature/root/spine1/hip_l/upperLeg_l/lowerLeg_l/foot_l");
 
         //prepare les conteneurs d'items d'armes pour être activés et désactivés (visibles pendant la visée ou le slash)
-        heldItem[(int)ItemName.Bo] = (GameObject)Utils.Instantiate("Prefabs/Items/boRoot");
+        heldItem[(int)ItemName.Bo] = Utils.Instantiate("Prefabs/Items/boRoot");
         Utils.SetBoneParent(heldItem[(int)ItemName.Bo].transform, rightHandWeaponTransform);
         boWeaponTransform = heldItem[(int)ItemName.Bo].transform;
 
-        heldItem[(int)ItemName.Arrow] = (GameObject)Utils.Instantiate("Prefabs/Items/bowRoot");
+        heldItem[(int)ItemName.Arrow] = Utils.Instantiate("Prefabs/Items/bowRoot");
         Utils.SetBoneParent(heldItem[(int)ItemName.Arrow].transform, leftHandWeaponTransform);
 
-        heldItem[(int)ItemName.Stones] = (GameObject)Utils.Instantiate("Prefabs/Items/slingRoot");
+        heldItem[(int)ItemName.Stones] = Utils.Instantiate("Prefabs/Items/slingRoot");
         Utils.SetBoneParent(heldItem[(int)ItemName.Stones].transform, leftHandWeaponTransform);
 
-        heldItem[(int)ItemName.Grapple] = (GameObject)Utils.Instantiate("Prefabs/Items/grapple");
+        heldItem[(int)ItemName.Grapple] = Utils.Instantiate("Prefabs/Items/grapple");
         Utils.SetBoneParent(heldItem[(int)ItemName.Grapple].transform, rightHandWeaponTransform);
 
-        heldItem[(int)ItemName.Bomb] = (GameObject)Utils.Instantiate("Prefabs/Items/bombInHand");
+        heldItem[(int)ItemName.Bomb] = Utils.Instantiate("Prefabs/Items/bombInHand");
         Utils.SetBoneParent(heldItem[(int)ItemName.Bomb].transform, rightHandWeaponTransform);
 
-        heldItem[(int)ItemName.RegenFruit] = (GameObject)Utils.Instantiate("Prefabs/Items/regenFruitInHand");
+        heldItem[(int)ItemName.RegenFruit] = Utils.Instantiate("Prefabs/Items/regenFruitInHand");
         Utils.SetBoneParent(heldItem[(int)ItemName.RegenFruit].transform, rightHandWeaponTransform);
 
-        heldItem[(int)ItemName.Flute] = (GameObject)Utils.Instantiate("Prefabs/Items/flute");
+        heldItem[(int)ItemName.Flute] = Utils.Instantiate("Prefabs/Items/flute");
         Utils.SetBoneParent(heldItem[(int)ItemName.Flute].transform, leftHandWeaponTransform);
         heldItem[(int)ItemName.Flute].SetActive(true);
 
-        heldItem[(int)ItemName.MagneticArrow] = (GameObject)Utils.Instantiate("Prefabs/Items/magnetiteBow");
+        heldItem[(int)ItemName.MagneticArrow] = Utils.Instantiate("Prefabs/Items/magnetiteBow");
         Utils.SetBoneParent(heldItem[(int)ItemName.MagneticArrow].transform, leftHandWeaponTransform);
 
         //on récupère les Weapon dans l'objet heldItem[(int)ItemName.Bo] car son collider doit s'activer et se désactiver en permanence
@@ -602,18 +602,18 @@ public class MainCharacterControl : MonoBehaviour
 
         //porte dos, qui se rajoute au backBo 
         Transform refPos = transform.Find("hero/heroArmature/root/spine1/spine2/spine3/backBo");
-        hungItem[(int)ItemName.Bo] = (GameObject)Utils.Instantiate("Prefabs/Items/backBoRoot");
+        hungItem[(int)ItemName.Bo] = Utils.Instantiate("Prefabs/Items/backBoRoot");
         Utils.SetBoneParent(hungItem[(int)ItemName.Bo].transform, refPos);
 
         HideAllHeldItems();
 
         //problème de chargement au démarrage
-        GameObject claw = (GameObject)Utils.Instantiate("Prefabs/Items/claw");
+        GameObject claw = Utils.Instantiate("Prefabs/Items/claw");
         Utils.SetBoneParent(claw.transform, leftHandTransform);
-        claw = (GameObject)Utils.Instantiate("Prefabs/Items/rightclaw");
+        claw = Utils.Instantiate("Prefabs/Items/rightclaw");
         Utils.SetBoneParent(claw.transform, rightHandTransform);
 
-        autoAim = (GameObject)Utils.Instantiate("Prefabs/Utils/autoAim");
+        autoAim = Utils.Instantiate("Prefabs/Utils/autoAim");
         autoAim.transform.localScale = Vector3.zero;
 
         renderers = transform.Find("hero").GetComponentsInChildren<MeshRenderer>();
@@ -1260,7 +1260,7 @@ public class MainCharacterControl : MonoBehaviour
 
     private void CreateStepEcho(Transform t)
     {
-        GameObject stepEcho = (GameObject)Utils.Instantiate("Prefabs/Utils/stepSoundEcho", t.position, Quaternion.identity);
+        GameObject stepEcho = Utils.Instantiate("Prefabs/Utils/stepSoundEcho", t.position, Quaternion.identity);
         stepEcho.GetComponent<SoundEcho>().radius = 4f;
         stepEcho.transform.parent = t;
     }
@@ -1844,7 +1844,7 @@ public class MainCharacterControl : MonoBehaviour
     {
         if(climbPointInfo[index].info == null)
         {
-            climbPointInfo[index].info = (GameObject)Utils.Instantiate("Prefabs/Utils/climbInfo");
+            climbPointInfo[index].info = Utils.Instantiate("Prefabs/Utils/climbInfo");
         }
         climbPointInfo[index].info.transform.position = t;
         climbPointInfo[index].info.transform.localScale = scale * Vector3.one;
@@ -2772,7 +2772,7 @@ public class MainCharacterControl : MonoBehaviour
 
         if (Random.Range(0f, 1f) < Time.deltaTime * 5f)
         {
-            GameObject particle = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Effects/speedTrailParticle"));
+            GameObject particle = Utils.Instantiate(Resources.Load("Prefabs/Effects/speedTrailParticle"));
             particle.transform.position = transform.position + Random.Range(-4f, 4f) * transform.up + Random.Range(-4f, 4f) * transform.right + Random.Range(3f, 6f) * transform.forward;
             particle.GetComponent<SpeedTrailParticle>().target = transform;
         }
@@ -2826,7 +2826,7 @@ public class MainCharacterControl : MonoBehaviour
             }
             if (Random.Range(0f, 1f) < Time.deltaTime * 5f)
             {
-                GameObject particle = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Effects/speedTrailParticle"));
+                GameObject particle = Utils.Instantiate(Resources.Load("Prefabs/Effects/speedTrailParticle"));
                 particle.transform.position = transform.position + Random.Range(-8f, 0f) * transform.up + Random.Range(-4f, 4f) * transform.right + Random.Range(-4f, 4f) * transform.forward;
                 particle.GetComponent<SpeedTrailParticle>().target = transform;
             }
@@ -3371,7 +3371,7 @@ public class MainCharacterControl : MonoBehaviour
         {
 
             GameObject musicEcho;
-            musicEcho = (GameObject)Utils.Instantiate("Prefabs/Utils/musicEcho", transform.position + controller.height * Vector3.up * 0.8f, Quaternion.identity);
+            musicEcho = Utils.Instantiate("Prefabs/Utils/musicEcho", transform.position + controller.height * Vector3.up * 0.8f, Quaternion.identity);
             musicEcho.GetComponent<MusicEcho>().type = SaveData.controls.music.ToString();
 
 
@@ -3389,7 +3389,7 @@ public class MainCharacterControl : MonoBehaviour
         else {
             if (currentFluteMusicZone != null)
                 Object.DestroyImmediate(currentFluteMusicZone);
-            currentFluteMusicZone = (GameObject)Utils.Instantiate("Prefabs/Utils/musicZone", transform.position, Quaternion.identity);
+            currentFluteMusicZone = Utils.Instantiate("Prefabs/Utils/musicZone", transform.position, Quaternion.identity);
             currentFluteMusicZone.transform.localScale = Vector3.one * 10f;
             MusicZone musicZoneControl = currentFluteMusicZone.GetComponent<MusicZone>();
             Debug.Log("selected Music : " + SaveData.controls.music);
@@ -3498,7 +3498,7 @@ public class MainCharacterControl : MonoBehaviour
                 //play this if it wasn't the case before
                 if (lastTimeSinceDown[(int)i] <= SaveData.hero.items[(int)i].charge)
                 {
-                    GameObject particle = (GameObject) Utils.Instantiate("Prefabs/Effects/Particles/radianceParticles", heldItem[(int)ItemName.Bo].transform.position, Quaternion.identity);
+                    GameObject particle = Utils.Instantiate("Prefabs/Effects/Particles/radianceParticles", heldItem[(int)ItemName.Bo].transform.position, Quaternion.identity);
                     particle.transform.parent = heldItem[(int)ItemName.Bo].transform;
                 }
             }
@@ -3667,7 +3667,7 @@ public class MainCharacterControl : MonoBehaviour
                 if (SaveData.hero.items[(int)i].ammo != 0 && timeSinceDown[(int)i] > SaveData.hero.items[(int)i].charge && weapon2target != Vector3.zero)
                 {
                     GameObject projectile;
-                    projectile = (GameObject)Utils.Instantiate(SaveData.hero.items[(int)i].prefab, weapon, Quaternion.identity);
+                    projectile = Utils.Instantiate(SaveData.hero.items[(int)i].prefab, weapon, Quaternion.identity);
                     TeleportUtils.AddToTeleportList(projectile);
                     projectile.transform.LookAt(weapon + weapon2target);
                     Debug.Log("w2t " + weapon2target);
