@@ -1341,24 +1341,24 @@ public class MainCharacterControl : MonoBehaviour
         return false;
     }
 
-    private bool ClimbTransition(Vector3 point, Vector3 direction, out Vector3 climbObjectivePoint, out Vector3 climbObjectiveNormal, out Vector3 climbObjectiveContact)
+    private bool ClimbTransition(Vector3 point, Vector3 direction, out Vector3 objectivePoint, out Vector3 objectiveNormal, out Vector3 objectiveContact)
     {
-        return ClimbTransition(point, direction, out climbObjectivePoint, out climbObjectiveNormal, out climbObjectiveContact, false);
+        return ClimbTransition(point, direction, out objectivePoint, out objectiveNormal, out objectiveContact, false);
     }
 
-    private bool ClimbTransition(Vector3 point, Vector3 direction, out Vector3 climbObjectivePoint, out Vector3 climbObjectiveNormal, out Vector3 climbObjectiveContact, bool fromClimb)
+    private bool ClimbTransition(Vector3 point, Vector3 direction, out Vector3 objectivePoint, out Vector3 objectiveNormal, out Vector3 objectiveContact, bool fromClimb)
     {
         if (useNewClimb)
         {
-            return ClimbTransition2(point, direction, out climbObjectivePoint, out climbObjectiveNormal, out climbObjectiveContact, fromClimb);
+            return ClimbTransition2(point, direction, out objectivePoint, out objectiveNormal, out objectiveContact, fromClimb);
         }
-        climbObjectivePoint = Vector3.zero;
-        climbObjectiveNormal = Vector3.zero;
-        climbObjectiveContact = Vector3.zero;
+        objectivePoint = Vector3.zero;
+        objectiveNormal = Vector3.zero;
+        objectiveContact = Vector3.zero;
 
         bool falling = moveDirection.y < 0f;
         bool result = nbContacts > 0 && lastContactHit.gameObject.tag == "Climbable" && SaveData.hero.climbForce > 0f && falling && timeInAir > timeInAirBeforeClimb
-            && IsClimbable(-lastContactFrame.forward) && CheckFinalClimbPosition(point, direction, out climbObjectivePoint, out climbObjectiveNormal);
+            && IsClimbable(-lastContactFrame.forward) && CheckFinalClimbPosition(point, direction, out objectivePoint, out objectiveNormal);
         return result;
     }
 
@@ -1823,11 +1823,11 @@ public class MainCharacterControl : MonoBehaviour
         ClimbMove(vertical, horizontal, jump, crouch);
     }
 
-    private bool ClimbTransition2(Vector3 point, Vector3 direction, out Vector3 climbObjectivePoint, out Vector3 climbObjectiveNormal, out Vector3 climbObjectiveContact, bool fromClimb)
+    private bool ClimbTransition2(Vector3 point, Vector3 direction, out Vector3 objectivePoint, out Vector3 objectiveNormal, out Vector3 objectiveContact, bool fromClimb)
     {
-        climbObjectivePoint = Vector3.zero;
-        climbObjectiveNormal = Vector3.zero;
-        climbObjectiveContact = Vector3.zero;
+        objectivePoint = Vector3.zero;
+        objectiveNormal = Vector3.zero;
+        objectiveContact = Vector3.zero;
 
         bool falling = moveDirection.y < 0f;
         if (!fromClimb)
@@ -1836,17 +1836,17 @@ public class MainCharacterControl : MonoBehaviour
         }
 
         bool result = nbContacts > 0 && lastContactHit.gameObject.tag == "Climbable" && SaveData.hero.climbForce > 0f && falling && timeInAir > timeInAirBeforeClimb
-            && IsClimbable(-lastContactFrame.forward) && CheckFinalClimbPosition(point, direction, out climbObjectivePoint, out climbObjectiveNormal, out climbObjectiveContact, fromClimb);
+            && IsClimbable(-lastContactFrame.forward) && CheckFinalClimbPosition(point, direction, out objectivePoint, out objectiveNormal, out objectiveContact, fromClimb);
         return result;
     }
 
-    private void SetClimbInfo(int index, Vector3 t, Vector3 normal, float scale)
+    private void SetClimbInfo(int index, Vector3 position, Vector3 normal, float scale)
     {
         if(climbPointInfo[index].info == null)
         {
             climbPointInfo[index].info = Utils.Instantiate("Prefabs/Utils/climbInfo");
         }
-        climbPointInfo[index].info.transform.position = t;
+        climbPointInfo[index].info.transform.position = position;
         climbPointInfo[index].info.transform.localScale = scale * Vector3.one;
         if (normal != Vector3.zero)
         {
@@ -2352,17 +2352,17 @@ public class MainCharacterControl : MonoBehaviour
         runNormal = Vector3.Lerp(runNormal, currentNormal, 0.2f);
         runNormal.Normalize();
 
-        Vector3 moveDirection = direction;
+        Vector3 correctedDirection = direction;
 
 
         if (groundHit && Vector3.Dot(runNormal, direction) > 0.1f && IsWalkable(runNormal))
         {
-            moveDirection -= runNormal * Vector3.Dot(direction, runNormal);
+            correctedDirection -= runNormal * Vector3.Dot(direction, runNormal);
 
 
             float lenth = direction.magnitude;
-            float xzLength = new Vector3(moveDirection.x, 0f, moveDirection.z).magnitude;
-            moveDirection *= lenth / xzLength;
+            float xzLength = new Vector3(correctedDirection.x, 0f, correctedDirection.z).magnitude;
+            correctedDirection *= lenth / xzLength;
 
         }
         else if (groundHit && (Vector3.Dot(runNormal, direction) < -0.1f) && IsWalkable(runNormal))
@@ -2370,15 +2370,15 @@ public class MainCharacterControl : MonoBehaviour
             Vector3 normal = runNormal;
             Vector3 projection = normal * Vector3.Dot(direction, normal);
 
-            moveDirection -= projection;
+            correctedDirection -= projection;
 
             float lenth = direction.magnitude;
-            float xzLength = new Vector3(moveDirection.x, 0f, moveDirection.z).magnitude;
+            float xzLength = new Vector3(correctedDirection.x, 0f, correctedDirection.z).magnitude;
 
-            moveDirection = direction * (xzLength / lenth);
+            correctedDirection = direction * (xzLength / lenth);
         }
 
-        return moveDirection;
+        return correctedDirection;
     }
 
     private bool IsStandUpPosOK(Vector3 point)
@@ -3295,14 +3295,14 @@ public class MainCharacterControl : MonoBehaviour
 
         if (action == Action.OpenDoor)
         {
-            Door switchObject = actionObject.GetComponent<Door>();
-            if (switchObject.HasInputs())
+            Door door = actionObject.GetComponent<Door>();
+            if (door.HasInputs())
             {
                 MasterManager.Get().GetComponent<DialogPlayer>().Play("closedDoor");
             }
             else
             {
-                switchObject.Switch();
+                door.Switch();
             }
         }
 
@@ -3421,10 +3421,10 @@ public class MainCharacterControl : MonoBehaviour
                         GameObject guardObject;
                         if ((guardObject = Utils.GetGuard(col.gameObject)) != null)
                         {
-                            Ia g = guardObject.GetComponent<Ia>();
-                            if (g.GetState() == Ia.State.Wonder)
+                            Ia guard = guardObject.GetComponent<Ia>();
+                            if (guard.GetState() == Ia.State.Wonder)
                             {
-                                g.SetSleepState(Vector3.zero);
+                                guard.SetSleepState(Vector3.zero);
                             }
 
                         }
@@ -4161,9 +4161,9 @@ public class MainCharacterControl : MonoBehaviour
     }
 
     //quand le player est visible ou non
-    private void SetGlobalAlpha(float a)
+    private void SetGlobalAlpha(float alpha)
     {
-        SetGlobalAlpha(a, false);
+        SetGlobalAlpha(alpha, false);
     }
 
     public void UpdateGlobalAlpha()
@@ -4171,10 +4171,10 @@ public class MainCharacterControl : MonoBehaviour
         SetGlobalAlpha(lastAlpha, true);
     }
 
-    private void SetGlobalAlpha(float a, bool forceUpdate)
+    private void SetGlobalAlpha(float alpha, bool forceUpdate)
     {
-        bool setNotTrans = (a > 0.99f && (lastAlpha <= 0.99f || forceUpdate)) || ((a <= 0.99f && (lastAlpha > 0.99f || forceUpdate)));
-        if (a > 0.99f)
+        bool setNotTrans = (alpha > 0.99f && (lastAlpha <= 0.99f || forceUpdate)) || ((alpha <= 0.99f && (lastAlpha > 0.99f || forceUpdate)));
+        if (alpha > 0.99f)
         {
             foreach (MeshRenderer r in renderers)
             {
@@ -4229,7 +4229,7 @@ public class MainCharacterControl : MonoBehaviour
                     if(m.HasProperty("_Color") && m.name != "magneticSpear (Instance)")
                     {
                         Color c = m.color;
-                        m.color = new Color(c.r, c.g, c.b, a);
+                        m.color = new Color(c.r, c.g, c.b, alpha);
                     }
                 }
             }
@@ -4253,13 +4253,13 @@ public class MainCharacterControl : MonoBehaviour
                         if (m.HasProperty("_Color"))
                         {
                             Color c = m.color;
-                            m.color = new Color(c.r, c.g, c.b, a);
+                            m.color = new Color(c.r, c.g, c.b, alpha);
                         }
                     }
                 }
             }
         }
-        lastAlpha = a;
+        lastAlpha = alpha;
     }
 
 
@@ -4412,7 +4412,7 @@ public class MainCharacterControl : MonoBehaviour
 					}
 					else
 					{
-						RaycastHit tau;
+						RaycastHit closerHit;
 						Vector3 wayToTarget = targetPoint - transform.position;
 						//valeur à enlever à la zone grappling-frienldy ici
 						float heightOffset = 0.5f;
@@ -4421,14 +4421,14 @@ public class MainCharacterControl : MonoBehaviour
 
 
 						float maxControllerFlatDist = Mathf.Sqrt(controller.height * heightOffset * 0.5f * (controller.height * heightOffset) * 0.5f + 2f*controller.radius*controller.radius);
-						bool thereIsACloserCollider = Physics.CapsuleCast(tStart, tEnd, controller.radius, wayToTarget, out tau, wayToTarget.magnitude, Utils.playerGrapleCastMask);
+						bool thereIsACloserCollider = Physics.CapsuleCast(tStart, tEnd, controller.radius, wayToTarget, out closerHit, wayToTarget.magnitude, Utils.playerGrapleCastMask);
 						if (thereIsACloserCollider)
 						{
 							
-							Debug.DrawLine(tau.point, tau.point + tau.normal, Color.red);
+							Debug.DrawLine(closerHit.point, closerHit.point + closerHit.normal, Color.red);
 							Debug.DrawLine(targetPoint, targetPoint + targetNormal, Color.yellow);
 
-							float dis = (tau.point - (targetPoint + controller.height / 2f * Vector3.up)).magnitude;
+							float dis = (closerHit.point - (targetPoint + controller.height / 2f * Vector3.up)).magnitude;
 							if (dis > maxControllerFlatDist)
 							{
 								weaponDistance = -1f;
