@@ -2580,7 +2580,7 @@ public class MainCharacterControl : MonoBehaviour
         }
 
         Vector3 directionToFace = inputDirection;
-        if (animator.GetInteger("IsAimingNb") != 0 && animator.GetInteger("IsAimingNb") != 7 || (animator.GetBool("IsFightIdle") && !animator.GetBool("IsRunning")))
+        if (animator.GetInteger("IsAimingNb") != 0 && animator.GetInteger("IsAimingNb") != (int)ItemName.Flute || (animator.GetBool("IsFightIdle") && !animator.GetBool("IsRunning")))
         {
             directionToFace = GetCurrentTargetPosition() - transform.position;
             directionToFace -= directionToFace.y * Vector3.up;
