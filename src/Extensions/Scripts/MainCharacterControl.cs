@@ -1357,9 +1357,8 @@ public class MainCharacterControl : MonoBehaviour
         objectiveContact = Vector3.zero;
 
         bool falling = moveDirection.y < 0f;
-        bool result = nbContacts > 0 && lastContactHit.gameObject.tag == "Climbable" && SaveData.hero.climbForce > 0f && falling && timeInAir > timeInAirBeforeClimb
+        return nbContacts > 0 && lastContactHit.gameObject.tag == "Climbable" && SaveData.hero.climbForce > 0f && falling && timeInAir > timeInAirBeforeClimb
             && IsClimbable(-lastContactFrame.forward) && CheckFinalClimbPosition(point, direction, out objectivePoint, out objectiveNormal);
-        return result;
     }
 
     #endregion
@@ -1835,9 +1834,8 @@ public class MainCharacterControl : MonoBehaviour
             falling = true;
         }
 
-        bool result = nbContacts > 0 && lastContactHit.gameObject.tag == "Climbable" && SaveData.hero.climbForce > 0f && falling && timeInAir > timeInAirBeforeClimb
+        return nbContacts > 0 && lastContactHit.gameObject.tag == "Climbable" && SaveData.hero.climbForce > 0f && falling && timeInAir > timeInAirBeforeClimb
             && IsClimbable(-lastContactFrame.forward) && CheckFinalClimbPosition(point, direction, out objectivePoint, out objectiveNormal, out objectiveContact, fromClimb);
-        return result;
     }
 
     private void SetClimbInfo(int index, Vector3 position, Vector3 normal, float scale)
@@ -2024,8 +2022,7 @@ public class MainCharacterControl : MonoBehaviour
 
     bool GetBackSafePosition(Vector3 position, Vector3 direction, out Vector3 safePos)
     {
-        bool found = Utils.CapsuleBackCast(position, direction, controller.radius * 1.25f, 1.6f, 0.1f, 8, out safePos, Utils.playerClimbMask);
-        return found;
+        return Utils.CapsuleBackCast(position, direction, controller.radius * 1.25f, 1.6f, 0.1f, 8, out safePos, Utils.playerClimbMask);
     }
 
     bool CheckFinalClimbPosition(Vector3 position, Vector3 direction, out Vector3 correctedPosition, out Vector3 correctedNormal)
@@ -2403,8 +2400,7 @@ public class MainCharacterControl : MonoBehaviour
 
     private bool IsCrouchMandatory(Vector3 point)
     {
-        bool mandatoryCrouch = !IsStandUpPosOK(point + 0.031f * Vector3.up, 1.65f);
-        return mandatoryCrouch;
+        return !IsStandUpPosOK(point + 0.031f * Vector3.up, 1.65f);
     }
 
 
@@ -3326,8 +3322,7 @@ public class MainCharacterControl : MonoBehaviour
         //interactable indexe
         if (action == Action.ActivateEnergySource)
         {
-            EnergySource energySourceObject = actionObject.GetComponent<EnergySource>();
-            energySourceObject.Action();
+            actionObject.GetComponent<EnergySource>().Action();
         }
 
         if (action == Action.OpenChest)
@@ -3975,8 +3970,7 @@ public class MainCharacterControl : MonoBehaviour
     {
         if (g.name.Contains("sinkingBlock"))
         {
-            SinkingBlock sb = g.GetComponent<SinkingBlock>();
-            sb.SetSink();
+            g.GetComponent<SinkingBlock>().SetSink();
         }
     }
 
