@@ -559,13 +559,13 @@ public class Ia : PausableMonoBehaviour {
 		}
 
 		if(rangePref == WeaponType.Anchor || meleePref == WeaponType.Anchor) {	
-			hungWeapon[(int)WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot")) as GameObject;
+			hungWeapon[(int)WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot"));
 			hungWeapon[(int)WeaponType.Anchor].transform.parent = backWeaponAttachment;
 			hungWeapon[(int)WeaponType.Anchor].transform.localRotation = Quaternion.Euler(0,90,90);
 			hungWeapon[(int)WeaponType.Anchor].transform.localPosition = Vector3.zero;
 			DestroyImmediate(hungWeapon[(int)WeaponType.Anchor].GetComponent<Collider>());
 			
-			heldWeapon[(int)WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot")) as GameObject;
+			heldWeapon[(int)WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot"));
 			heldWeapon[(int)WeaponType.Anchor].transform.parent = heldWeaponAttachment;
 			heldWeapon[(int)WeaponType.Anchor].transform.localPosition = new Vector3(0,0,0);
 			heldWeapon[(int)WeaponType.Anchor].transform.localRotation = Quaternion.Euler(0,90,90);
@@ -573,13 +573,13 @@ public class Ia : PausableMonoBehaviour {
 		}
 		
 		if(rangePref == WeaponType.Cannon || meleePref == WeaponType.Cannon) {
-			hungWeapon[(int)WeaponType.Cannon] = Utils.Instantiate(Resources.Load("Prefabs/Items/cannonWeapon")) as GameObject;
+			hungWeapon[(int)WeaponType.Cannon] = Utils.Instantiate(Resources.Load("Prefabs/Items/cannonWeapon"));
 			hungWeapon[(int)WeaponType.Cannon].transform.parent = backWeaponAttachment;
 			hungWeapon[(int)WeaponType.Cannon].transform.localRotation = Quaternion.Euler(0,90,90);
 			hungWeapon[(int)WeaponType.Cannon].transform.localPosition = Vector3.zero;
 			DestroyImmediate(hungWeapon[(int)WeaponType.Cannon].GetComponent<Collider>());
 
-			heldWeapon[(int)WeaponType.Cannon] = Utils.Instantiate(Resources.Load("Prefabs/Items/cannonWeapon")) as GameObject;
+			heldWeapon[(int)WeaponType.Cannon] = Utils.Instantiate(Resources.Load("Prefabs/Items/cannonWeapon"));
 			heldWeapon[(int)WeaponType.Cannon].transform.parent = heldWeaponAttachment;
 			heldWeapon[(int)WeaponType.Cannon].transform.localPosition = new Vector3(0,0,0);
 			heldWeapon[(int)WeaponType.Cannon].transform.localRotation = Quaternion.Euler(0,90,90);
@@ -588,13 +588,13 @@ public class Ia : PausableMonoBehaviour {
 		}
 		
 		if(meleePref == WeaponType.Sword) {
-			hungWeapon[(int)WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword")) as GameObject;
+			hungWeapon[(int)WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword"));
 			hungWeapon[(int)WeaponType.Sword].transform.parent = backWeaponAttachment;
 			hungWeapon[(int)WeaponType.Sword].transform.localRotation = Quaternion.Euler(0,90,90);
 			hungWeapon[(int)WeaponType.Sword].transform.localPosition = Vector3.zero;
 			DestroyImmediate(hungWeapon[(int)WeaponType.Sword].GetComponent<Collider>());
 
-			heldWeapon[(int)WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword")) as GameObject;
+			heldWeapon[(int)WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword"));
 			heldWeapon[(int)WeaponType.Sword].transform.parent = heldWeaponAttachment;
 			heldWeapon[(int)WeaponType.Sword].transform.localPosition = new Vector3(0,0,0);
 			heldWeapon[(int)WeaponType.Sword].transform.localRotation = Quaternion.Euler(0,90,90);
@@ -602,7 +602,7 @@ public class Ia : PausableMonoBehaviour {
 		}
 		
 		if(rangePref == WeaponType.Crossbow) {
-			hungWeapon[(int)WeaponType.Crossbow] = Utils.Instantiate(Resources.Load("Prefabs/Items/crossbow")) as GameObject;
+			hungWeapon[(int)WeaponType.Crossbow] = Utils.Instantiate(Resources.Load("Prefabs/Items/crossbow"));
 			hungWeapon[(int)WeaponType.Crossbow].transform.parent = Utils.FindTransform(transform,"lowerArm_l");
 			hungWeapon[(int)WeaponType.Crossbow].transform.localRotation = Quaternion.Euler(0,90,90);
 			hungWeapon[(int)WeaponType.Crossbow].transform.localPosition = Vector3.zero;
@@ -612,7 +612,7 @@ public class Ia : PausableMonoBehaviour {
 		}
 
 		if(rangePref == WeaponType.RobotLaser) {
-			hungWeapon[(int)WeaponType.RobotLaser] = Utils.Instantiate(Resources.Load("Prefabs/Items/robotLaser")) as GameObject;
+			hungWeapon[(int)WeaponType.RobotLaser] = Utils.Instantiate(Resources.Load("Prefabs/Items/robotLaser"));
 			hungWeapon[(int)WeaponType.RobotLaser].transform.parent = Utils.FindTransform(transform,"arm_l");
 			hungWeapon[(int)WeaponType.RobotLaser].transform.localRotation = Quaternion.Euler(0,90,90);
 			hungWeapon[(int)WeaponType.RobotLaser].transform.localPosition = Vector3.zero;
@@ -620,19 +620,19 @@ public class Ia : PausableMonoBehaviour {
 			heldWeapon[(int)WeaponType.RobotLaser] = hungWeapon[(int)WeaponType.RobotLaser];
 		}
 	
-		heldWeapon[(int)WeaponType.None] = Utils.Instantiate(Resources.Load("Prefabs/Items/fistRoot")) as GameObject;
+		heldWeapon[(int)WeaponType.None] = Utils.Instantiate(Resources.Load("Prefabs/Items/fistRoot"));
 		heldWeapon[(int)WeaponType.None].transform.parent = heldWeaponAttachment;
 		heldWeapon[(int)WeaponType.None].transform.localPosition = new Vector3(-0.25f,0,0);
 		heldWeapon[(int)WeaponType.None].transform.localEulerAngles = Vector3.zero;
 		heldWeapon[(int)WeaponType.None].transform.localScale = Vector3.one ;
 
 		for(int i = 0; i < (int)WeaponType.Max; i++) {
-			if(heldWeapon[(int)i] != null) {
-				weaponShootOrigin[(int) i] = heldWeapon[(int)i].transform.Find("origin");
-				cachedWeaponShootOrigin[(int) i] = transform.Find("cachedWeaponOrigin");
+			if(heldWeapon[i] != null) {
+				weaponShootOrigin[i] = heldWeapon[i].transform.Find("origin");
+				cachedWeaponShootOrigin[i] = transform.Find("cachedWeaponOrigin");
 			} else {
-				weaponShootOrigin[(int) i] = null;
-				cachedWeaponShootOrigin[(int) i] = null;
+				weaponShootOrigin[i] = null;
+				cachedWeaponShootOrigin[i] = null;
 			}
 		}
 
