@@ -489,9 +489,9 @@ public class Ia : PausableMonoBehaviour {
 			hungWeapon[(int)w].transform.localScale =  Vector3.zero;
 		}
 		if(w != WeaponType.None) {
-			if(heldWeapon[(int)0]) {
-				heldWeapon[(int)0].transform.localScale = Vector3.zero;
-				heldWeapon[(int)0].GetComponent<Weapon>().selected = false;
+			if(heldWeapon[(int)WeaponType.None]) {
+				heldWeapon[(int)WeaponType.None].transform.localScale = Vector3.zero;
+				heldWeapon[(int)WeaponType.None].GetComponent<Weapon>().selected = false;
 			}
 		}
 	}
@@ -504,9 +504,9 @@ public class Ia : PausableMonoBehaviour {
 		if(hungWeapon[(int)w]) {
 			hungWeapon[(int)w].transform.localScale =  Vector3.one;
 		}
-		if(heldWeapon[(int)0]) {
-			heldWeapon[(int)0].transform.localScale = Vector3.one;
-			heldWeapon[(int)0].GetComponent<Weapon>().selected = true;
+		if(heldWeapon[(int)WeaponType.None]) {
+			heldWeapon[(int)WeaponType.None].transform.localScale = Vector3.one;
+			heldWeapon[(int)WeaponType.None].GetComponent<Weapon>().selected = true;
 		}
 	}
 
