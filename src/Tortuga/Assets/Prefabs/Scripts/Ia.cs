@@ -163,7 +163,7 @@ public class Ia : PausableMonoBehaviour {
 	/* /Optim */
 
 	IEnumerator CheckOptim(int offset) {
-		yield return new WaitForSeconds(((float) (offset % 60)) / ((float) 60));
+		yield return new WaitForSeconds((offset % 60) / 60f);
 		while(true) {
 			if(MasterManager.player != null) {
 				float dist = Vector3.Distance(transform.position, MasterManager.player.transform.position);
