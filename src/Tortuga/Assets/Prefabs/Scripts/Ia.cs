@@ -213,11 +213,11 @@ public class Ia : PausableMonoBehaviour {
 		return nbTimesSeen;
 	}
 	
-	public void SetDamage (float d, Vector3 speed) {
-		SetDamage(d, speed, -1, string.Empty);
+	public void SetDamage (float damage, Vector3 speed) {
+		SetDamage(damage, speed, -1, string.Empty);
 	}
 	
-	public void SetDamage (float d, Vector3 speed, int hit, string origin) {
+	public void SetDamage (float damage, Vector3 speed, int hit, string origin) {
 		if(hit != lastHitNumber || hit == -1) {
 			lastHitNumber = hit;
 			Camera.main.GetComponent<MouseCameraControl>().SetBuzz(0.1f*Utils.PowerFromDistanceToCam(30,transform.position),0.5f);
@@ -241,15 +241,15 @@ public class Ia : PausableMonoBehaviour {
 				
 			} else { 
 				Debug.Log("damage speed "+speed);
-				Debug.Log("damage force "+d);
+				Debug.Log("damage force "+damage);
 				if(iaType == IAType.Robot && origin == "magneticArrow") {
-					d *= 3;
+					damage *= 3;
 				}
 				// tue tout de suite
 				if(!IsAlerted()) {
-					d = life;
+					damage = life;
 				}
-				life -= d;
+				life -= damage;
 
 
 				if(life <= 0) {
@@ -267,7 +267,7 @@ public class Ia : PausableMonoBehaviour {
 				} else {
 					SetStunnedState(speed);	
 				}
-				for(int i = 0; i < d; i ++) {
+				for(int i = 0; i < damage; i ++) {
 					obj = Utils.Instantiate(Resources.Load("Prefabs/Effects/Particles/starParticle"),transform.position+2*Vector3.up,Quaternion.identity);
 					ParticleSystem starParticleSystem = obj.GetComponent<ParticleSystem>();
 					float tmpLife = life+i;
