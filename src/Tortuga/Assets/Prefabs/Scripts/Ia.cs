@@ -757,10 +757,10 @@ public class Ia : PausableMonoBehaviour {
 	}
 
 	bool IsPlayerShootable (int weapon) {
-		Vector3 target = player.GetComponent<CharacterController>().height*Vector3.up*0.9f;
-		Vector3 start = player.transform.position + target;
+		Vector3 aimOffset = player.GetComponent<CharacterController>().height*Vector3.up*0.9f;
+		Vector3 aimPoint = player.transform.position + aimOffset;
 		Vector3 origin = cachedWeaponShootOrigin[weapon].position;
-		Vector3 dir = start - origin;
+		Vector3 dir = aimPoint - origin;
 		dir.Normalize();
 		RaycastHit hit;
 		float dist = heldWeapon[weapon].GetComponent<Weapon>().range;
@@ -872,11 +872,11 @@ public class Ia : PausableMonoBehaviour {
 	}
 
 	bool Move (Vector3 dir, float speed) {
-		Vector3 target = new Vector3(dir.x,0,dir.z);
-		target = target.normalized * speed;
-		GetComponent<Rigidbody>().velocity = new Vector3(target.x,GetComponent<Rigidbody>().velocity.y, target.z);
-		if(target.magnitude > 0) {
-			Quaternion dirOrient = Quaternion.LookRotation(target);
+		Vector3 velocity = new Vector3(dir.x,0,dir.z);
+		velocity = velocity.normalized * speed;
+		GetComponent<Rigidbody>().velocity = new Vector3(velocity.x,GetComponent<Rigidbody>().velocity.y, velocity.z);
+		if(velocity.magnitude > 0) {
+			Quaternion dirOrient = Quaternion.LookRotation(velocity);
 			transform.rotation = Quaternion.Slerp(transform.rotation,dirOrient,5*Time.deltaTime);
 		}
 		bool moving = (transform.position - lastPos).magnitude > 0.1f * speed * Time.deltaTime;
@@ -1018,10 +1018,10 @@ public class Ia : PausableMonoBehaviour {
 
 			if(seen && ammo != 0 && IsPlayerShootable((int)rangePref)) {
 				Vector3 origin =  weaponShootOrigin[(int)selectedWeapon].position;
-				float target = player.GetComponent<CharacterController>().height*0.8f;
+				float targetHeight = player.GetComponent<CharacterController>().height*0.8f;
 				
 				bool hasShot = heldWeapon[(int)selectedWeapon].GetComponent<Weapon>().
-								Shoot(origin,player.transform.position+Vector3.up*target);
+								Shoot(origin,player.transform.position+Vector3.up*targetHeight);
 				if(ammo > 0 && hasShot) {
 						ammo--;
 				}
@@ -1252,9 +1252,9 @@ public class Ia : PausableMonoBehaviour {
 			} else if(state == State.Wonder) {
 				c = new Color(1,0.5f,0,1);
 			}
-			Color global = mainMaterial.GetColor("_EmissiveColor");
-			global = Color.Lerp(global,c,0.05f);
-			mainMaterial.SetColor("_EmissiveColor", global);
+			Color emissive = mainMaterial.GetColor("_EmissiveColor");
+			emissive = Color.Lerp(emissive,c,0.05f);
+			mainMaterial.SetColor("_EmissiveColor", emissive);
 		}
 	}
 
