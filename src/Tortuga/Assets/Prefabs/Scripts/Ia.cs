@@ -737,8 +737,7 @@ public class Ia : PausableMonoBehaviour {
 			if(iaType == IAType.Robot) {
 				Destroy(gameObject);
 			} else {
-				string pos = SaveData.story[Utils.GetFullName(gameObject)];
-				string[] pos3 = pos.Split(' ');
+				string[] pos3 = SaveData.story[Utils.GetFullName(gameObject)].Split(' ');
 				transform.position = new Vector3(float.Parse(pos3[0]),float.Parse(pos3[1]),float.Parse(pos3[2])); 
 				initState = State.Sleep;
 			}
@@ -820,8 +819,7 @@ public class Ia : PausableMonoBehaviour {
 		Collider[] colliders = Physics.OverlapSphere(transform.position,visibilityDistance,Utils.iaCheckSurroundingsDetectMask);
 		Vector3 start = GetComponent<Collider>().bounds.center + Vector3.up*(GetComponent<Collider>().bounds.extents.y-0.1f);
 		foreach(Collider c in colliders) {
-			Ia ia = c.GetComponent<Ia>();
-			goState = ia.GetState();
+			goState = c.GetComponent<Ia>().GetState();
 			if(!IsKO(goState) && !IsAlerted(goState)) {
 				continue;
 			}
