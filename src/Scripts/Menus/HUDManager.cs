@@ -471,14 +471,14 @@ public class HUDManager : MonoBehaviour {
 					
 					skin.label.alignment = TextAnchor.MiddleRight;
 					skin.label.fontSize = (int)(28*fontFactor);
-					if((int)playerAction != 0) Utils.OutlinedLabel(new Rect(0f, 0.002f*w, 0.875f*w, 0.05f*w), GetPlayerActionName(playerAction, playerActionObject));
-					if((int)playerAction != 0) DrawTextureCenter(0.9f, 0.039f, 0.025f, actionIcon);
-					else if((int)MasterManager.playerControl.GetState() == (int)MainCharacterControl.State.Run || MasterManager.playerControl.GetState() == MainCharacterControl.State.Slash)
+					if(playerAction != Action.None) Utils.OutlinedLabel(new Rect(0f, 0.002f*w, 0.875f*w, 0.05f*w), GetPlayerActionName(playerAction, playerActionObject));
+					if(playerAction != Action.None) DrawTextureCenter(0.9f, 0.039f, 0.025f, actionIcon);
+					else if(MasterManager.playerControl.GetState() == MainCharacterControl.State.Run || MasterManager.playerControl.GetState() == MainCharacterControl.State.Slash)
 					{
 						DrawItem(SaveData.controls.primary, new Vector3(0.9f, 0.039f, 0.025f), new Rect(0.85f*w, 0.015f*w, 0.037f*w, 0.03f*w));
 					}
 					
-					if((int)SaveData.controls.secondary != 0)
+					if(SaveData.controls.secondary != ItemName.None)
 					{
 						DrawTextureCenter(0.937f, 0.046f, 0.025f, secondaryCircle);
 						DrawTextureCenter(0.967f, 0.036f, 0.012f, rmbIcon);
@@ -512,7 +512,7 @@ public class HUDManager : MonoBehaviour {
 			}
 			
 			//Action indication
-			if((int)playerAction != 0 && (int)GameManager.GetGameState() == (int)GameManager.GameState.Game && (int)GameManager.GetInGameState() == (int)GameManager.InGameState.Play && !MasterManager.playerPause() && GameManager.timeSincePlay > 0.1f)
+			if(playerAction != Action.None && GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() == GameManager.InGameState.Play && !MasterManager.playerPause() && GameManager.timeSincePlay > 0.1f)
 			{
 				skin.label.fontSize = (int)(24*fontFactor);
 				
@@ -806,7 +806,7 @@ public class HUDManager : MonoBehaviour {
 			float heightButton = 0.05f;
 			float top = 0.07f;
 			
-			if((int)SaveData.menu.linkCurrentMenu == (int)MenuSaveData.Menu.Main)
+			if(SaveData.menu.linkCurrentMenu == MenuSaveData.Menu.Main)
 			{
 				float life = MasterManager.playerControl.GetLife();
 				float lifeMax = MasterManager.playerControl.GetLifeMax();
