@@ -135,13 +135,13 @@ public class HUDManager : MonoBehaviour {
 		Object[] flowersIcons = Resources.LoadAll("Prefabs/Nature/Flowers");
 		foreach(Object item in flowersIcons)
 		{
-			GameObject item2 = item as GameObject;
-			CollectibleItem i = item2.GetComponent<CollectibleItem>();
+			GameObject flower = item as GameObject;
+			CollectibleItem collectible = flower.GetComponent<CollectibleItem>();
 
-			if(i != null && i.type == CollectibleItem.CollectibleType.Flower)
+			if(collectible != null && collectible.type == CollectibleItem.CollectibleType.Flower)
 			{
-				flowerPrices[i.nameItem] = i.money;
-				Debug.Log(i.nameItem + " : " + i.money);
+				flowerPrices[collectible.nameItem] = collectible.money;
+				Debug.Log(collectible.nameItem + " : " + collectible.money);
 			}
 		}
 	}
@@ -581,11 +581,11 @@ public class HUDManager : MonoBehaviour {
 			}			
 			else if(joy.sqrMagnitude > 0.5f)
 			{
-				float angle2 = Mathf.Atan2(MasterManager.input.GetAxis("Vertical"), MasterManager.input.GetAxis("Horizontal"));
-				angle2 = -angle2 + Mathf.PI/2;
-				if(angle2 < 0) angle2 += 2 * Mathf.PI;
+				float angle = Mathf.Atan2(MasterManager.input.GetAxis("Vertical"), MasterManager.input.GetAxis("Horizontal"));
+				angle = -angle + Mathf.PI/2;
+				if(angle < 0) angle += 2 * Mathf.PI;
 				
-				int sel = Mathf.RoundToInt(angle2/Mathf.PI*4)%8;
+				int sel = Mathf.RoundToInt(angle/Mathf.PI*4)%8;
 				if(sel != weaponSelection && SaveData.hero.items[(int)items[sel]].enabled == true)
 				{
 					Utils.Instantiate(clickSound);
@@ -715,11 +715,11 @@ public class HUDManager : MonoBehaviour {
 			}			
 			else if(joy.sqrMagnitude > 0.5f)
 			{
-				float angle2 = Mathf.Atan2(MasterManager.input.GetAxis("Vertical"), MasterManager.input.GetAxis("Horizontal"));
-				angle2 = -angle2 + Mathf.PI/2;
-				if(angle2 < 0) angle2 += 2 * Mathf.PI;
+				float angle = Mathf.Atan2(MasterManager.input.GetAxis("Vertical"), MasterManager.input.GetAxis("Horizontal"));
+				angle = -angle + Mathf.PI/2;
+				if(angle < 0) angle += 2 * Mathf.PI;
 				
-				int sel = Mathf.RoundToInt(angle2/(2*Mathf.PI)*nbIcons)%nbIcons;
+				int sel = Mathf.RoundToInt(angle/(2*Mathf.PI)*nbIcons)%nbIcons;
 				if(sel != musicSelection && SaveData.inventory.ContainsKey("music" + songs[sel]))
 				{
 					Utils.Instantiate(clickSound);
@@ -845,8 +845,8 @@ public class HUDManager : MonoBehaviour {
 				Texture2D[] textures = {stoneIcon, arrowIcon, grapleIcon, bombIcon, regenFruitIcon, fluteIcon, magneticIcon, appleIcon};
 				ItemName[] items = {ItemName.Stones, ItemName.Arrow, ItemName.Grapple, ItemName.Bomb, ItemName.RegenFruit, ItemName.Flute, ItemName.MagneticArrow, ItemName.Apple};
 
-				float[] cos = new float[8];
-				float[] sin = new float[8];
+				float[] columnX = new float[8];
+				float[] rowY = new float[8];
 				float dim = 0.08f*w;
 				float left = w - 4*(dim + 0.01f*w);
 				float up = StripesManager.stripeLengthFactor*h + 0.01f*w;
@@ -855,23 +855,23 @@ public class HUDManager : MonoBehaviour {
 				
 				for(int i = 0; i < 8; i++)
 				{
-					cos[i] = (i%4)*(dim + 0.01f*w);
-					sin[i] = (i/4)*(dim + 0.01f*w);
+					columnX[i] = (i%4)*(dim + 0.01f*w);
+					rowY[i] = (i/4)*(dim + 0.01f*w);
 
 					GUI.color = Color.white;
 					
 					if(textures[i] != null && SaveData.hero.items[(int)items[i]].enabled)
 					{
-						GUI.Button(new Rect(left +cos[i], up +sin[i] , dim, dim), textures[i]);
+						GUI.Button(new Rect(left +columnX[i], up +rowY[i] , dim, dim), textures[i]);
 						if(SaveData.hero.items[(int)items[i]].ammo > 0)
 						{
-							Utils.OutlinedLabel(new Rect(left +cos[i] +dim/3, up +sin[i] + dim/3, dim, dim), "" + SaveData.hero.items[(int)items[i]].ammo);
+							Utils.OutlinedLabel(new Rect(left +columnX[i] +dim/3, up +rowY[i] + dim/3, dim, dim), "" + SaveData.hero.items[(int)items[i]].ammo);
 						}
 						
 					}
 					else 
 					{
-						GUI.Button(new Rect(left +cos[i], up +sin[i], dim, dim), "");
+						GUI.Button(new Rect(left +columnX[i], up +rowY[i], dim, dim), "");
 					}
 					
 					GUI.color = Color.white;
@@ -1321,7 +1321,7 @@ public class HUDManager : MonoBehaviour {
 		
 		Camera mainCam = GetComponent<MapCamera>().GetCamera();
 		GUI.DrawTexture(new Rect(x, y, w, h), mainCam.targetTexture);
-		Vector2 missX;
+		Vector2 screenPos;
 		
 		//**************************************
 		//		LVL NAME STUFF
@@ -1334,7 +1334,7 @@ public class HUDManager : MonoBehaviour {
 		bool lvlVisited = SaveData.story.ContainsKey(lvlPlayerName+"Map");
 		
 		//Level type with or without map. World map doesn't need an actual map.
-		bool noMap = Utils.CurrentLevelNeedsMap();
+		bool needsMap = Utils.CurrentLevelNeedsMap();
 		
 		MapCamera mCam = GetComponent<MapCamera>();
 
@@ -1342,7 +1342,7 @@ public class HUDManager : MonoBehaviour {
 		
 		if(mCam.localView)
 		{
-			if(lvlVisited || !noMap)
+			if(lvlVisited || !needsMap)
 			{
 				foreach(GameObject iO in GameObject.FindGameObjectsWithTag("NPC"))
 				{
@@ -1353,8 +1353,8 @@ public class HUDManager : MonoBehaviour {
 					}
 					
 					Vector3 pos = mainCam.WorldToScreenPoint(iO.transform.position);
-					missX = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
-					if(missX.x > 0 && missX.x < w && missX.y > 0 && missX.y < h) GUI.DrawTexture(new Rect(x+missX.x-(size/2), y+missX.y-(size/2), size, size), mapNPCIcon);
+					screenPos = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
+					if(screenPos.x > 0 && screenPos.x < w && screenPos.y > 0 && screenPos.y < h) GUI.DrawTexture(new Rect(x+screenPos.x-(size/2), y+screenPos.y-(size/2), size, size), mapNPCIcon);
 					
 				}
 			
@@ -1366,25 +1366,25 @@ public class HUDManager : MonoBehaviour {
 						continue;
 					}
 					
-					string playerName = iO.GetComponent<MapPoint>().mapName;
-					if(!SaveData.story.ContainsKey(playerName+"Map"))
+					string mapName = iO.GetComponent<MapPoint>().mapName;
+					if(!SaveData.story.ContainsKey(mapName+"Map"))
 					{
 						continue;
 					}
 					
 					Vector3 pos = mainCam.WorldToScreenPoint(iO.transform.position);
-					missX = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
-					if(missX.x > 0 && missX.x < w && missX.y > 0 && missX.y < h)
+					screenPos = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
+					if(screenPos.x > 0 && screenPos.x < w && screenPos.y > 0 && screenPos.y < h)
 					{
-						GUI.DrawTexture(new Rect(x+missX.x-(size/2), y+missX.y-(size/2), size, size), mapPointIcon);
+						GUI.DrawTexture(new Rect(x+screenPos.x-(size/2), y+screenPos.y-(size/2), size, size), mapPointIcon);
 						
-						string playerNameOriginal = MasterManager.Get().globalLocalization.GetLine(iO.GetComponent<MapPoint>().nameKey);
+						string pointName = MasterManager.Get().globalLocalization.GetLine(iO.GetComponent<MapPoint>().nameKey);
 						
 						skin.button.fontSize = (int)(24*MasterManager.fontFactor*Screen.height);
-						float height = playerNameOriginal.Length*0.017f*h;
-						float width = 0.03f*h;
+						float width = pointName.Length*0.017f*h;
+						float height = 0.03f*h;
 						
-						Utils.OutlinedButton(new Rect(x+missX.x-(height*0.5f), y+missX.y-(size/2) - width, height, width), playerNameOriginal);
+						Utils.OutlinedButton(new Rect(x+screenPos.x-(width*0.5f), y+screenPos.y-(size/2) - height, width, height), pointName);
 						
 					}
 					
@@ -1401,15 +1401,15 @@ public class HUDManager : MonoBehaviour {
 					}
 					
 					Vector3 pos = mainCam.WorldToScreenPoint(iO.transform.position);
-					missX = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
-					if(missX.x > 0 && missX.x < w && missX.y > 0 && missX.y < h) GUI.DrawTexture(new Rect(x+missX.x-(size/2), y+missX.y-(size/2), size, size), mapActionIcon);
+					screenPos = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
+					if(screenPos.x > 0 && screenPos.x < w && screenPos.y > 0 && screenPos.y < h) GUI.DrawTexture(new Rect(x+screenPos.x-(size/2), y+screenPos.y-(size/2), size, size), mapActionIcon);
 					
 				}
 
-				int noFloor = mCam.GetFloorsTotal();
-				if(noFloor > 1)
+				int floorCount = mCam.GetFloorsTotal();
+				if(floorCount > 1)
 				{
-					for(int i = 0; i < noFloor; i++)
+					for(int i = 0; i < floorCount; i++)
 					{
 						if(i == mCam.GetFloor())
 						{
@@ -1469,18 +1469,18 @@ public class HUDManager : MonoBehaviour {
 				if(!SaveData.story.ContainsKey(levelName+"Visited") && !SaveData.story.ContainsKey(levelName+"Map")) continue;
 				
 				pos = mainCam.WorldToScreenPoint(obj.transform.position);
-				missX = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
-				if(missX.x > 0 && missX.x < w && missX.y > 0 && missX.y < h)
+				screenPos = new Vector2(pos.x*w/mainCam.pixelWidth,h*(1.0f-(pos.y/mainCam.pixelHeight)));
+				if(screenPos.x > 0 && screenPos.x < w && screenPos.y > 0 && screenPos.y < h)
 				{
-					GUI.DrawTexture(new Rect(x+missX.x-(size/2), y+missX.y-(size/2), size, size), mapPointIcon);
+					GUI.DrawTexture(new Rect(x+screenPos.x-(size/2), y+screenPos.y-(size/2), size, size), mapPointIcon);
 					
-					string lvlPlayerN = MasterManager.Get().globalLocalization.GetLine(levelName);
+					string levelTitle = MasterManager.Get().globalLocalization.GetLine(levelName);
 					
 					skin.button.fontSize = (int)(24*MasterManager.fontFactor*Screen.height);
 					
-					float width = lvlPlayerN.Length*0.015f*h;
+					float width = levelTitle.Length*0.015f*h;
 					float height = 0.03f*h;
-					Utils.OutlinedButton(new Rect(x+missX.x-(width*0.5f), y+missX.y-(size/2) - height, width, height), lvlPlayerN);
+					Utils.OutlinedButton(new Rect(x+screenPos.x-(width*0.5f), y+screenPos.y-(size/2) - height, width, height), levelTitle);
 				}
 			}
 			
@@ -1496,11 +1496,11 @@ public class HUDManager : MonoBehaviour {
 		
 		//Player.
 		Vector3 pPos = mainCam.WorldToScreenPoint(myPos);
-		missX = new Vector2(pPos.x*w/mainCam.pixelWidth,h*(1.0f-(pPos.y/mainCam.pixelHeight)));
-		if(missX.x > 0 && missX.x < w && missX.y > 0 && missX.y < h && mCam.IsInCurrentFloor(MasterManager.player.transform.position))
+		screenPos = new Vector2(pPos.x*w/mainCam.pixelWidth,h*(1.0f-(pPos.y/mainCam.pixelHeight)));
+		if(screenPos.x > 0 && screenPos.x < w && screenPos.y > 0 && screenPos.y < h && mCam.IsInCurrentFloor(MasterManager.player.transform.position))
 		{
-			GUIUtility.RotateAroundPivot(MasterManager.player.transform.rotation.eulerAngles.y, new Vector2(x+missX.x, y+missX.y));
-			GUI.DrawTexture(new Rect(x+missX.x-(size/2), y+missX.y-(size/2), size, size), mapAvatarIcon);
+			GUIUtility.RotateAroundPivot(MasterManager.player.transform.rotation.eulerAngles.y, new Vector2(x+screenPos.x, y+screenPos.y));
+			GUI.DrawTexture(new Rect(x+screenPos.x-(size/2), y+screenPos.y-(size/2), size, size), mapAvatarIcon);
 			GUI.matrix = Matrix4x4.identity ;
 			GUI.color = Color.white;
 		}
