@@ -97,9 +97,9 @@ public class HUDManager : MonoBehaviour {
 
 	private Localization globalLocalization;
 	
-	public void SetCurrentMission(int m)
+	public void SetCurrentMission(int missionIndex)
 	{
-		SaveData.menu.linkCurrentMission = m;
+		SaveData.menu.linkCurrentMission = missionIndex;
 		SaveData.menu.linkCurrentMenu = MenuSaveData.Menu.Main;
 	}
 
@@ -122,11 +122,11 @@ public class HUDManager : MonoBehaviour {
 		avatars.Add("pirateIslandKey", avatars["codeKey"]);
 	}
 
-	public Texture2D GetAvatar(string n)
+	public Texture2D GetAvatar(string avatarName)
 	{
 		if(avatars == null) return null;
-		if(avatars.ContainsKey(n)) return avatars[n];
-		if(n.ToLower().Contains("book")) return avatars["book"];
+		if(avatars.ContainsKey(avatarName)) return avatars[avatarName];
+		if(avatarName.ToLower().Contains("book")) return avatars["book"];
 		return avatars["missingAvatar"];
 	}
 
