@@ -185,15 +185,15 @@ public class Ia : PausableMonoBehaviour {
 		}
 	}
 
-	void onPathComplete (Path p) {
-		if (p.error)
+	void onPathComplete (Path foundPath) {
+		if (foundPath.error)
 		{
 			currentPath = null;
-			Debug.Log("Path Finding Error : " + p.errorLog);
+			Debug.Log("Path Finding Error : " + foundPath.errorLog);
 		}
 		else 
 		{
-			currentPath = p;
+			currentPath = foundPath;
 			currentPathFoundTime = Time.time;
 		}
 		currentPathPoint = 1;
