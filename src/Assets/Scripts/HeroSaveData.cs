@@ -58,7 +58,7 @@ public class HeroSaveData {
 	public float swimForceMax; //point d'air max
 	public int money; //coquillages
 	public bool swimEnabled; //plongée possible ?
-	public Item[] items = new Item[13]; //items disponibles (pour l'utilisation les noms connus sont dans l'enum HUDManager.ItemName)
+	public Item[] items = new Item[(int)ItemName.Count]; //items disponibles (pour l'utilisation les noms connus sont dans l'enum HUDManager.ItemName)
 	public Mission[] missions = new Mission[30]; //missions en cours (il n'y en a pas 30 mais on a prévu de la place au cas où)
 	
 	/// <summary>
@@ -78,68 +78,68 @@ public class HeroSaveData {
 
 		// I can't use a list here because Json can not serialize it
 
-		items [0].range = 4f;
+		items [(int)ItemName.Shovel].range = 4f;
 
-		items [1].power = 2;
-		items [1].enabled = false;
-		items [1].charge = 1f;
-		items [1].range = 4;
-		items [1].ammo = -1;
+		items [(int)ItemName.Bo].power = 2;
+		items [(int)ItemName.Bo].enabled = false;
+		items [(int)ItemName.Bo].charge = 1f;
+		items [(int)ItemName.Bo].range = 4;
+		items [(int)ItemName.Bo].ammo = -1;
 
-		items [2].range = 30f;
-		items [2].power = 5;
-		items [2].enabled = false;
-		items [2].charge = 0.35f;
-		items [2].prefab = "Prefabs/Items/arrowRoot";
-		items [2].v0 = 30f;
+		items [(int)ItemName.Arrow].range = 30f;
+		items [(int)ItemName.Arrow].power = 5;
+		items [(int)ItemName.Arrow].enabled = false;
+		items [(int)ItemName.Arrow].charge = 0.35f;
+		items [(int)ItemName.Arrow].prefab = "Prefabs/Items/arrowRoot";
+		items [(int)ItemName.Arrow].v0 = 30f;
 
-		items [3].range = 10f;
-		items [3].enabled = false;
-		items [3].charge = 0.35f;
-		items [3].ammo = -1;
-		items [3].prefab = "Prefabs/Items/slingStoneRoot";
-		items [3].v0 = 20f;
+		items [(int)ItemName.Stones].range = 10f;
+		items [(int)ItemName.Stones].enabled = false;
+		items [(int)ItemName.Stones].charge = 0.35f;
+		items [(int)ItemName.Stones].ammo = -1;
+		items [(int)ItemName.Stones].prefab = "Prefabs/Items/slingStoneRoot";
+		items [(int)ItemName.Stones].v0 = 20f;
 
-		items [4].range = 250f;
-		items [4].enabled = false;
-		items [4].charge = 0.5f;
-		items [4].ammo = -1;
+		items [(int)ItemName.Grapple].range = 250f;
+		items [(int)ItemName.Grapple].enabled = false;
+		items [(int)ItemName.Grapple].charge = 0.5f;
+		items [(int)ItemName.Grapple].ammo = -1;
 
-		items [5].range = 0.1f;
-		items [5].power = 20;
-		items [5].enabled = false;
-		items [5].charge = 0.35f;
-		items [5].prefab = "Prefabs/Items/bomb";
-		items [5].v0 = 15f;
+		items [(int)ItemName.Bomb].range = 0.1f;
+		items [(int)ItemName.Bomb].power = 20;
+		items [(int)ItemName.Bomb].enabled = false;
+		items [(int)ItemName.Bomb].charge = 0.35f;
+		items [(int)ItemName.Bomb].prefab = "Prefabs/Items/bomb";
+		items [(int)ItemName.Bomb].v0 = 15f;
 
-		items [6].range = 20f;
-		items [6].power = 0;
-		items [6].enabled = false;
-		items [6].charge = 0.35f;
-		items [6].prefab = "Prefabs/Items/regenFruitProjectile";
-		items [6].v0 = 20f;
+		items [(int)ItemName.RegenFruit].range = 20f;
+		items [(int)ItemName.RegenFruit].power = 0;
+		items [(int)ItemName.RegenFruit].enabled = false;
+		items [(int)ItemName.RegenFruit].charge = 0.35f;
+		items [(int)ItemName.RegenFruit].prefab = "Prefabs/Items/regenFruitProjectile";
+		items [(int)ItemName.RegenFruit].v0 = 20f;
 
-		items [7].range = 15f;
-		items [7].power = 0;
-		items [7].enabled = false;
-		items [7].charge = 0.5f;
-		items [7].prefab = System.String.Empty;
-		items [7].ammo = -1;
-		items [7].v0 = 20f;
+		items [(int)ItemName.Flute].range = 15f;
+		items [(int)ItemName.Flute].power = 0;
+		items [(int)ItemName.Flute].enabled = false;
+		items [(int)ItemName.Flute].charge = 0.5f;
+		items [(int)ItemName.Flute].prefab = System.String.Empty;
+		items [(int)ItemName.Flute].ammo = -1;
+		items [(int)ItemName.Flute].v0 = 20f;
 
-		items [8].range = 70f;
-		items [8].power = 5;
-		items [8].enabled = false;
-		items [8].charge = 0.35f;
-		items [8].prefab = "Prefabs/Items/magneticArrow";
-		items [8].v0 = 40f;
+		items [(int)ItemName.MagneticArrow].range = 70f;
+		items [(int)ItemName.MagneticArrow].power = 5;
+		items [(int)ItemName.MagneticArrow].enabled = false;
+		items [(int)ItemName.MagneticArrow].charge = 0.35f;
+		items [(int)ItemName.MagneticArrow].prefab = "Prefabs/Items/magneticArrow";
+		items [(int)ItemName.MagneticArrow].v0 = 40f;
 
-		items [9].range = 0f;
-		items [9].power = 0;
-		items [9].enabled = false;
-		items [9].charge = 0.5f;
-		items [9].prefab = System.String.Empty;
-		items [9].v0 = 0;
+		items [(int)ItemName.Apple].range = 0f;
+		items [(int)ItemName.Apple].power = 0;
+		items [(int)ItemName.Apple].enabled = false;
+		items [(int)ItemName.Apple].charge = 0.5f;
+		items [(int)ItemName.Apple].prefab = System.String.Empty;
+		items [(int)ItemName.Apple].v0 = 0;
 		
 		initMissions ();
 	}
@@ -285,7 +285,7 @@ public class HeroSaveData {
 			//affiche une animation pour montrer au joueur qu'il vient de débloquer un nouvel objet
 			GameObject player = MasterManager.player;
 			if( player ) {
-				GameObject go = (GameObject)Utils.Instantiate ("Prefabs/Items/" + itemString + "Item", player.transform.position, Quaternion.identity);
+				GameObject go = Utils.Instantiate ("Prefabs/Items/" + itemString + "Item", player.transform.position, Quaternion.identity);
 				if( go ) {
 					go.GetComponent<PickableItem>().registerDestruction = false;
 					go.GetComponentInChildren<MeshRenderer>().enabled = false;
@@ -330,7 +330,7 @@ public class HeroSaveData {
 		}
 		if( i == ItemName.RegenFruit && !SaveData.inventory.ContainsKey ("regenFruit") ) {
 			SaveData.inventory.Add ("regenFruit", 1);
-			SaveData.hero.items [6].ammo += 4;
+			SaveData.hero.items [(int)ItemName.RegenFruit].ammo += 4;
 		}
 		if( i == ItemName.Bomb && !SaveData.inventory.ContainsKey ("bomb") ) {
 			SaveData.inventory.Add ("bomb", 1);
