@@ -157,8 +157,7 @@ public class Tentacle : BossDamageable {
 			offsetY = Random.Range( 0f, 6.28f ) ;
 			offsetZ = Random.Range( 0f, 6.28f ) ;
 			float minPeriod = Mathf.Min( periodX, periodZ ) ;
-			float o = minPeriod/Time.fixedDeltaTime ;
-			float oMax = o/15f ;
+			float oMax = minPeriod/Time.fixedDeltaTime/15f ;
 			overlap0 = Random.Range( 5f, oMax ) ;
 			offsetOverlap = Random.Range( 0f, 6.28f ) ;
 			amplitudeOverlap = Random.Range( 0, Mathf.Clamp( oMax - overlap0, 0, oMax ) ) ;
@@ -184,8 +183,7 @@ public class Tentacle : BossDamageable {
 			offsetZ = 0 ;
 
 			float minPeriod = Mathf.Min( periodX, periodZ ) ;
-			float o = minPeriod/Time.fixedDeltaTime ;
-			float oMax = o/15f ;
+			float oMax = minPeriod/Time.fixedDeltaTime/15f ;
 			overlap0 = Random.Range( 5f, oMax ) ;
 			offsetOverlap = Random.Range( 0f, 6.28f ) ;
 			amplitudeOverlap = Random.Range( 0, Mathf.Clamp( oMax - overlap0, 0, oMax ) ) ;
@@ -227,9 +225,9 @@ public class Tentacle : BossDamageable {
 			if ( useProceduralAnimation ) {
 				if ( i >= 1 ) {
 					int iP = i-1 ;
-					float dX = (amplitudeX) * Time.fixedDeltaTime * (.017453292f*360f)/periodX * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodX + offsetX ) ;
-					float dY = (amplitudeY) * Time.fixedDeltaTime * (.017453292f*360f)/periodY * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodY + offsetY ) ;
-					float dZ = (amplitudeZ) * Time.fixedDeltaTime * (.017453292f*360f)/periodZ * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodZ + offsetZ ) ;
+					float dX = (amplitudeX) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodX * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodX + offsetX ) ;
+					float dY = (amplitudeY) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodY * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodY + offsetY ) ;
+					float dZ = (amplitudeZ) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodZ * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodZ + offsetZ ) ;
 					rotations[i] = rotations[iP] * Quaternion.Euler( dX, dY, dZ) ;
 					
 					oscillationTime += Time.fixedDeltaTime ;
@@ -240,9 +238,9 @@ public class Tentacle : BossDamageable {
 			}			
 		}
 		if ( useProceduralAnimation ) {
-			float dX = (amplitudeX) * Time.fixedDeltaTime * (.017453292f*360f)/periodX * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodX + offsetX ) ;
-			float dY = (amplitudeY) * Time.fixedDeltaTime * (.017453292f*360f)/periodY * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodY + offsetY ) ;
-			float dZ = (amplitudeZ) * Time.fixedDeltaTime * (.017453292f*360f)/periodZ * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodZ + offsetZ ) ;
+			float dX = (amplitudeX) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodX * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodX + offsetX ) ;
+			float dY = (amplitudeY) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodY * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodY + offsetY ) ;
+			float dZ = (amplitudeZ) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodZ * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodZ + offsetZ ) ;
 			rotations[0] = rotations[maxIndex-1] * Quaternion.Euler( dX, dY, dZ) ;
 			
 			oscillationTime += Time.fixedDeltaTime ;
@@ -253,14 +251,14 @@ public class Tentacle : BossDamageable {
 
 			if ( useTentacleSpines ) {
 				
-				bones[i] = (GameObject) Utils.Instantiate( tentacleSpines[i].gameObject, transform.position, Quaternion.identity ) ;
+				bones[i] = Utils.Instantiate( tentacleSpines[i].gameObject, transform.position, Quaternion.identity ) ;
 				
 				bones[i].transform.parent = t ;
 				bones[i].transform.localPosition = -Vector3.forward * tentacleSpines[i].dist ;
 				
 			} else {
 				
-				bones[i] = (GameObject) Utils.Instantiate( "Prefabs/Bosses/tentacleBase", transform.position, Quaternion.identity ) ;
+				bones[i] = Utils.Instantiate( "Prefabs/Bosses/tentacleBase", transform.position, Quaternion.identity ) ;
 				
 				bones[i].transform.parent = t ;
 				bones[i].transform.localPosition = Vector3.up * boneLength ;
@@ -286,7 +284,7 @@ public class Tentacle : BossDamageable {
 				}
 				
 				if ( i%2 == 0 ) {
-					GameObject go = (GameObject) Utils.Instantiate( "Prefabs/Bosses/krakenWaterRipple", bones[i].transform.position - bones[i].transform.position.y*Vector3.up, Quaternion.identity ) ;
+					GameObject go = Utils.Instantiate( "Prefabs/Bosses/krakenWaterRipple", bones[i].transform.position - bones[i].transform.position.y*Vector3.up, Quaternion.identity ) ;
 					go.GetComponent<RippleYZero>().g = bones[i] ;
 				}
 			}
@@ -332,9 +330,9 @@ public class Tentacle : BossDamageable {
 
 		if ( useProceduralAnimation ) {
 			
-			float dX = (amplitudeX) * Time.fixedDeltaTime * (.017453292f*360f)/periodX * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodX + offsetX ) ;
-			float dY = (amplitudeY) * Time.fixedDeltaTime * (.017453292f*360f)/periodY * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodY + offsetY ) ;
-			float dZ = (amplitudeZ) * Time.fixedDeltaTime * (.017453292f*360f)/periodZ * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodZ + offsetZ ) ;
+			float dX = (amplitudeX) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodX * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodX + offsetX ) ;
+			float dY = (amplitudeY) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodY * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodY + offsetY ) ;
+			float dZ = (amplitudeZ) * Time.fixedDeltaTime * (Mathf.Deg2Rad*360f)/periodZ * Mathf.Cos( oscillationTime * 2f * Mathf.PI/periodZ + offsetZ ) ;
 			rotations[index] = bones[0].transform.rotation * Quaternion.Euler( dX, dY, dZ) ;
 			
 			oscillationTime += Time.fixedDeltaTime ;
@@ -381,7 +379,7 @@ public class Tentacle : BossDamageable {
 			rotations[index] = bones[0].transform.rotation ;
 		}
 
-		overlap = overlap0 + amplitudeOverlap * Time.fixedDeltaTime * Mathf.Sin( Time.time * (.017453292f*360f)/periodOverlap + offsetOverlap ) ;
+		overlap = overlap0 + amplitudeOverlap * Time.fixedDeltaTime * Mathf.Sin( Time.time * (Mathf.Deg2Rad*360f)/periodOverlap + offsetOverlap ) ;
 		overlap = Mathf.Clamp( overlap, 0, maxIndex/maxTentacles ) ;
 
 		for ( int i=0; i<maxTentacles; i++ ) {
@@ -472,7 +470,7 @@ public class Tentacle : BossDamageable {
 
 			int count = parent.childCount ;
 
-			int index = c.transform.GetSiblingIndex() ;
+			int hitIndex = c.transform.GetSiblingIndex() ;
 
 			Utils.Instantiate( "Prefabs/Effects/Particles/Explosion/magnetiteExplosionBurst", c.transform.position, Quaternion.identity ) ;
 
@@ -480,13 +478,13 @@ public class Tentacle : BossDamageable {
 
 			for ( int i=0; i<nRandomBurst; i++ ) {
 
-				int rangeIndex = Random.Range( index, parent.childCount ) ;
+				int rangeIndex = Random.Range( hitIndex, parent.childCount ) ;
 
 				Utils.Instantiate( "Prefabs/Effects/Particles/Explosion/magnetiteExplosionBurst", transformsTo[rangeIndex].position, Quaternion.identity ) ;
 			}
 
 
-			for ( int i =count-1; i>=index; i-- ) {
+			for ( int i =count-1; i>=hitIndex; i-- ) {
 
 				transformsTo[i] = null ;
 
@@ -504,11 +502,11 @@ public class Tentacle : BossDamageable {
 				Vector3 axis ;
 				(t.transform.rotation*Quaternion.Inverse( transformsToOldRot[i] )).ToAngleAxis(out angle, out axis ) ;
 				
-				rb.angularVelocity = axis*angle*0.017453292f/Time.fixedDeltaTime ;
+				rb.angularVelocity = axis*angle*Mathf.Deg2Rad/Time.fixedDeltaTime ;
 			}
 
 			if ( krakenScript != null )
-				krakenScript.AddTentacleDown( count - index ) ;
+				krakenScript.AddTentacleDown( count - hitIndex ) ;
 
 
 		}
