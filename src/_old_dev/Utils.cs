@@ -38,7 +38,7 @@ public class Utils
 	static public LayerMask playerMask = 256;
 	static public LayerMask playerBaseMask = baseMask | playerMask;
 	static public LayerMask playerContactMoveMask = ~(playerBaseMask | waterMask);
-	static public LayerMask playerContactCrouchMask = ~(playerBaseMask | waterMask | 2048 | 2097152 | 1024 | 4194304);
+	static public LayerMask playerContactCrouchMask = ~(playerBaseMask | waterMask | guardMask | 2097152 | 1024 | 4194304);
 	static public LayerMask playerCollisionFrameMask = ~(playerBaseMask);
 	static public LayerMask playerAimMask = ~(playerBaseMask);
 	static public LayerMask playerClimbMask = ~(playerBaseMask | waterMask);
@@ -48,7 +48,7 @@ public class Utils
 
 	static public LayerMask turtleMoveMask = ~(baseMask | playerMask | waterMask);
 	static public LayerMask mapCullMask = -231441;
-	static public LayerMask navGraphMask = ~(baseMask | waterMask | playerMask | 1024 | 2048);
+	static public LayerMask navGraphMask = ~(baseMask | waterMask | playerMask | 1024 | guardMask);
 
 	static public int bossLayerNumber = 21;
 	static public int lavaLayerNumber = 22;
@@ -1225,11 +1225,11 @@ public class Utils
 	{
 		int type = UnityEngine.Random.Range(0, 5);
 		GameObject item = null;
-		if(type == 0 && SaveData.hero.items[2].enabled)
+		if(type == 0 && SaveData.hero.items[(int)ItemName.Arrow].enabled)
 		{
 			item = Utils.Instantiate("Prefabs/Items/arrows", position+Vector3.up*0.5F, Quaternion.identity);
 		}
-		if(type == 1 && SaveData.hero.items[5].enabled)
+		if(type == 1 && SaveData.hero.items[(int)ItemName.Bomb].enabled)
 		{
 			item = Utils.Instantiate("Prefabs/Items/bombItem", position+Vector3.up*0.5F, Quaternion.identity);
 		}
