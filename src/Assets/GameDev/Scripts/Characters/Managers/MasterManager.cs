@@ -129,13 +129,13 @@ public class MasterManager : MonoBehaviour
 	{
 		if (masterManager == null)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("MasterManager");
+			GameObject managerObject = GameObject.FindGameObjectWithTag("MasterManager");
 			
-			if (gameObject == null)
+			if (managerObject == null)
 			{
-				gameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
+				managerObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
 			}
-			masterManager = gameObject.GetComponent<MasterManager>();
+			masterManager = managerObject.GetComponent<MasterManager>();
 		}
 		return masterManager;
 	}
