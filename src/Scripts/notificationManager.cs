@@ -60,8 +60,7 @@ public class NotificationManager : MonoBehaviour {
 			go = (GameObject)Instantiate(Resources.Load("Prefabs/Utils/Managers/notificationManager"));
 		}
 			
-		NotificationManager nm = go.GetComponent<NotificationManager>();
-		return nm;
+		return go.GetComponent<NotificationManager>();
 	}
 
 	void Start() {
