@@ -442,8 +442,7 @@ public class MenuManager : MonoBehaviour
                         {
                             Debug.Log("Load " + i);
                             QuitMenu();
-                            SaveLoadManager saveload = SaveLoadManager.Get();
-                            saveload.Load("slot" + i + saveExtension);
+                            SaveLoadManager.Get().Load("slot" + i + saveExtension);
                         }
                     }
                 }
@@ -482,8 +481,7 @@ public class MenuManager : MonoBehaviour
                     if (Utils.PadButton(new Rect((0.5f - wb / 2) * w, (0.5f+delta_ * i) * h, wb * w, hb * h), GetSaveName(saves[i]), i, padId,click))
                     {
                         Debug.Log("Save " + i);
-                        SaveLoadManager saveload = SaveLoadManager.Get();
-                        saveload.Save("slot" + i + saveExtension, true);
+                        SaveLoadManager.Get().Save("slot" + i + saveExtension, true);
                         ReadSaves();
                     }
                 }
