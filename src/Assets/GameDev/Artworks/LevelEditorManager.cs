@@ -23,26 +23,25 @@ public class LevelEditorManager : MonoBehaviour
 	private void loadDictionary()
 	{
 		this.prefabList.Clear();
-		GameObject[] array = (GameObject[])Resources.FindObjectsOfTypeAll(typeof(GameObject));
-		GameObject[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		GameObject[] prefabs = (GameObject[])Resources.FindObjectsOfTypeAll(typeof(GameObject));
+		for (int i = 0; i < prefabs.Length; i++)
 		{
-			GameObject gameObject = array2[i];
-			if (!this.prefabList.ContainsKey(gameObject.name))
+			GameObject prefab = prefabs[i];
+			if (!this.prefabList.ContainsKey(prefab.name))
 			{
-				this.prefabList.Add(gameObject.name, gameObject);
+				this.prefabList.Add(prefab.name, prefab);
 			}
 		}
 	}
 
 	private GameObject loadSimplePrefab(Transform t, Transform parent)
 	{
-		string[] array = t.gameObject.name.Split(new char[]
+		string[] nameParts = t.gameObject.name.Split(new char[]
 			{
 				'_',
 				'.'
 			});
-		string key = array[0];
+		string key = nameParts[0];
 		key = key.Substring(2).ToLower();
 		if (!this.prefabList.ContainsKey(key))
 		{
@@ -52,57 +51,56 @@ public class LevelEditorManager : MonoBehaviour
 				return null;
 			}
 		}
-		GameObject gameObject = (GameObject)Object.Instantiate(this.prefabList[key]);
-		gameObject.transform.position = t.position;
-		float num = (Mathf.Abs(gameObject.transform.rotation.x) <= 0.1f) ? 90f : 0f;
-		gameObject.transform.rotation = Quaternion.Euler(t.rotation.eulerAngles.x + num, t.rotation.eulerAngles.y, t.rotation.eulerAngles.z );
-		gameObject.transform.localScale = new Vector3(t.localScale.x, t.localScale.z, t.localScale.y);
-		gameObject.transform.parent = parent;
-		gameObject.name += this.nb.ToString();
+		GameObject instance = Object.Instantiate(this.prefabList[key]);
+		instance.transform.position = t.position;
+		float extraTiltX = (Mathf.Abs(instance.transform.rotation.x) <= 0.1f) ? 90f : 0f;
+		instance.transform.rotation = Quaternion.Euler(t.rotation.eulerAngles.x + extraTiltX, t.rotation.eulerAngles.y, t.rotation.eulerAngles.z );
+		instance.transform.localScale = new Vector3(t.localScale.x, t.localScale.z, t.localScale.y);
+		instance.transform.parent = parent;
+		instance.name += this.nb.ToString();
 		this.nb++;
-		return gameObject;
+		return instance;
 	}
 
 	private void generateLevel(GameObject g)
 	{
 		this.loadDictionary();
-		List<GameObject> list = new List<GameObject>();
-		List<Transform> list2 = new List<Transform>();
-		GameObject gameObject = GameObject.Find(g.name + "Generated");
-		Object.DestroyImmediate(gameObject);
-		GameObject gameObject2 = new GameObject(g.name + "Generated");
-		GameObject gameObject3 = new GameObject(g.name + "Colliders");
+		List<GameObject> prefabMarkers = new List<GameObject>();
+		List<Transform> colliders = new List<Transform>();
+		Object.DestroyImmediate(GameObject.Find(g.name + "Generated"));
+		GameObject generated = new GameObject(g.name + "Generated");
+		GameObject colliderRoot = new GameObject(g.name + "Colliders");
 
 		this.nb = 0;
-		foreach (Transform transform in g.transform)
+		foreach (Transform child in g.transform)
 		{
-			string name = transform.gameObject.name;
-			if (name [0] == 'p' && name [1] == 'p') {
-				print ("Processing " + name);
-				GameObject gameObject4 = this.loadSimplePrefab (transform, gameObject2.transform);
-				foreach (Transform t in transform.gameObject.transform) {
-					this.loadSimplePrefab (t, gameObject4 != null ? gameObject4.transform : gameObject2.transform);
+			string childName = child.gameObject.name;
+			if (childName [0] == 'p' && childName [1] == 'p') {
+				print ("Processing " + childName);
+				GameObject instance = this.loadSimplePrefab (child, generated.transform);
+				foreach (Transform t in child.gameObject.transform) {
+					this.loadSimplePrefab (t, instance != null ? instance.transform : generated.transform);
 				}
-				list.Add (transform.gameObject);
+				prefabMarkers.Add (child.gameObject);
 			} else {
-				if (name.ToLower ().Contains ("collider")) {
-					print ("Processing " + name + "Add collider");
-					transform.gameObject.AddComponent (typeof(MeshCollider));
-					transform.gameObject.tag = "Climbable";
-					list2.Add (transform);
+				if (childName.ToLower ().Contains ("collider")) {
+					print ("Processing " + childName + "Add collider");
+					child.gameObject.AddComponent (typeof(MeshCollider));
+					child.gameObject.tag = "Climbable";
+					colliders.Add (child);
 				}
-				if (name.ToLower ().Contains ("norender")) {
-					transform.gameObject.GetComponent<Renderer> ().enabled = false;
+				if (childName.ToLower ().Contains ("norender")) {
+					child.gameObject.GetComponent<Renderer> ().enabled = false;
 				}
 			}
 		}
 
-		foreach (Transform r in list2)
+		foreach (Transform r in colliders)
 		{
-			r.parent = gameObject3.transform;
+			r.parent = colliderRoot.transform;
 		}
 			
-		foreach (GameObject o in list)
+		foreach (GameObject o in prefabMarkers)
 		{
 			Object.DestroyImmediate(o);
 		}
