@@ -75,7 +75,7 @@ public class WaterContact : MonoBehaviour
 	{
 		if (ripples != null)
 		{
-			ripples = Utils.Instantiate(ripples) as GameObject;
+			ripples = Utils.Instantiate(ripples);
 			if (enableTeleport)
 				TeleportUtils.AddToTeleportList(ripples);
 			rippleParticleSystems = ripples.GetComponentsInChildren<ParticleSystem>();
@@ -83,7 +83,7 @@ public class WaterContact : MonoBehaviour
 		
 		if (foam != null)
 		{
-			foam = Utils.Instantiate(foam) as GameObject;
+			foam = Utils.Instantiate(foam);
 			if (enableTeleport)
 				TeleportUtils.AddToTeleportList(foam);
 			foamParticleSystems = foam.GetComponentsInChildren<ParticleSystem>();
@@ -93,7 +93,7 @@ public class WaterContact : MonoBehaviour
 		
 		if (runSplashes != null)
 		{
-			runSplashes = (GameObject) Utils.Instantiate(runSplashes, Vector3.zero, Quaternion.identity);	// Do not attach to camera (still child of character!)
+			runSplashes = Utils.Instantiate(runSplashes, Vector3.zero, Quaternion.identity);	// Do not attach to camera (still child of character!)
 			if (enableTeleport)
 				TeleportUtils.AddToTeleportList(runSplashes);
 			runSplashesParticleSystems = runSplashes.GetComponentsInChildren<ParticleSystem>();

@@ -31,7 +31,7 @@ public class CollectibleItem : MonoBehaviour
 
         Debug.Log("trigger enter " + other.gameObject.name);
 
-        GameObject go = Utils.Instantiate(Resources.Load("Prefabs/Utils/takenItem")) as GameObject;
+        GameObject go = Utils.Instantiate(Resources.Load("Prefabs/Utils/takenItem"));
         GameObject itemMesh = GetComponentInChildren<MeshRenderer>().gameObject;
 
         Debug.Log("create takenItem " + itemMesh);

@@ -124,12 +124,12 @@ public class Speaker : MonoBehaviour
 		global.transform.localScale = Vector3.zero;
 		global.transform.localPosition = localOffset;
 		
-		bubble = Utils.Instantiate (bubble) as GameObject;
+		bubble = Utils.Instantiate (bubble);
 		bubble.transform.parent = global.transform;
 		bubble.transform.localScale = new Vector3 (2f, 1f, 1f);
 		bubble.transform.localPosition = Vector3.zero;
 		
-		text = Utils.Instantiate ("Prefabs/Utils/dialogText") as GameObject;
+		text = Utils.Instantiate ("Prefabs/Utils/dialogText");
 		text.transform.parent = global.transform;
 		text.transform.localPosition = new Vector3 (0, 0.65f, 0.05f);
 		text.transform.localScale = new Vector3 (0.04f, 0.04f, 0.04f);

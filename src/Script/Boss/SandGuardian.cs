@@ -108,7 +108,7 @@ public class SandGuardian : BossDamageable {
 				nbOfEffect = 50;
 			}
 			for (int i=0; i<nbOfEffect; ++i) {
-				GameObject effect = Utils.Instantiate("Prefabs/Effects/darkTrail", position, UnityEngine.Random.rotationUniform) as GameObject;
+				GameObject effect = Utils.Instantiate("Prefabs/Effects/darkTrail", position, UnityEngine.Random.rotationUniform);
 				effect.GetComponent<DarkTrail>().scale = 2.0f;
 			}
 			if (life == 0) {

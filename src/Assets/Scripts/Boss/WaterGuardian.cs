@@ -165,7 +165,7 @@ public class WaterGuardian : BossDamageable {
 			}
 			
 			for (int i=0;i<iMax;i++) {			
-				GameObject go = (GameObject) Utils.Instantiate( "Prefabs/Effects/darkTrail", position, Random.rotationUniform ) ;
+				GameObject go = Utils.Instantiate( "Prefabs/Effects/darkTrail", position, Random.rotationUniform ) ;
 				go.GetComponent<DarkTrail>().scale = 2f ;
 			}
 			
@@ -179,13 +179,13 @@ public class WaterGuardian : BossDamageable {
 
 			} else {
 
-				GameObject go1 = (GameObject) Utils.Instantiate( "Prefabs/Bosses/waterGuardian", transform.position, transform.rotation ) ;
+				GameObject go1 = Utils.Instantiate( "Prefabs/Bosses/waterGuardian", transform.position, transform.rotation ) ;
 				go1.GetComponent<WaterGuardian>().life = life ;
 				spinalBoss.CopyParametersTo( go1.GetComponent<SpinalBoss>() ) ;
 				spinalBoss.PickTarget( 0f, radius ) ;
 
 				
-				GameObject go2 = (GameObject) Utils.Instantiate( "Prefabs/Bosses/waterGuardian", transform.position, transform.rotation ) ;
+				GameObject go2 = Utils.Instantiate( "Prefabs/Bosses/waterGuardian", transform.position, transform.rotation ) ;
 				go2.GetComponent<WaterGuardian>().life = life ;
 				spinalBoss.CopyParametersTo( go2.GetComponent<SpinalBoss>() ) ;
 				spinalBoss.PickTarget( 0f, radius ) ;

@@ -130,7 +130,7 @@ public class RobotKraken : BossDamageable {
 	}
 
 	GameObject CreateTentacle (Vector3 pos, Tentacle.TentacleType type) {
-		GameObject newTentacle = Utils.Instantiate(tentacle, pos - pos.y*Vector3.up, Quaternion.identity) as GameObject;
+		GameObject newTentacle = Utils.Instantiate(tentacle, pos - pos.y*Vector3.up, Quaternion.identity);
 		Tentacle tent = newTentacle.GetComponentInChildren<Tentacle>();
 		tent.type = type;
 		tent.kraken = gameObject;
