@@ -26,7 +26,7 @@ public class Claw : MonoBehaviour {
     }
 	// Update is called once per frame
 	void Update () {
-        if (!SaveData.hero.items[11].enabled) {
+        if (!SaveData.hero.items[(int)ItemName.ClimbingGauntlet].enabled) {
             return;
         }
         MainCharacterControl.State state = MasterManager.playerControl.GetState();

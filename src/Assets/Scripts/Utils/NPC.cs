@@ -97,7 +97,7 @@ public class NPC : MonoBehaviour
 		} else if( npcName == "tal" ) {
 			if( !SaveData.hero.IsMissionComplete ("theEgg") ) { //oeuf pas trouvé
 				return "talBrokenPontoon";
-			} else if( !SaveData.hero.items [1].enabled ) { //objet pas trouvé
+			} else if( !SaveData.hero.items [(int)ItemName.Bo].enabled ) { //objet pas trouvé
 				return "talFixedPontoon";
 			} else if( !SaveData.dialogs.ContainsKey ("talReno4") ) { //mission 2 pas trouvé
 				return "talDefault";
@@ -121,14 +121,14 @@ public class NPC : MonoBehaviour
 				return "masterJoshBoGetOut";
 			
 			if( levelName.Contains ("waterDungeon") ) {
-				if( !SaveData.hero.items [12].enabled )
+				if( !SaveData.hero.items [(int)ItemName.Fins].enabled )
 					return "tutoWaterGetFins1";
 				
 				return "tutoWaterGetOut1";
 			}
 			
 			if( levelName.Contains ("slingshotDungeon") ) {
-				if( !SaveData.hero.items [3].enabled )
+				if( !SaveData.hero.items [(int)ItemName.Stones].enabled )
 					return "tutoSlingshotGetSlingshot1";
 				
 				return "tutoSlingshotGetOut1";
@@ -137,16 +137,16 @@ public class NPC : MonoBehaviour
 			//on sort du donjon et on propose un dialog selon ce qu'il reste à apprendre
 			
 			if( MasterManager.demoRelease ) {
-				if( !SaveData.hero.items [1].enabled )
+				if( !SaveData.hero.items [(int)ItemName.Bo].enabled )
 					return "masterJoshTutorialSelect";
 				else
 					return "masterJoshNoMoreToLearn";
 			} else {
-				if( !SaveData.hero.items [1].enabled )
+				if( !SaveData.hero.items [(int)ItemName.Bo].enabled )
 					return "masterJoshTutorialSelect";
 				else if( !SaveData.story.ContainsKey ("scene020_globalAqualumsContestSeen") )
 					return "masterJoshNoMoreToLearn";
-				else if( !SaveData.hero.items [1].enabled || !SaveData.hero.items [12].enabled || !SaveData.hero.items [3].enabled )
+				else if( !SaveData.hero.items [(int)ItemName.Bo].enabled || !SaveData.hero.items [(int)ItemName.Fins].enabled || !SaveData.hero.items [(int)ItemName.Stones].enabled )
 					return "masterJoshTutorialSelect";
 				else
 					return "masterJoshNoMoreToLearn";
