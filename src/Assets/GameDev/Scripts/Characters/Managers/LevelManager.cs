@@ -8,13 +8,13 @@ public class LevelManager : MonoBehaviour
 
     public static LevelManager Get()
     {
-        GameObject gameObject = GameObject.FindGameObjectWithTag("LevelManager");
+        GameObject managerObj = GameObject.FindGameObjectWithTag("LevelManager");
 
-        if (gameObject == null)
+        if (managerObj == null)
         {
-            gameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/levelManager"));
+            managerObj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/levelManager"));
         }
-        return gameObject.GetComponent<LevelManager>();
+        return managerObj.GetComponent<LevelManager>();
     }
 
     void Update()
