@@ -47,21 +47,21 @@ public class MusicManager : MonoBehaviour
     private void UpdateHighestMusic()
     {
         int max = -1;
-        string name = string.Empty;
+        string highestName = string.Empty;
         
         foreach (string k in musics.Keys)
         {
             if (musics[k].priority > max)
             {
-                name = k;
+                highestName = k;
                 max = musics[k].priority;
             }
         }
         
         
-        if (name != string.Empty)
+        if (highestName != string.Empty)
         {
-            highestMusic = musics[name];
+            highestMusic = musics[highestName];
         }
         else
         {
