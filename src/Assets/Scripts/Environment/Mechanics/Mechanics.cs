@@ -51,11 +51,11 @@ public class Mechanics : MonoBehaviour {
 		Trigger(-1);
 	}
 	
-	public void Trigger (int i) {
+	public void Trigger (int triggerValue) {
 		lastIsPowered = isPowered;
 		CheckInputs();
 		lastState = state;
-		UpdateInternState(i);
+		UpdateInternState(triggerValue);
 		SaveState();
 		if (state != lastState) {
 			ManageAnimations("player");
