@@ -119,11 +119,11 @@ public class WindGuardian : BossDamageable {
 
             if (start != null) {
                 string boneNameEnd = "Bone_" + Random.Range(0,16).ToString("D3");
-                int rand2 = Random.Range(0,3);
-                if (rand2 == 1) {
+                int endSide = Random.Range(0,3);
+                if (endSide == 1) {
                     boneNameEnd += "_l";
                 }
-                else if (rand2 == 2) {
+                else if (endSide == 2) {
                     boneNameEnd += "_r";
                 }
 
