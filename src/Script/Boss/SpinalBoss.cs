@@ -133,11 +133,11 @@ public class SpinalBoss : MonoBehaviour {
 	public void InitSpines (string name, string spineName) {
 		spine = new Transform[nbSpines];
 		Transform spine_from = transform.Find(name+"/Armature/root");
-		Transform spine_claw_format = transform.Find(name+"/Armature/root/"+spineName+"000");
+		Transform spineBone = transform.Find(name+"/Armature/root/"+spineName+"000");
 		for (int i=0; i<nbSpines; ++i) {
-			spine[i] = spine_claw_format;
+			spine[i] = spineBone;
 			spine[i].parent = spine_from;
-			spine_claw_format = spine_claw_format.Find(spineName+(i+1).ToString("D3"));
+			spineBone = spineBone.Find(spineName+(i+1).ToString("D3"));
 		}
 		spineTimeOffsets = new float[spine.Length];
 		float t = 0.3f;
@@ -220,8 +220,7 @@ public class SpinalBoss : MonoBehaviour {
 	}
 
 	public void MainMove() {
-		Vector3 toTarget = targetPos;
-		Vector3 toTargetDir = toTarget - masterLead.transform.position;
+		Vector3 toTargetDir = targetPos - masterLead.transform.position;
 		toTargetDir.Normalize();
 		float sensRight;
 		if (Vector3.Dot(masterLead.transform.right, toTargetDir) < -0.05f||
