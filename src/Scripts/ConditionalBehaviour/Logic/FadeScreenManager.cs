@@ -36,9 +36,9 @@ public class FadeScreenManager : MonoBehaviour
     FadeOut(this.fadeLengthDefault);
   }
 
-  public void FadeOut (float f)
+  public void FadeOut (float length)
   {
-    fadeLength = f;
+    fadeLength = length;
     fadingOut = true;
     timeStart = Time.time;
   }
@@ -48,9 +48,9 @@ public class FadeScreenManager : MonoBehaviour
     FadeIn(this.fadeLengthDefault);
   }
 
-  public void FadeIn (float f)
+  public void FadeIn (float length)
   {
-    fadeLength = f;
+    fadeLength = length;
     fadingOut = false;
     timeStart = Time.time + this.fadeBlackTime;
   }
