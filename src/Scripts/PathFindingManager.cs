@@ -12,8 +12,7 @@ public class PathFindingManager : MonoBehaviour {
 			go = (GameObject)Instantiate(Resources.Load("Prefabs/Utils/Managers/pathFindingManager"));
 		}
 		
-		PathFindingManager pathFindingMgr = go.GetComponent<PathFindingManager>();
-		return pathFindingMgr;
+		return go.GetComponent<PathFindingManager>();
 	}
 
 	void Awake() {
@@ -37,7 +36,7 @@ public class PathFindingManager : MonoBehaviour {
 	public void LoadLevelGraph(string name) {	
 
 		Debug.Log("Loading NavGraph "+name+"Graph");
-		float a = Time.realtimeSinceStartup;
+		float startTime = Time.realtimeSinceStartup;
 		
 		if (graphs.ContainsKey(name+"Graph")) {
 			AstarPath.active.astarData.DeserializeGraphs(graphs[name+"Graph"].bytes);
@@ -45,7 +44,7 @@ public class PathFindingManager : MonoBehaviour {
 			Debug.Log("No GRAPH!!!");
 		}
 
-		Debug.Log("Graphs loaded in "+(Time.realtimeSinceStartup - a).ToString("f3")+" s ");
+		Debug.Log("Graphs loaded in "+(Time.realtimeSinceStartup - startTime).ToString("f3")+" s ");
 	}
 
 
