@@ -16,9 +16,7 @@ public class SaveLoadManager : MonoBehaviour {
 			go = (GameObject)Instantiate(Resources.Load("Prefabs/Utils/Managers/saveLoadManager"));
 		}
 			
-		SaveLoadManager slMgr = go.GetComponent<SaveLoadManager>();
-
-		return slMgr;
+		return go.GetComponent<SaveLoadManager>();
 	}
 
 	public void Save() {
@@ -47,9 +45,9 @@ public class SaveLoadManager : MonoBehaviour {
 		if (saveImg) {
 			Texture2D img = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<MouseCameraControl>().screenShot;
 			byte[] bytes = img.EncodeToPNG();
-			string f = filePath+".png";
-			File.WriteAllBytes(f,bytes);
-			Debug.Log(string.Format("Took screenshot to: {0}", f));
+			string imagePath = filePath+".png";
+			File.WriteAllBytes(imagePath,bytes);
+			Debug.Log(string.Format("Took screenshot to: {0}", imagePath));
 		}
 		
 	}
