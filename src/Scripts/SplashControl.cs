@@ -55,8 +55,7 @@ public class SplashControl : MonoBehaviour
 		//Scale
 		float h = -t*(t-1)/(0.25f)*maxHeight;
 		float scaleXZ = t*maxHeight*0.75f + 0.1f;
-		Vector3 s = new Vector3(scaleXZ, h, 1.0f);
-		transform.localScale = s;
+		transform.localScale = new Vector3(scaleXZ, h, 1.0f);
 		
 		// Translation
 		transform.position += transform.forward * speed * Time.deltaTime;
