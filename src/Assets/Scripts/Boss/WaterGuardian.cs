@@ -130,18 +130,18 @@ public class WaterGuardian : BossDamageable {
 
 		if ( random < Time.deltaTime/meanDeltaT) {
 
-			float radiusD = 0f ;
+			float towardsPlayer = 0f ;
 
 			if ( state != State.Happy ) {
 				if ( life == 2 ) {
-					radiusD = 0.6f ;
+					towardsPlayer = 0.6f ;
 				}
 				if ( life == 1 ) {
-					radiusD = 0.9f ;
+					towardsPlayer = 0.9f ;
 				}
 			}
 
-			spinalBoss.PickTarget( radiusD, radius ) ;
+			spinalBoss.PickTarget( towardsPlayer, radius ) ;
 		}
 
 	}
