@@ -67,16 +67,16 @@ public class WindGuardian : BossDamageable {
         float period = 5.0f;
         float rand = Random.Range(0.0f,1.0f);
         if (rand < Time.deltaTime / period) {
-            float min = 0;
+            float towardsPlayer = 0;
             if (state != State.Happy) {
                 if (life == 2) {
-                    min = 0.6f;
+                    towardsPlayer = 0.6f;
                 }
                 if (life == 1) {
-                    min = 0.9f;
+                    towardsPlayer = 0.9f;
                 }
             }
-            spinalBoss.PickTarget(min, radius);
+            spinalBoss.PickTarget(towardsPlayer, radius);
         }
 
         sr.BakeMesh(particleAnimatedMesh);
