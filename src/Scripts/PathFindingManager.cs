@@ -24,9 +24,9 @@ public class PathFindingManager : MonoBehaviour {
 			if (graphnames[i] == string.Empty) {
 				continue;
 			}
-			TextAsset bytes = (TextAsset)Resources.Load("NavGraphs/"+graphnames[i]);
-			if (bytes != null) {
-				graphs.Add(graphnames[i],bytes);
+			TextAsset graph = (TextAsset)Resources.Load("NavGraphs/"+graphnames[i]);
+			if (graph != null) {
+				graphs.Add(graphnames[i],graph);
 			} else {
 				Debug.LogError("Impossible to load graph "+graphnames[i]);
 			}
