@@ -1,4 +1,4 @@
-// The bosses (jobs 43-46), built as their levels hold them (bones and clips their code looks up) or loaded as prefabs,
+// The bosses, built as their levels hold them (bones and clips their code looks up) or loaded as prefabs,
 // fought with the hero's projectile prefabs.
 using System.Collections.Generic;
 using System.Linq;

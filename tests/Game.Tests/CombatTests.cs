@@ -1,4 +1,4 @@
-// The hero's items and combat (jobs 20, 22 to 24): shooting, the Bo staff, blocking, the flute.
+// The hero's items and combat: shooting, the Bo staff, blocking, the flute.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The hero's moves (jobs 17-19, 21, 25-27, 29): a new game through the title menu, then the objects a level would hold
+// The hero's moves: a new game through the title menu, then the objects a level would hold
 // built beside the hero, typed input and frames; checks read the hero's state, position and SaveData.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 8 to 14: the HUD, the item and flute wheels, the link device, notifications, missions and the debug keys,
+// The HUD, the item and flute wheels, the link device, notifications, missions and the debug keys,
 // played from a new game through the game's own managers and read in what OnGUI drew.
 using System;
 using System.IO;
