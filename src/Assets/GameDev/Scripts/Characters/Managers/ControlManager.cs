@@ -5,12 +5,12 @@ public class ControlManager : MonoBehaviour
 {
 	public static ControlManager Get()
 	{
-		GameObject gameObject = GameObject.FindGameObjectWithTag("ControlManager");
+		GameObject manager = GameObject.FindGameObjectWithTag("ControlManager");
 
-		if (gameObject == null)
+		if (manager == null)
 		{
-			gameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/controlManager"));
+			manager = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/controlManager"));
 		}
-		return gameObject.GetComponent<ControlManager>();
+		return manager.GetComponent<ControlManager>();
 	}
 }

@@ -9,13 +9,13 @@ public class StoryManager : MonoBehaviour
 
 	public static StoryManager Get()
 	{
-		GameObject gameObject = GameObject.FindGameObjectWithTag("StoryManager");
+		GameObject manager = GameObject.FindGameObjectWithTag("StoryManager");
 
-		if (gameObject == null)
+		if (manager == null)
 		{
-			gameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/storyManager"));
+			manager = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Utils/Managers/storyManager"));
 		}
-		return gameObject.GetComponent<StoryManager>();
+		return manager.GetComponent<StoryManager>();
 	}
 
 	// A new player: new hero (life, items, missions), new item buttons, link device back to its main page
