@@ -50,7 +50,7 @@ public static class Levels
 	{
 		GameObject trigger = new GameObject(name);
 		trigger.tag = tag;
-		trigger.layer = 2;
+		trigger.layer = Utils.ignoreRaycastLayerNumber;
 		trigger.transform.position = position;
 		trigger.transform.parent = root.transform;
 		BoxCollider box = trigger.AddComponent<BoxCollider>();

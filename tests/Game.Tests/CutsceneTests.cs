@@ -18,7 +18,7 @@ public class CutsceneTests
 	{
 		GameObject sw = Make("switch", new Vector3(0f, 0f, 1f)), go = Make("mechanism", position);
 		sw.tag = "Switch";
-		sw.layer = 2;
+		sw.layer = Utils.ignoreRaycastLayerNumber;
 		sw.AddComponent<SphereCollider>().radius = 1.5f;
 		sw.GetComponent<SphereCollider>().isTrigger = true;
 		go.AddComponent<BoxCollider>();

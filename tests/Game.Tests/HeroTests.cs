@@ -160,7 +160,7 @@ public class HeroTests
 		water.GetComponent<BoxCollider>().center = new Vector3(0f, -2f, 0f);
 		water.GetComponent<BoxCollider>().isTrigger = true;
 		water.tag = "Water";
-		water.layer = 4;
+		water.layer = LayerMask.NameToLayer("Water");
 		hero.SetPosition(new Vector3(0f, 5.1f, 30f));
 		Host.RunFrames(60);
 		Host.SetAxis("Vertical", 1f);

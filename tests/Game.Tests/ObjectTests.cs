@@ -35,7 +35,7 @@ public class ObjectTests
 		SphereCollider c = go.AddComponent<SphereCollider>();
 		c.radius = radius;
 		c.isTrigger = true;
-		go.layer = 2;
+		go.layer = Utils.ignoreRaycastLayerNumber;
 		return c;
 	}
 
@@ -242,7 +242,7 @@ public class ObjectTests
 		Switch sw = MakeSwitch("laserSwitch", Vector3.zero);
 		sw.GetComponent<SphereCollider>().radius = 3f;
 		GameObject go = Make("laser", new Vector3(0f, 1f, 2.5f));
-		go.layer = 2;
+		go.layer = Utils.ignoreRaycastLayerNumber;
 		Laser laser = go.AddComponent<Laser>();
 		for (int i = 0; i < 2; i++)
 		{
@@ -286,7 +286,7 @@ public class ObjectTests
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.size = new Vector3(2f, 0.5f, 2f);
 		box.isTrigger = true;
-		go.layer = 2;
+		go.layer = Utils.ignoreRaycastLayerNumber;
 		go.AddComponent<BreakingGround>().isBreakable = breakable;
 		go.SetActive(true);
 		return go;
