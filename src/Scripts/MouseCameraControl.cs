@@ -66,9 +66,9 @@ public class MouseCameraControl : MonoBehaviour
 		UpdateCamera();
 	}
 
-	public void SetBlur(float b)
+	public void SetBlur(float amount)
 	{
-		blur = b;
+		blur = amount;
 	}
 
 	// shakes the camera, the shake fades out over its duration
