@@ -34,8 +34,7 @@ public class BossTests
 	// A spinal boss as its level holds it: the mesh with its armature (a chain of spines) and the animated skeleton.
 	static GameObject SpinalGuardian(string name, string spineName, Vector3 position, string frame, params AnimationClip[] clips)
 	{
-		GameObject f = new GameObject(frame);
-		f.transform.position = position;
+		new GameObject(frame).transform.position = position;
 		GameObject boss = new GameObject(name);
 		boss.transform.position = position;
 		boss.AddComponent<SpinalBoss>().initFrameName = frame;
