@@ -651,7 +651,7 @@ public class Ia : PausableMonoBehaviour {
 				Vector3 diff = p.transform.position - position; 
 				float curDistance = diff.sqrMagnitude;
 				if(curDistance < minD ){
-					closestPath = p.gameObject;
+					closestPath = p;
 					minD = curDistance;
 				}
 			}
@@ -667,7 +667,7 @@ public class Ia : PausableMonoBehaviour {
 				Transform[] trans = path.GetComponentsInChildren<Transform>();
 				int number = 0;
 				foreach(Transform t in trans) {
-					if(t.gameObject == closestPath.gameObject) {
+					if(t.gameObject == closestPath) {
 						index = number;
 					}
 					number++;
@@ -781,7 +781,7 @@ public class Ia : PausableMonoBehaviour {
 		Debug.DrawLine(start, target,Color.red);
 		Vector3 direction = target - start;
 		if(Physics.Raycast(start,direction,out hit,visibilityDistance, Utils.iaPlayerVisibilityMask)) {
-			return hit.collider.gameObject.gameObject.layer == Utils.playerLayerNumber && IsInFieldOfView(target);
+			return hit.collider.gameObject.layer == Utils.playerLayerNumber && IsInFieldOfView(target);
 		}
 		return false;
 	}
